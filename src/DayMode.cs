@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Lighting phases in order from light to night.
+/// </summary>
+public enum DayMode{
+	LIGHT,
+	DUSK,
+	NIGHT,
+}

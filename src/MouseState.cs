@@ -1,0 +1,7 @@
+/// <summary>
+/// Hover transitions of the pointer.
+/// </summary>
+public enum MouseState {
+	Entered,
+	Exited,
+}

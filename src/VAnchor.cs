@@ -1,0 +1,8 @@
+/// <summary>
+/// Vertical alignment of a GUI element.
+/// </summary>
+public enum VAnchor {
+	Top,
+	Middle,
+	Bottom
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Size classes, lightest first.
+/// </summary>
+public enum WeightClass {
+	Light,
+	Medium,
+	Heavy,
+}

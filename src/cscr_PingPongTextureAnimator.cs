@@ -1,0 +1,57 @@
+using System.Collections;
+
+using UnityEngine;
+
+[AddComponentMenu("Animations/cscr_TextureAnimator")]
+public sealed class cscr_PingPongTextureAnimator : cscr_TextureAnimator
+{
+    private bool isGoingBack;
+
+    /// <summary>
+    /// Bounces between the first and last frame forever, one frame per expiry. Loop is not
+    /// consulted.
+    /// </summary>
+    protected override IEnumerator FrameStep()
+    {
+        while (true)
+        {
+            if (animationTimer.IsRunning)
+            {
+                if (animationTimer.IsComplete)
+                {
+                    // isGoingBack starts false, so at frame 0 the first expiry flips it and moves
+                    // on to frame 1.
+                    if (isGoingBack)
+                    {
+                        if (currentFrame < AnimationFrames.Length - 1)
+                        {
+                            currentFrame++;
+                        }
+                        else
+                        {
+                            isGoingBack = false;
+                            currentFrame--;
+                        }
+                    }
+                    else
+                    {
+                        if (currentFrame > 0)
+                        {
+                            currentFrame--;
+                        }
+                        else
+                        {
+                            isGoingBack = true;
+                            currentFrame++;
+                        }
+                    }
+
+                    // Overrun time is dropped, and every frame gets its full FrameTime.
+                    animationTimer.StartTimer(AnimationFrames[currentFrame].FrameTime);
+                }
+            }
+
+            yield return null;
+        }
+    }
+}
