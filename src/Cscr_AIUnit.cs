@@ -201,7 +201,7 @@ public sealed class cscr_AIUnit : cscr_Unit
 		GridObject.Mover.Arrived += Arrived;
 
 		var currentMission = cscr_Mission.CurrentMission;
-		while ((currentMission.MissionState == MissionState.Victory) || (currentMission.MissionState == MissionState.TUTORIAL))
+		while ((currentMission.MissionState == MissionState.VICTORIOUS) || (currentMission.MissionState == MissionState.TUTORIAL))
 		{
 			yield return null;
 		}
@@ -847,7 +847,7 @@ public sealed class cscr_AIUnit : cscr_Unit
         UpdatePirateCount();
     }
 
-	public override cscr_Pirate GetPirate(bool fade, bool destroy) {
+	public override cscr_Pirate GetPirate(bool fade, bool destroy = false) {
 		cscr_Pirate pirate = base.GetPirate(fade, destroy);
 		UpdatePirateCount ();
 		return pirate;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Ds;
 using UnityEngine;
 
 [RequireComponent(typeof(Fader))]
@@ -701,7 +700,7 @@ public sealed class cscr_CivilianUnit : cscr_Unit
         }
     }
 
-    public override cscr_Pirate GetPirate(bool fade, bool destroy)
+    public override cscr_Pirate GetPirate(bool fade, bool destroy = false)
     {
         var p = base.GetPirate(fade, destroy);
 

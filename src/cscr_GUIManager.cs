@@ -185,6 +185,6 @@ public class cscr_GUIManager : MonoBehaviour
 
     private int IndexOfGUIDraw(GUIDraw @event)
     {
-        return GUIEvent.IndexOf(callback => callback.Callback == @event);
+        return GUIEvent.FindIndex(callback => callback.Callback == @event);
     }
 }

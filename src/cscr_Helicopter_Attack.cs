@@ -116,7 +116,7 @@ public class cscr_Helicopter_Attack : cscr_Helicopter, IProjectilePool
 
 	public IEnumerator Idle()
 	{
-	    if (hpm_mode == HelicopterMode.Docked)
+	    if (hpm_mode == HelicopterMode.Landed)
 			mtr_mainRotor.enabled = false;
 
 		if (!thp_helipad)
@@ -124,7 +124,7 @@ public class cscr_Helicopter_Attack : cscr_Helicopter, IProjectilePool
 
 		while (true)
 		{
-            if (hpm_mode != HelicopterMode.Docked)
+            if (hpm_mode != HelicopterMode.Landed)
                 GridObject.Mover.Stop();
 
 			GridObject.Mover.CanMove = true;
@@ -136,7 +136,7 @@ public class cscr_Helicopter_Attack : cscr_Helicopter, IProjectilePool
 			bool bool_timedOut = false;
 			while (true)
 			{
-				if(hpm_mode == HelicopterMode.Docked)
+				if(hpm_mode == HelicopterMode.Landed)
 					startTime = Time.time;
 
 				// While docked the start time keeps resetting, so the 5 s timeout only counts once
@@ -165,7 +165,7 @@ public class cscr_Helicopter_Attack : cscr_Helicopter, IProjectilePool
 			if (!bool_timedOut)
 			{
 				//Take off
-				if (hpm_mode == HelicopterMode.Docked)
+				if (hpm_mode == HelicopterMode.Landed)
 					yield return StartCoroutine(TakeOff());
 
 			    thp_helipad.targeter.UpdatePreferredTarget();

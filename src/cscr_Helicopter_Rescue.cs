@@ -62,14 +62,14 @@ public class cscr_Helicopter_Rescue : cscr_Helicopter, IRescuer
 	{
 	    while (true)
 	    {
-            if (hpm_mode == HelicopterMode.Docked)
+            if (hpm_mode == HelicopterMode.Landed)
                 mtr_mainRotor.enabled = false;
 
             if (!thp_helipad)
                 yield return null;
 
             wreckTarget = null;
-            if (hpm_mode != HelicopterMode.Docked)
+            if (hpm_mode != HelicopterMode.Landed)
                 GridObject.Mover.Stop();
 
             yield return null;
@@ -81,7 +81,7 @@ public class cscr_Helicopter_Rescue : cscr_Helicopter, IRescuer
             // While docked the timer resets, so the timeout only applies in the air.
             while (!wreckTarget)
             {
-                if (hpm_mode == HelicopterMode.Docked)
+                if (hpm_mode == HelicopterMode.Landed)
                     startTime = Time.time;
 
                 timeWithoutTarget = (Time.time - startTime);

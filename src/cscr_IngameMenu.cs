@@ -88,7 +88,7 @@ public sealed class cscr_IngameMenu : MonoBehaviour {
 
 			MissionState missionState = cscr_Mission.CurrentMission.MissionState;
 			// If in menu or the game is over!: ESC doesn't perform action
-			if(missionState == MissionState.EMPTY || missionState == MissionState.DEFEATED || missionState == MissionState.VICTORIOUS) {
+			if(missionState == MissionState.BRIEFING_OR_ARMORY || missionState == MissionState.DEFEATED || missionState == MissionState.VICTORIOUS) {
 				escPressed = false;
 				return;
 			}

@@ -262,7 +262,7 @@ public sealed class cscr_Mission : MonoBehaviour {
         foreach (cscr_CivilianUnit civUnit in arr_objectives)
         {
             // Objectives stay stopped until the mission begins.
-            civUnit.StopEngine(timeUntilStart: 0.0f);
+            civUnit.StopEngine(stoptime: 0.0f);
         }
 
         cscr_Util.MissionStarted();
@@ -347,7 +347,7 @@ public sealed class cscr_Mission : MonoBehaviour {
 
     public void StartTutorial()
     {
-        if (missionState == MissionState.UNDEFINED)
+        if (missionState == MissionState.BRIEFING_OR_ARMORY)
         {
             missionState = MissionState.TUTORIAL;
         }
@@ -357,7 +357,7 @@ public sealed class cscr_Mission : MonoBehaviour {
 
     public void StartMission()
     {
-        if (missionState == MissionState.UNDEFINED ||
+        if (missionState == MissionState.BRIEFING_OR_ARMORY ||
             missionState == MissionState.TUTORIAL)
         {
             missionState = MissionState.BEFORE_FIRST_WAVE;
@@ -805,8 +805,8 @@ public sealed class cscr_Mission : MonoBehaviour {
                 cscr_Util.CameraBlur(true);
                 
                 cscr_EndScreen MissionWinScreen = FindObjectOfType(typeof(cscr_EndScreen)) as cscr_EndScreen;
-                // Level 0 counts as the tutorial and gets its own end screen.
-                MissionWinScreen.EnableWindow(cscr_Armory.Instance.CurrentLevel == 0 ? ScreenState.Tutorial : ScreenState.End);
+                // Every level, the tutorial included, shows the one victory screen.
+                MissionWinScreen.EnableWindow(ScreenState.Won);
                 break;
             case MissionState.DEFEATED:
                 yield return new WaitForSeconds (2f);

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 #pragma warning disable 108
 /// <summary>
@@ -304,7 +303,7 @@ public class cscr_MovingGridObject : MonoBehaviour {
     /// Stops the AI Unit dead in its tracks.
     /// </summary>
     /// <param name="clearPath">Should this unit clear its destinations? That will make it unable to move again.</param>
-    public void Stop(bool clearPath) {
+    public void Stop(bool clearPath = true) {
         // Stop marks arrival even without clearing, so Update stays idle until SetPathTo is called
         // again.
         hasArrived = true;

@@ -97,7 +97,7 @@ public sealed class cscr_PathManager : MonoBehaviour {
         corners[0] = WorldToGrid(cscr_Util.waterBorders[0]);
         corners[1] = WorldToGrid(cscr_Util.waterBorders[1]);
 
-        while (cscr_Mission.CurrentMission.MissionState == MissionState.Initializing) yield return null;
+        while (cscr_Mission.CurrentMission.MissionState == MissionState.BRIEFING_OR_ARMORY) yield return null;
 
         // The thread starts once the mission has finished initializing, so unit lists exist before
         // the first pass.

@@ -105,7 +105,7 @@ public class cscr_Pirate : cscr_Human {
 	}
 	
 	//Helper Methods 
-	public void Surrender(bool instant)
+	public void Surrender(bool instant = false)
 	{
 		// StartCoroutine fails on an inactive or disabled object, so surrender is skipped there.
 		if(gameObject.activeInHierarchy && enabled)

@@ -126,7 +126,7 @@ public class cscr_RangeIndicator : MonoBehaviour {
 		mouseOver = false;
 	}
 	
-	public void SetInRange(bool value){
+	public void SetInRange(bool value = true){
 		_inRange = value;
 		lineColor = GetLineColor(value);
 	}

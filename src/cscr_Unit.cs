@@ -187,7 +187,7 @@ public abstract class cscr_Unit : MonoBehaviour, IMover {
 	static System.Action<Renderer, int> fw;
 
 	//Get pirate, remove it from the instanced pirates and fade it if requested
-	public virtual cscr_Pirate GetPirate(bool fade, bool destroy) {
+	public virtual cscr_Pirate GetPirate(bool fade, bool destroy = false) {
 		// When a subclass reports more pirates than are instanced, null is returned instead of
 		// throwing.
 		if (list_InstancedPirates.Count == 0 && RemainingPirates > 0) return null;

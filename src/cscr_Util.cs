@@ -52,9 +52,9 @@ public static class cscr_Util
         cscr_Flags.Paused = true;
         Time.timeScale = 0;
 
-        // Sound is paused only once a mission exists and has left the Unitialized state, so
+        // Sound is paused only once a mission exists and has left the BRIEFING_OR_ARMORY state, so
         // pausing in menus leaves audio alone.
-        if (cscr_Mission.CurrentMission && cscr_Mission.CurrentMission.MissionState != MissionState.Unitialized)
+        if (cscr_Mission.CurrentMission && cscr_Mission.CurrentMission.MissionState != MissionState.BRIEFING_OR_ARMORY)
         {
             // The coroutine is hosted on the GUI manager because this class is static; the lambda
             // lets it read the live pause flag, so a later Resume is seen while it runs.
@@ -80,7 +80,7 @@ public static class cscr_Util
     }
 
     /// <param name="killAfterFade">Disables the gameObject after fade-out process.</param>
-    public static void Fade(GameObject caller, bool fadeIn, float duration, bool includeChildren, bool killAfterFade)
+    public static void Fade(this GameObject caller, bool fadeIn, float duration, bool includeChildren = true, bool killAfterFade = false)
     {
         Fader fader = caller.GetComponent<Fader>();
 
@@ -113,7 +113,7 @@ public static class cscr_Util
         #endregion
     }
 
-    public static bool IsWithinLevel(Vector3 position, float margin = 0f)
+    public static bool IsWithinLevel(this Vector3 position, float margin = 0f)
     {
         // Bounds come from four buoys: SE gives min z, NW max z, SW min x, NE max x. A positive
         // margin widens the box on every side; MissionStarted must run first or the buoy fields
@@ -122,7 +122,7 @@ public static class cscr_Util
                position.x >= BuoySW.transform.position.x - margin && position.x <= BuoyNE.transform.position.x + margin;
     }
 
-    public static bool WithinRange(Vector2 v1, Vector2 v2, float range)
+    public static bool WithinRange(this Vector2 v1, Vector2 v2, float range)
     {
         // Compares squared lengths to avoid a square root; e.g. points 3 and 4 apart give 25,
         // inside a range of 5 since 5*5 is 25.

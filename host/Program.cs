@@ -1,0 +1,89 @@
+// The start: a headless host that does the engine's part. It registers the scenes and prefabs, runs the
+// player loop at a fixed step from Splashscreen, is the input device, and takes typed commands.
+using System;
+using System.Globalization;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Program
+    {
+        public const float Step = 0.02f;
+
+        public static int Main(string[] args)
+        {
+            Setup();
+            Engine.LoadLevel("Splashscreen");
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                try { Execute(line); }
+                catch (FormatException e) { Console.WriteLine("? " + e.Message); }
+            }
+            return 0;
+        }
+
+        /// <summary>Registers every scene and prefab; the scenes and prefabs come with their issues.</summary>
+        public static void Setup()
+        {
+        }
+
+        public static void Frames(float seconds)
+        {
+            int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / Step));
+            for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Step(Step);
+        }
+
+        public static void Click(float x, float y, int button = 0)
+        {
+            InputDevice.MoveMouse(x, y);
+            InputDevice.PressMouse(button);
+            Engine.Step(Step);
+            InputDevice.ReleaseMouse(button);
+            Engine.Step(Step);
+        }
+
+        public static void Key(KeyCode key)
+        {
+            InputDevice.PressKey(key);
+            Engine.Step(Step);
+            InputDevice.ReleaseKey(key);
+            Engine.Step(Step);
+        }
+
+        /// <summary>Runs one typed command: click NAME, click X Y, rclick X Y, key KEYCODE, wait SECONDS, screen, quit.</summary>
+        public static void Execute(string line)
+        {
+            string[] p = line.Trim().Split(new[] { ' ' }, 2);
+            string arg = p.Length > 1 ? p[1].Trim() : "";
+            switch (p[0])
+            {
+                case "":
+                    break;
+                case "click":
+                case "rclick":
+                    string[] xy = arg.Split(' ');
+                    float x, y;
+                    if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+                        Click(x, y, p[0] == "click" ? 0 : 1);
+                    else
+                        throw new FormatException("no GUI component named " + arg);
+                    break;
+                case "key":
+                    Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                    break;
+                case "wait":
+                    Frames(float.Parse(arg, CultureInfo.InvariantCulture));
+                    break;
+                case "screen":
+                    foreach (Engine.Drawing d in Engine.Drawn) Console.WriteLine(d);
+                    break;
+                case "quit":
+                    Application.Quit();
+                    break;
+                default:
+                    throw new FormatException("unknown command " + p[0]);
+            }
+        }
+    }
+}

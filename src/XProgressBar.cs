@@ -1,0 +1,2 @@
+// SKELETON: compile shell, to be replaced by the real implementation.
+public class XProgressBar : XGUIComponent { public float progress; }

@@ -1,0 +1,2 @@
+// SKELETON: compile shell, to be replaced by the real implementation.
+public class XSlider : XGUIComponent { public float flt_Slider; public int segments; }

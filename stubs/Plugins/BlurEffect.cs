@@ -1,0 +1,3 @@
+// SKELETON: compile shell, to be replaced by the real implementation.
+using UnityEngine;
+public class BlurEffect : MonoBehaviour { }
