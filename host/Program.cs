@@ -26,6 +26,8 @@ namespace Host
         /// <summary>Registers every scene and prefab; the scenes and prefabs come with their issues.</summary>
         public static void Setup()
         {
+            MenuScenes.Register();
+            MissionScenes.Register();
         }
 
         public static void Frames(float seconds)

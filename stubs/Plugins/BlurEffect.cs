@@ -1,3 +1,6 @@
-// SKELETON: compile shell, to be replaced by the real implementation.
+// Stand-in for the Standard Assets blur image effect: it has nothing to render here, only `enabled`.
 using UnityEngine;
-public class BlurEffect : MonoBehaviour { }
+
+public class BlurEffect : MonoBehaviour
+{
+}
