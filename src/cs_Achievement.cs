@@ -1,5 +1,24 @@
-// SKELETON: compile shell, to be replaced by the real implementation.
-public abstract class cs_Achievement {
+/// <summary>
+/// An achievement is named by its class, which is its Steam API name (e.g. MISSION_10_COMPLETE).
+/// Subclasses tell from the stats whether it is earned.
+/// </summary>
+public abstract class cs_Achievement
+{
     protected bool unlocked;
-    public virtual bool CheckUnlockStatus() { throw new System.NotImplementedException(); }
+
+    public string ApiName
+    {
+        get { return GetType().Name; }
+    }
+
+    public bool Unlocked
+    {
+        get { return unlocked; }
+        set { unlocked = value; }
+    }
+
+    public virtual bool CheckUnlockStatus()
+    {
+        return unlocked;
+    }
 }

@@ -160,7 +160,7 @@ public static class cs_LocalSave
     }
 
     //Only allows the expected save type to be created while reading a save file
-    private sealed class SaveDataBinder : SerializationBinder
+    internal sealed class SaveDataBinder : SerializationBinder
     {
         private readonly Type allowedType;
 
