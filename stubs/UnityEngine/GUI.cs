@@ -16,12 +16,14 @@ namespace UnityEngine
         public void Use() { type = EventType.Used; }
     }
 
+    [System.Serializable]
     public class GUIStyleState
     {
         public Texture2D background;
         public Color textColor = Color.black;
     }
 
+    [System.Serializable]
     public class GUIStyle
     {
         public GUIStyleState normal = new GUIStyleState();
