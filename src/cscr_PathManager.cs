@@ -101,6 +101,7 @@ public sealed class cscr_PathManager : MonoBehaviour {
 
         // The thread starts once the mission has finished initializing, so unit lists exist before
         // the first pass.
+        canRun = true;
         pathThread = new Thread(RunThread);
         pathThread.Start();
     }
