@@ -72,10 +72,11 @@ namespace UnityEngine
             if (s_Building == 0) AwakenAll();
         }
 
-        /// <summary>Forgets every object, timer and coroutine; registrations stay.</summary>
+        /// <summary>Destroys every object (OnDestroy runs), forgets timers and coroutines; registrations stay.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in s_Live.ToArray()) { go.m_Destroyed = true; foreach (Component c in go.m_Components) c.m_Destroyed = true; }
+            foreach (GameObject go in s_Live.ToArray())
+                if (go.m_Transform.m_Parent == null) DestroyNow(go);
             s_Live.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_DelayedDestroys.Clear(); s_DestroyQueue.Clear(); s_AsyncOps.Clear();
             s_PendingLevel = null; s_FixedTime = 0; QuitRequested = false; LoadedLevel = -1; LoadedLevelName = "";
             Drawn = new List<Drawing>();
