@@ -53,6 +53,22 @@ namespace Host
             Engine.Step(Step);
         }
 
+        /// <summary>Clicks the centre of the active GUI component of that name, after its scale mode's matrix.</summary>
+        public static bool ClickNamed(string name, int button = 0)
+        {
+            foreach (XGUIComponent c in UnityEngine.Object.FindObjectsOfType<XGUIComponent>())
+            {
+                if (c.name != name) continue;
+                Rect r = c.GetPosition();
+                Vector3 p = new Vector3(r.center.x, r.center.y, 0f);
+                if (c.scaleMode == 1) p = cscr_GUIManager.Instance.CenterRescaleMatrix().MultiplyPoint3x4(p);
+                else if (c.scaleMode == 2) p = cscr_GUIManager.Instance.BottomCenterRescaleMatrix().MultiplyPoint3x4(p);
+                Click(p.x, p.y, button);
+                return true;
+            }
+            return false;
+        }
+
         /// <summary>Runs one typed command: click NAME, click X Y, rclick X Y, key KEYCODE, wait SECONDS, screen, quit.</summary>
         public static void Execute(string line)
         {
@@ -68,7 +84,7 @@ namespace Host
                     float x, y;
                     if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
                         Click(x, y, p[0] == "click" ? 0 : 1);
-                    else
+                    else if (!ClickNamed(arg, p[0] == "click" ? 0 : 1))
                         throw new FormatException("no GUI component named " + arg);
                     break;
                 case "key":
