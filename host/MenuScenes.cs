@@ -112,6 +112,7 @@ namespace Host
             var go = new GameObject("LoadingScreen");
             go.AddComponent<cscr_LoadingBar>();
             Place(go.GetComponent<XProgressBar>(), 312, 600, 400, 30, "0%");
+            go.transform.localPosition = new Vector3(312, 600, -1f); // drawn over the scene
             var circle = new GameObject("LoadingCircle");
             circle.transform.parent = go.transform;
             circle.AddComponent<MeshRenderer>();
