@@ -32,13 +32,10 @@ public class cscr_Targeter : MonoBehaviour {
 	/// the target is chosen again by the priority, and LoopTargets moves on to the next boat.
 	/// </summary>
 	public void UpdatePreferredTarget(bool keepCurrent = false) {
-		if (lockedTarget) {
-			if (IsInSight(CurrentTarget))
-				return;
+		if (lockedTarget && !IsInSight(CurrentTarget))
 			lockedTarget = false;
-		}
 
-		if (!keepCurrent || !IsInSight(CurrentTarget))
+		if (!lockedTarget && (!keepCurrent || !IsInSight(CurrentTarget)))
 			CurrentTarget = ChooseTarget();
 
 		if (equipment.rangeIndicator)
