@@ -2,10 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The mission HUD: merit, waves to come, the target capture meter and tooltips; calling the next
-/// wave early; buying equipment and placing it on a ship slot or on the water; upgrading and selling
-/// the equipment of the one selected ship. It draws itself in one DrawGUI through cscr_GUIManager;
-/// only the capture meter is an XGUI child.
+/// The mission HUD, XGUI children it makes itself: merit, waves to come, the target capture meter
+/// and tooltips; calling the next wave early; buying equipment and placing it on a ship slot or on
+/// the water; upgrading and selling the equipment of the one selected ship.
 /// </summary>
 public sealed class cscr_IngameInterface : MonoBehaviour
 {
@@ -22,15 +21,16 @@ public sealed class cscr_IngameInterface : MonoBehaviour
     [System.NonSerialized]
     public bool boatMoved;
 
-    private bool bool_enabled;
-    private string str_merit;
+    private XBox xbox_panel, xbox_toolTip;
+    private XLabel xlbl_merit, xlbl_waves, xlbl_freeTarget;
+    private XButton xbtn_nextWave;
     private int int_wavesToCome;
-    private string str_toolTip;
-    private bool bool_freeTarget;
 
     // What the buy buttons sell, in button order: the armory's equipment, then mine and buoy.
     private List<cscr_Equipment> lst_shop = new List<cscr_Equipment>();
 
+    // One row per slot of the selected ship: the equipment's name, Upgrade and Sell.
+    private List<XGUIComponent[]> lst_slotRows = new List<XGUIComponent[]>();
     private cscr_SelectionManager selman_selectionManager;
 
     // The equipment that floats with the mouse until it is placed or cancelled.
@@ -42,34 +42,38 @@ public sealed class cscr_IngameInterface : MonoBehaviour
         get { return eqt_floating != null; }
     }
 
-    /// <summary>
-    /// While equipment floats with the mouse, left clicks place it and do not select ships.
-    /// </summary>
+    /// <summary>While equipment floats with the mouse, left clicks place it, not select ships.</summary>
     public bool Dragging
     {
         get { return eqt_floating != null; }
     }
 
-    /// <summary>
-    /// True outside place mode, else whether the last check found a place the player can pay for.
-    /// </summary>
+    /// <summary>Outside place mode true, else whether the last check found a place to pay for.</summary>
     public bool CanBePlaced
     {
         get { return bool_canBePlaced; }
     }
 
+    /// <summary>
+    /// The meter sits at the top left of the screen, the tooltip at the top centre and the panel at
+    /// the bottom centre, its widgets placed from its top left. Like every widget, the panel counts
+    /// as GUI while under the mouse, so clicks on it neither select ships nor place equipment.
+    /// </summary>
     void Awake()
     {
         Instance = this;
-
-        // The meter draws itself once Enable shows it; the child stays inactive until then.
-        GameObject gobj_meter = new GameObject("TargetMeter");
-        gobj_meter.transform.parent = transform;
-        gobj_meter.SetActive(false);
-        targetMeter = gobj_meter.AddComponent<XProgressBar>();
-        targetMeter.width = 200;
-        targetMeter.height = 25;
-        targetMeter.Text = "Target";
+        targetMeter = Widget<XProgressBar>(null, "TargetMeter", 0, 0, 200, 25, "Target");
+        xbox_toolTip = Widget<XBox>(null, "ToolTip", -300, 10, 600, 30);
+        xbox_toolTip.hAnchor = HAnchor.Middle;
+        xbox_panel = Widget<XBox>(null, "HUD Panel", -512, -145, 1024, 145);
+        xbox_panel.hAnchor = HAnchor.Middle;
+        xbox_panel.vAnchor = VAnchor.Bottom;
+        xbox_panel.scaleMode = 2;
+        xlbl_merit = Widget<XLabel>(xbox_panel, "Merit", 10, 10, 150, 25);
+        xlbl_waves = Widget<XLabel>(xbox_panel, "Waves", 10, 40, 150, 25);
+        xbtn_nextWave = Button("NextWave", "", 10, 75, 150, 30, "Next wave");
+        xlbl_freeTarget = Widget<XLabel>(xbox_panel, "FreeTarget", 10, 110, 150, 25, "Free the target!");
+        xlbl_freeTarget.enabled = false;
     }
 
     void Start()
@@ -80,6 +84,9 @@ public sealed class cscr_IngameInterface : MonoBehaviour
             lst_shop.Add(armory.mine);
         if (armory.bool_buoyEnabled)
             lst_shop.Add(armory.buoy);
+        for (int i = 0; i < lst_shop.Count; i++)
+            Button("Buy", i.ToString(), 170 + 105 * (i % 8), 10 + 35 * (i / 8), 100, 30,
+                lst_shop[i].str_equipmentName + " (" + lst_shop[i].int_price + ")");
 
         armory.MeritChanged += OnMeritChanged;
         OnMeritChanged();
@@ -87,9 +94,6 @@ public sealed class cscr_IngameInterface : MonoBehaviour
         // The minimap shows only while a radar exists, so it is checked again whenever one is
         // bought or destroyed.
         cscr_ObjectCache.Instance.RadarChanged += UpdateRadar;
-
-        // Drawn after the input manager (100000), so it can add its panel to MouseOverGUI.
-        cscr_GUIManager.Instance.AddGUIEvent(DrawGUI, 100001f, 0);
     }
 
     void OnDestroy()
@@ -98,27 +102,47 @@ public sealed class cscr_IngameInterface : MonoBehaviour
             Instance = null;
         if (cscr_ObjectCache.Instance)
             cscr_ObjectCache.Instance.RadarChanged -= UpdateRadar;
-        if (cscr_GUIManager.Instance)
-            cscr_GUIManager.Instance.RemoveGUIEvent(DrawGUI);
     }
 
-    /// <summary>
-    /// Shows the HUD; called once the fleet is deployed.
-    /// </summary>
+    /// <summary>Shows the HUD; called once the fleet is deployed.</summary>
     public void Enable()
     {
-        bool_enabled = true;
+        xbox_panel.gameObject.SetActive(true);
         targetMeter.gameObject.SetActive(true);
     }
 
+    // Widgets are switched here: one switched while the GUI manager draws breaks off its drawing.
     void Update()
     {
-        targetMeter.progress = cscr_Mission.CurrentMission.TargetCaptureValue;
+        cscr_Mission mission = cscr_Mission.CurrentMission;
+        targetMeter.progress = mission.TargetCaptureValue;
+        xlbl_waves.Text = "Waves: " + int_wavesToCome + "  Pirates: " + mission.Remaining;
+        // A wave can be called early only while the wave clock runs and a wave is still to come.
+        xbtn_nextWave.enabled = (mission.MissionState == MissionState.BEFORE_FIRST_WAVE
+            || mission.MissionState == MissionState.PLAYING) && mission.int_currentWave < mission.wave_waves.Count;
+
+        cscr_PlayerUnit unit = SelectedUnit();
+        int int_slots = unit ? unit.es_equipmentslots.Length : 0;
+        for (int i = lst_slotRows.Count; i < int_slots; i++)
+            lst_slotRows.Add(new XGUIComponent[] {
+                Widget<XLabel>(xbox_panel, "Slot " + i, 170 + 140 * i, 85, 135, 25),
+                Button("Upgrade", i.ToString(), 170 + 140 * i, 110, 65, 25, "Upgrade"),
+                Button("Sell", i.ToString(), 240 + 140 * i, 110, 65, 25, "Sell") });
+        for (int i = 0; i < lst_slotRows.Count; i++)
+        {
+            cscr_EquipmentSlot slot = i < int_slots ? unit.es_equipmentslots[i] : null;
+            cscr_Equipment eqt = slot ? slot.Equipment : null;
+            XGUIComponent[] row = lst_slotRows[i];
+            row[0].enabled = slot != null;
+            row[0].Text = eqt ? eqt.str_equipmentName : slot ? "Empty (" + slot.wc_weightClass + ")" : "";
+            row[1].enabled = eqt && eqt.eqt_upgradesTo;
+            row[2].enabled = eqt != null;
+        }
     }
 
     private void OnMeritChanged()
     {
-        str_merit = "Merit: " + cscr_Armory.Instance.Merit;
+        xlbl_merit.Text = "Merit: " + cscr_Armory.Instance.Merit;
     }
 
     private void OnWaveSpawned(int wavesToCome)
@@ -134,90 +158,65 @@ public sealed class cscr_IngameInterface : MonoBehaviour
 
     #region GUI
 
-    /// <summary>
-    /// The panel is 1024x145 at the bottom centre of the screen; the rects below are relative to
-    /// it. Buy buttons: 100x30 at (170 + 105 * (i % 8), 10 + 35 * (i / 8)), text
-    /// "name (price)". Slot rows of the selected ship at x = 170 + 140 * i: the equipment name at
-    /// y 85, "Upgrade" (65x25) at y 110 and "Sell" (65x25) 70 to its right.
-    /// </summary>
-    void DrawGUI()
+    // A widget in parent with its scale mode; right under the HUD (no parent) it stays hidden.
+    private T Widget<T>(XGUIComponent parent, string name, float x, float y, float width, float height, string text = "") where T : XGUIComponent
     {
-        if (!this || !enabled || !gameObject.activeInHierarchy)
-            return;
+        GameObject gobj = new GameObject(name);
+        gobj.SetActive(false);
+        gobj.transform.parent = parent ? parent.transform : transform;
+        gobj.transform.localPosition = new Vector3(x, y, 0f);
+        T widget = gobj.AddComponent<T>();
+        widget.width = width;
+        widget.height = height;
+        widget.style = style;
+        widget.Text = text;
+        widget.scaleMode = parent ? parent.scaleMode : 0;
+        gobj.SetActive(parent != null);
+        return widget;
+    }
 
-        if (str_toolTip != null)
-            GUI.Box(new Rect(Screen.width / 2 - 300, 10, 600, 30), str_toolTip, style);
-        if (!bool_enabled)
-            return;
+    // A panel button named after its message and argument ("Buy 0"), calling that method here.
+    private XButton Button(string message, string argument, float x, float y, float width, float height, string text)
+    {
+        XButton button = Widget<XButton>(xbox_panel, (message + " " + argument).Trim(), x, y, width, height, text);
+        button.str_message = message;
+        button.str_argument = argument;
+        return button;
+    }
 
-        Rect panel = new Rect((Screen.width - 1024) / 2, Screen.height - 145, 1024, 145);
-        // The input manager sets MouseOverGUI on Layout from its bottom box; the HUD panel counts
-        // as GUI too, so clicks on it neither select ships nor place equipment.
-        if (Event.current.type == EventType.Layout && panel.Contains(Event.current.mousePosition))
-            cscr_Flags.MouseOverGUI = true;
-
+    private void NextWave()
+    {
         cscr_Mission mission = cscr_Mission.CurrentMission;
-        GUI.Box(panel, "", style);
-        GUI.Label(Place(panel, 10, 10, 150, 25), str_merit, style);
-        string str_waves = "Waves: " + int_wavesToCome + "  Pirates: " + mission.Remaining;
-        GUI.Label(Place(panel, 10, 40, 150, 25), str_waves, style);
-        // A wave can be called early only while the wave clock runs and a wave is still to come.
-        if ((mission.MissionState == MissionState.BEFORE_FIRST_WAVE || mission.MissionState == MissionState.PLAYING)
-            && mission.int_currentWave < mission.wave_waves.Count
-            && GUI.Button(Place(panel, 10, 75, 150, 30), "Next wave", style))
-        {
-            // Runs the wave clock fast up to the next wave's start, which earns the early-call merit.
+        // Runs the wave clock fast up to the next wave's start, which earns the early-call merit;
+        // the last wave may have come since Update.
+        if (mission.int_currentWave < mission.wave_waves.Count)
             mission.NextWave(mission.wave_waves[mission.int_currentWave].startTimeInSec);
-        }
-        if (bool_freeTarget)
-            GUI.Label(Place(panel, 10, 110, 150, 25), "Free the target!", style);
-
-        for (int i = 0; i < lst_shop.Count; i++)
-        {
-            cscr_Equipment eqt = lst_shop[i];
-            Rect rect = Place(panel, 170 + 105 * (i % 8), 10 + 35 * (i / 8), 100, 30);
-            if (GUI.Button(rect, eqt.str_equipmentName + " (" + eqt.int_price + ")", style))
-                eqt_floating = eqt;
-        }
-
-        cscr_PlayerUnit unit = SelectedUnit();
-        if (!unit)
-            return;
-        for (int i = 0; i < unit.es_equipmentslots.Length; i++)
-        {
-            cscr_EquipmentSlot slot = unit.es_equipmentslots[i];
-            cscr_Equipment eqt = slot.Equipment;
-            float x = 170 + 140 * i;
-            string str_slot = eqt ? eqt.str_equipmentName : "Empty (" + slot.wc_weightClass + ")";
-            GUI.Label(Place(panel, x, 85, 135, 25), str_slot, style);
-            if (!eqt)
-                continue;
-            // Upgrades are paid with merit at the next level's price.
-            if (eqt.eqt_upgradesTo && GUI.Button(Place(panel, x, 110, 65, 25), "Upgrade", style)
-                && cscr_Armory.Instance.PurchaseEquipment(eqt.eqt_upgradesTo))
-            {
-                eqt.Upgrade();
-            }
-            if (GUI.Button(Place(panel, x + 70, 110, 65, 25), "Sell", style))
-            {
-                slot.RemoveEquipment(false);
-                // RemoveEquipment cleans up turrets only; add-ons are cleaned up here.
-                cscr_Addon addon = eqt as cscr_Addon;
-                if (addon)
-                    addon.CleanAndDestroy();
-                cscr_Armory.Instance.ReturnEquipment(eqt);
-            }
-        }
     }
 
-    private static Rect Place(Rect panel, float x, float y, float width, float height)
+    private void Buy(string index)
     {
-        return new Rect(panel.x + x, panel.y + y, width, height);
+        eqt_floating = lst_shop[int.Parse(index)];
     }
 
-    /// <summary>
-    /// The ship whose equipment the HUD lists: the selection when exactly one ship is selected.
-    /// </summary>
+    private void Upgrade(string index)
+    {
+        cscr_Equipment eqt = SelectedUnit().es_equipmentslots[int.Parse(index)].Equipment;
+        // Upgrades are paid with merit at the next level's price.
+        if (cscr_Armory.Instance.PurchaseEquipment(eqt.eqt_upgradesTo))
+            eqt.Upgrade();
+    }
+
+    private void Sell(string index)
+    {
+        cscr_Equipment eqt = SelectedUnit().es_equipmentslots[int.Parse(index)].RemoveEquipment(false);
+        // RemoveEquipment cleans up turrets only; add-ons are cleaned up here.
+        cscr_Addon addon = eqt as cscr_Addon;
+        if (addon)
+            addon.CleanAndDestroy();
+        cscr_Armory.Instance.ReturnEquipment(eqt);
+    }
+
+    /// <summary>The ship whose slots the HUD lists: the selection when it is exactly one ship.</summary>
     private cscr_PlayerUnit SelectedUnit()
     {
         if (!selman_selectionManager)
@@ -330,7 +329,7 @@ public sealed class cscr_IngameInterface : MonoBehaviour
     public void PiratesCapturedTargetToolTip()
     {
         ShowToolTip("Pirates are capturing the target! Capture them to free it.");
-        bool_freeTarget = true;
+        xlbl_freeTarget.enabled = true;
     }
 
     public void PirateLeaderInWaterToolTip()
@@ -340,19 +339,20 @@ public sealed class cscr_IngameInterface : MonoBehaviour
 
     public void DeactivateFreeTargetIndicator()
     {
-        bool_freeTarget = false;
+        xlbl_freeTarget.enabled = false;
     }
 
     private void ShowToolTip(string text)
     {
-        str_toolTip = text;
+        xbox_toolTip.Text = text;
+        xbox_toolTip.gameObject.SetActive(true);
         CancelInvoke("HideToolTip");
         Invoke("HideToolTip", flt_toolTipTime);
     }
 
     private void HideToolTip()
     {
-        str_toolTip = null;
+        xbox_toolTip.gameObject.SetActive(false);
     }
 
     #endregion
