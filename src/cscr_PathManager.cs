@@ -99,11 +99,11 @@ public sealed class cscr_PathManager : MonoBehaviour {
 
         while (cscr_Mission.CurrentMission.MissionState == MissionState.BRIEFING_OR_ARMORY) yield return null;
 
-        // The thread starts once the mission has finished initializing, so unit lists exist before
-        // the first pass.
+        // The passes start once the mission has finished initializing, so unit lists exist before
+        // the first pass. They run on the game clock: the thread's interval is wall-clock time, which
+        // a host stepping frames faster than real time does not keep.
         canRun = true;
-        pathThread = new Thread(RunThread);
-        pathThread.Start();
+        StartCoroutine(RunCoroutine());
     }
 
     void OnDestroy()

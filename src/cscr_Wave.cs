@@ -84,6 +84,8 @@ public class cscr_Wave : MonoBehaviour {
 			unit.DelayStartMovement = arr_boatsPerBox[box]++ * flt_spawnDelay;
 
 			unit.gameObject.SetActive(true);
+			// Awake stopped the engine; a released boat may sail (Start holds it until the first wave).
+			unit.StartEngine(0f);
 			cscr_ObjectCache.Instance.RegisterAIUnit(unit);
 			lst_activeUnits.Add(unit);
 		}

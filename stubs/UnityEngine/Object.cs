@@ -95,7 +95,11 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            return new List<Object>(Engine.FindAll(type, false)).ToArray();
+            // The array has the element type asked for, as Unity's does, so `as T[]` works on it.
+            var found = new List<Object>(Engine.FindAll(type, false));
+            var array = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+            found.CopyTo(array);
+            return array;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

@@ -1,0 +1,360 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class MissionTests
+{
+    // A click on open water, away from the ships and the GUI: it passes the start gate.
+    const string StartClick = "click 900 150";
+    // The HUD's "Next wave" button.
+    const string NextWave = "click 85 713";
+
+    static cscr_Mission Mission { get { return cscr_Mission.CurrentMission; } }
+    static cscr_CivilianUnit Objective { get { return Mission.arr_objectives[0]; } }
+    static cscr_CameraContainer Rig { get { return cscr_CameraContainer.MainCameraContainer; } }
+
+    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
+
+    static void Run(params string[] commands)
+    {
+        foreach (string command in commands) Host.Program.Execute(command);
+    }
+
+    /// <summary>
+    /// Loads Level_N on a fresh engine and save folder; with deploy, buys two patrol boats and two
+    /// frigates through the briefing and the armory.
+    /// </summary>
+    static void Open(int level, bool deploy = false)
+    {
+        Engine.Reset();
+        UnityEngine.Random.InitState(level);
+        string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+        Environment.SetEnvironmentVariable("GAME_STEAM_DIR", null);
+        Host.Program.Setup();
+        Engine.LoadLevel("Level_" + level);
+        InputDevice.MoveMouse(512, 384);
+        Host.Program.Frames(0.1f);
+        if (deploy)
+            Run("click EnterButton", "click PlusButton 0", "click PlusButton 0", "click PlusButton 1", "click PlusButton 1", "click EnterButton");
+    }
+
+    /// <summary>Clicks the screen point of a world position.</summary>
+    static void ClickAt(Vector3 world, int button = 0)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(world);
+        Host.Program.Click(p.x, Screen.height - p.y, button);
+    }
+
+    static string Popup
+    {
+        get { return string.Join(",", Object.FindObjectsOfType<cscr_TutorialPopup>().Select(p => p.GetComponent<XBox>().style.normal.background.name)); }
+    }
+
+    [Fact]
+    public void BriefingListsTheObjectivesEnterOpensTheArmoryPostponeGoesToTheMap()
+    {
+        Open(3);
+        Assert.True(cscr_Flags.Paused);
+        Assert.Equal(Mission.strarr_objectives, Object.FindObjectsOfType<XLabel>().Where(l => l.name.StartsWith("Objective")).OrderBy(l => l.name).Select(l => l.Text));
+        Assert.Contains(Engine.Drawn, d => d.Text == "Lose: Boarded");
+        Run("click EnterButton");
+        Assert.Null(Find<cscr_BriefingGUI>());
+        Assert.Equal("0 / 10", Find<cscr_ArmoryGUI>().xlabel_counter.Text);
+
+        Open(3);
+        Run("click PostponeButton", "wait 1");
+        Assert.Equal("Map", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void ArmoryDeploysOnlyWhenAllPointsAreSpentAndAPresetFleetSkipsIt()
+    {
+        Open(2);
+        Run("click EnterButton", "click PlusButton 2", "click EnterButton");
+        Assert.Equal("5 / 10", Find<cscr_ArmoryGUI>().xlabel_counter.Text);
+        Assert.Empty(cscr_Armory.Instance.ChosenUnits);
+        // 5 + 3 = 8; a second frigate (11) is refused.
+        Run("click PlusButton 1", "click PlusButton 1");
+        Assert.Equal("8 / 10", Find<cscr_ArmoryGUI>().xlabel_counter.Text);
+        Run("click MinusButton 1", "click PlusButton 0", "click PlusButton 1", "click EnterButton");
+        Assert.Equal(new[] { "Patrol Boat", "Frigate", "Destroyer" }, cscr_Armory.Instance.ChosenUnits.Select(u => u.name));
+        Transform spawns = GameObject.FindWithTag("Player").transform;
+        Assert.All(cscr_Armory.Instance.ChosenUnits.Select((u, i) => (u.transform.position - spawns.GetChild(i).position).magnitude), d => Assert.True(d < 0.01f));
+        Assert.Null(Find<cscr_ArmoryGUI>());
+        Assert.False(cscr_Flags.Paused);
+        Assert.Equal(MissionState.TUTORIAL, Mission.MissionState);
+
+        Open(Host.MissionScenes.PresetFleetLevel);
+        Run("click EnterButton");
+        Assert.Equal(new[] { "Patrol Boat(Clone)", "Frigate(Clone)" }, cscr_Armory.Instance.ChosenUnits.Select(u => u.name));
+        Assert.False(cscr_Flags.Paused);
+        Assert.DoesNotContain(Engine.Drawn, d => d.Text == "Armory");
+    }
+
+    [Fact]
+    public void StartGateHoldsTheWavesUntilAClickOutsideTheHelpDialog()
+    {
+        Open(2, deploy: true);
+        Assert.Contains(Engine.Drawn, d => d.Text == "Click to start the mission");
+        Run("click NextButton");
+        Assert.Equal("Right-click the water to send it there.", Find<cscr_HelpDialog>().xlbl_text.Text);
+        Run("click PreviousButton", "click CloseButton", "wait 15");
+        Assert.Null(Find<cscr_HelpDialog>());
+        Assert.Equal(MissionState.TUTORIAL, Mission.MissionState);
+        Assert.Equal(0, Mission.int_currentWave);
+        Run(StartClick);
+        Assert.Equal(MissionState.BEFORE_FIRST_WAVE, Mission.MissionState);
+        Assert.Null(cscr_StartLevel.instance);
+        Assert.DoesNotContain(Engine.Drawn, d => d.Text == "Click to start the mission");
+    }
+
+    [Fact]
+    public void TutorialPopupsFollowClicksAndSelectionOnLevel1()
+    {
+        Open(1, deploy: true);
+        Run("wait 0.1");
+        Assert.Equal("Tutorial 1.1", Popup);
+        Assert.False(Rig.AllowAllInput);
+        // Clicks on the help dialog close popups without starting the mission.
+        Run("click 100 100", "wait 0.1");
+        Assert.Equal("Tutorial 1.2", Popup);
+        Run("click 100 100", "key Alpha1", "wait 0.1");
+        Assert.Equal("Tutorial 1.3", Popup);
+        Assert.True(Rig.AllowAllInput);
+        Assert.Equal(MissionState.TUTORIAL, Mission.MissionState);
+        Run(StartClick);
+        Assert.Equal(MissionState.BEFORE_FIRST_WAVE, Mission.MissionState);
+    }
+
+    [Fact]
+    public void CameraPansFocusesRotatesAndZooms()
+    {
+        Open(2, deploy: true);
+        Run(StartClick, "wait 1");
+        Vector3 start = Rig.transform.position;
+        InputDevice.PressKey(KeyCode.RightArrow);
+        Run("wait 0.5");
+        InputDevice.ReleaseKey(KeyCode.RightArrow);
+        Assert.True(Rig.transform.position.x > start.x + 10);
+
+        // A double click focuses a ship and follows it; panning stops that and Space resumes it.
+        Transform ship = cscr_Armory.Instance.ChosenUnits[2].transform;
+        ClickAt(ship.position);
+        Run("wait 0.04");
+        ClickAt(ship.position);
+        Run("wait 3");
+        Assert.True((Rig.transform.position - ship.position).magnitude < 1);
+        InputDevice.PressKey(KeyCode.UpArrow);
+        Run("wait 0.5");
+        InputDevice.ReleaseKey(KeyCode.UpArrow);
+        Assert.True((Rig.transform.position - ship.position).magnitude > 10);
+        Run("key Space", "wait 3");
+        Assert.True((Rig.transform.position - ship.position).magnitude < 1);
+
+        InputDevice.PressKey(KeyCode.LeftAlt);
+        for (int i = 0; i < 5; i++)
+        {
+            InputDevice.MoveMouse(400 + 50 * i, 384);
+            Run("wait 0.02");
+        }
+        InputDevice.ReleaseKey(KeyCode.LeftAlt);
+        Assert.InRange(Rig.transform.eulerAngles.y, 10f, 90f);
+        InputDevice.Scroll(1);
+        Run("wait 1");
+        Assert.True(Rig.ZoomLevel > 0.5f);
+    }
+
+    [Fact]
+    public void SelectedShipsPathToTheRightClickedPointKeepingTheirOffset()
+    {
+        Open(2, deploy: true);
+        Run(StartClick, "wait 1");
+        cscr_PlayerUnit[] ships = cscr_Armory.Instance.ChosenUnits;
+        ClickAt(ships[0].transform.position);
+        Assert.Equal(new[] { ships[0] }, Find<cscr_SelectionManager>().arr_selection);
+        Assert.True(ships[0].gobj_selectionIndicator.activeSelf);
+
+        InputDevice.PressKey(KeyCode.LeftShift);
+        ClickAt(ships[1].transform.position);
+        InputDevice.ReleaseKey(KeyCode.LeftShift);
+        Assert.Equal(new[] { ships[0], ships[1] }, Find<cscr_SelectionManager>().arr_selection);
+
+        Vector3 target = new Vector3(-60, 0, -40);
+        Vector3 offset = ships[1].transform.position - ships[0].transform.position;
+        ClickAt(target, 1);
+        Run("wait 15");
+        Assert.True((ships[0].transform.position - target).magnitude < 6);
+        Assert.True((ships[1].transform.position - (target + offset)).magnitude < 6);
+        Assert.True((ships[2].transform.position - GameObject.FindWithTag("Player").transform.GetChild(2).position).magnitude < 0.01f);
+    }
+
+    [Fact]
+    public void WavesStartOnTimeOrEarlyAndPiratesSailToTheObjectiveAndBoardIt()
+    {
+        Open(2, deploy: true);
+        Run(StartClick, "wait 9.5");
+        Assert.Equal(MissionState.BEFORE_FIRST_WAVE, Mission.MissionState);
+        Assert.Empty(Object.FindObjectsOfType<cscr_AIUnit>());
+        Run("wait 0.6");
+        Assert.Equal(MissionState.PLAYING, Mission.MissionState);
+        Assert.Equal(2, Mission.Remaining);
+        int merit = cscr_Armory.Instance.Merit;
+        Run(NextWave, "wait 1");
+        Assert.Equal(2, Mission.int_currentWave);
+        Assert.Equal(3, Mission.Remaining);
+        Assert.True(cscr_Armory.Instance.Merit > merit);
+
+        Run("wait 20");
+        Assert.True(Objective.RemainingPirates >= 3);
+        Assert.True(Objective.CaptureValue > 0);
+    }
+
+    [Theory]
+    [InlineData(1, "board 2", "")]
+    [InlineData(2, "board 8", "The target was fully captured by pirates.")]
+    [InlineData(2, "kill", "")]
+    [InlineData(3, "board 1", "The sailing boats were captured by pirates.")]
+    [InlineData(3, "route", "")]
+    [InlineData(4, "free", "")]
+    [InlineData(14, "board 1", "The pirates came too close to the cruise ship.")]
+    [InlineData(6, "wait 40", "The pirates escaped.")]
+    [InlineData(6, "kill", "")]
+    [InlineData(7, "wait 40", "The pirates escaped.")]
+    [InlineData(7, "kill", "")]
+    [InlineData(8, "rescue", "")]
+    [InlineData(9, "board 8", "The target was fully captured by pirates.")]
+    [InlineData(9, "leader", "")]
+    [InlineData(10, "route", "The pirates escaped.")]
+    public void EachWinAndLoseConditionEndsTheMission(int level, string action, string reason)
+    {
+        Open(level, deploy: true);
+        Run(StartClick, NextWave, "wait 1");
+        string[] words = action.Split(' ');
+        switch (words[0])
+        {
+            case "board":
+                for (int i = 0; i < int.Parse(words[1]); i++) Objective.AddPirate();
+                break;
+            case "route":
+                Objective.GridObject.Mover.Stop(true);
+                break;
+            case "leader":
+                Mission.HasCapturedPirateLeader = true;
+                break;
+            case "kill":
+            case "rescue":
+            case "free":
+                while (Mission.int_currentWave < Mission.wave_waves.Count) Run(NextWave, "wait 0.5");
+                foreach (cscr_AIUnit ai in Object.FindObjectsOfType<cscr_AIUnit>()) ai.CurrentHealth = 0;
+                Run("wait 0.1");
+                // The pirates aboard are taken off; the C4 then counts down and sinks the ship.
+                while (words[0] == "free" && Objective.RemainingPirates > 0) Objective.GetPirate(false);
+                if (words[0] == "free") Run("wait 15");
+                if (words[0] == "rescue")
+                    foreach (cscr_Wreck wreck in Object.FindObjectsOfType<cscr_Wreck>())
+                        for (cscr_Pirate p; (p = wreck.GetCastaway(true)) != null;) Object.Destroy(p.gameObject);
+                break;
+            default:
+                Run(action);
+                break;
+        }
+        Run("wait 6");
+        bool won = reason == "";
+        Assert.Equal(won ? MissionState.VICTORIOUS : MissionState.DEFEATED, Mission.MissionState);
+        Assert.True(cscr_Flags.Paused);
+        cscr_EndScreen end = Find<cscr_EndScreen>();
+        Assert.True((won ? end.xbox_winningscreen : end.xbox_losingscreen).gameObject.activeSelf);
+        Assert.Equal(reason, won ? "" : end.xlbl_loseReason.Text);
+    }
+
+    [Theory]
+    [InlineData("board 8", "ButtonClickNo", "Map")]
+    [InlineData("board 8", "ButtonClickMainMenu", "Main Menu")]
+    [InlineData("kill", "ButtonClickNextMission", "Map")]
+    [InlineData("board 8", "ButtonClickRestartMission", "Level_2")]
+    public void EndScreenButtonsLeaveTheMissionAndRestartKeepsTheFleet(string action, string button, string scene)
+    {
+        Open(2, deploy: true);
+        Run(StartClick, NextWave, "wait 1");
+        if (action == "kill")
+        {
+            Run(NextWave, "wait 1");
+            foreach (cscr_AIUnit ai in Object.FindObjectsOfType<cscr_AIUnit>()) ai.CurrentHealth = 0;
+        }
+        else
+            for (int i = 0; i < 8; i++) Objective.AddPirate();
+        Run("wait 6", "click " + button, "wait 1");
+        Assert.Equal(scene, Application.loadedLevelName);
+        if (scene != "Level_2")
+            return;
+        Run("click EnterButton");
+        Assert.Equal(new[] { "2", "2", "0", "0" }, Find<cscr_ArmoryGUI>().xlabel_unitcounters.Select(l => l.Text));
+        Assert.Equal("10 / 10", Find<cscr_ArmoryGUI>().xlabel_counter.Text);
+        Run("click EnterButton");
+        Assert.Equal(4, cscr_Armory.Instance.ChosenUnits.Length);
+    }
+
+    [Fact]
+    public void PauseMenuPausesAndLeadsToItsDialogsAndOptions()
+    {
+        Open(2, deploy: true);
+        Run(StartClick, "key Escape");
+        Assert.True(cscr_Flags.Paused);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(Camera.main.GetComponent<BlurEffect>().enabled);
+        Assert.Contains(Engine.Drawn, d => d.Text == "Paused");
+        Run("click ButtonClose");
+        Assert.False(cscr_Flags.Paused);
+        Assert.DoesNotContain(Engine.Drawn, d => d.Text == "Paused");
+
+        Run("key Escape", "click ButtonOptions");
+        Assert.Contains(Engine.Drawn, d => d.Text == "Options");
+        Run("click Btn_Cancel");
+        Assert.Contains(Engine.Drawn, d => d.Text == "Paused");
+        Run("click ButtonRestart");
+        Assert.Contains(Engine.Drawn, d => d.Text == "Restart the mission?");
+        Run("click ButtonClickDisappearWindow", "click ButtonExit", "click ButtonClickNo", "wait 1");
+        Assert.Equal("Map", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void WinningLevel10SetsTheStatsAndMission10Complete()
+    {
+        Open(10, deploy: true);
+        cs_StatManager.Instance.InvokeStatUpdate("LastLevelCompleted", 0, typeof(int));
+        Assert.False(new MISSION_10_COMPLETE().CheckUnlockStatus());
+        Run(StartClick, NextWave, "wait 1", NextWave, "wait 1");
+        foreach (cscr_AIUnit ai in Object.FindObjectsOfType<cscr_AIUnit>()) ai.CurrentHealth = 0;
+        Run("wait 6");
+        Assert.Equal(10, cs_StatManager.Instance.GetStatValue("LastLevelCompleted", typeof(int)));
+        Assert.Equal(FleetComposition.CheckFleetComposition(cscr_Armory.Instance.ChosenUnits), cs_StatManager.Instance.GetStatValue("fleetComposition", typeof(FleetComposition.FleetComp)));
+        Assert.True(new MISSION_10_COMPLETE().CheckUnlockStatus());
+        Assert.Equal(10, cscr_SaveManager.GetLastLevel());
+        // The stats outlive the test; a later achievement check must not find this one.
+        cs_StatManager.Instance.InvokeStatUpdate("LastLevelCompleted", 0, typeof(int));
+    }
+
+    [Theory]
+    [InlineData(1, DayMode.LIGHT)]
+    [InlineData(8, DayMode.DUSK)]
+    [InlineData(15, DayMode.NIGHT)]
+    public void DayDuskAndNightLightTheLevel(int level, DayMode mode)
+    {
+        Open(level, deploy: true);
+        bool night = mode == DayMode.NIGHT;
+        Assert.Equal(mode, cscr_Armory.Instance.dayMode);
+        Assert.Equal(night, Camera.main.GetComponent<Light>().enabled);
+        Assert.Equal(!night, GameObject.Find("Sun").GetComponent<Light>().enabled);
+        Assert.Equal(night, GameObject.Find("Harbour Light").GetComponent<Light>().enabled);
+        Assert.Equal(mode == DayMode.DUSK ? "Night Water" : null, GameObject.Find("Water").GetComponent<Renderer>().sharedMaterial?.name);
+        Assert.Equal(mode == DayMode.LIGHT ? cscr_OptionsStatic.col_day : mode == DayMode.DUSK ? cscr_OptionsStatic.col_dusk : Color.black, RenderSettings.ambientLight);
+        if (night) Assert.True(RenderSettings.fog);
+        Assert.Equal(mode != DayMode.LIGHT, Objective.transform.Find("Models/Lights/Lights Yellow").GetComponent<Light>().enabled);
+        Assert.Equal(mode != DayMode.LIGHT, cscr_Armory.Instance.ChosenUnits[0].transform.Find("Models/Lights/Lights Yellow").GetComponent<Light>().enabled);
+    }
+}
