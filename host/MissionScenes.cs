@@ -479,7 +479,11 @@ namespace Host
         private static GameObject Popup()
         {
             var go = new GameObject("Tutorial Popup");
-            go.AddComponent<XBox>().scaleMode = 1;
+            // The tutorial places popups from the top centre with y going up (negative below it).
+            XBox box = go.AddComponent<XBox>();
+            box.hAnchor = HAnchor.Middle;
+            box.vAnchor = VAnchor.Bottom;
+            box.scaleMode = 1;
             go.AddComponent<cscr_TutorialPopup>();
             return go;
         }
