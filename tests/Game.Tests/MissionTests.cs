@@ -9,8 +9,7 @@ public class MissionTests
 {
     // A click on open water, away from the ships and the GUI: it passes the start gate.
     const string StartClick = "click 900 150";
-    // The HUD's "Next wave" button.
-    const string NextWave = "click 85 713";
+    const string NextWave = "click NextWave";
 
     static cscr_Mission Mission { get { return cscr_Mission.CurrentMission; } }
     static cscr_CivilianUnit Objective { get { return Mission.arr_objectives[0]; } }
