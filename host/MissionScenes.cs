@@ -14,7 +14,7 @@ namespace Host
     public static class MissionScenes
     {
         // The layers the scripts test.
-        public const int WaterLayer = 4, ShipLayer = 8, PirateLayer = 14, TargetLayer = 18;
+        private const int WaterLayer = 4, ShipLayer = 8, PirateLayer = 14, TargetLayer = 18;
 
         // The win and lose condition of the objective, per row; level 1 takes row 0, levels 2..20 rows
         // 1..9 in turn.
@@ -76,9 +76,10 @@ namespace Host
             }
         }
 
-        public static WinCondition WinOf(int level) { return Wins[Row(level)]; }
-        public static LoseCondition LoseOf(int level) { return Loses[Row(level)]; }
-        public static DayMode DayOf(int level) { return (DayMode)((level - 1) / 7); }
+        private static WinCondition WinOf(int level) { return Wins[Row(level)]; }
+        private static LoseCondition LoseOf(int level) { return Loses[Row(level)]; }
+        // Levels 1-7 by day, 8-14 at dusk, 15-20 at night.
+        private static DayMode DayOf(int level) { return (DayMode)((level - 1) / 7); }
         private static int Row(int level) { return level == 1 ? 0 : 1 + (level - 2) % 9; }
 
         // ---- the level ----
