@@ -74,6 +74,7 @@ namespace Host
                 int level = n;
                 Engine.RegisterScene("Level_" + n, n, () => Level(level));
             }
+            EquipmentPrefabs.Register();
         }
 
         private static WinCondition WinOf(int level) { return Wins[Row(level)]; }
@@ -154,7 +155,7 @@ namespace Host
             armory.arr_playerUnits = ShipTypes.ToArray();
             armory.arr_preChosenUnits = level == PresetFleetLevel ? new[] { ShipTypes[0], ShipTypes[1] } : new cscr_PlayerUnit[0];
             armory.arr_preChosenEquipment = new cscr_Equipment[0];
-            armory.arr_equipment = new cscr_Equipment[0];
+            EquipmentPrefabs.Equip(armory);
             armory.dayMode = DayOf(level);
             armory.mat_nightLightWater = new Material((Shader)null) { name = "Night Water" };
             var lamp = Child("Harbour Light", null, new Vector3(0, 10, -140)).AddComponent<Light>();

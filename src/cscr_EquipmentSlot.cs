@@ -70,6 +70,9 @@ public class cscr_EquipmentSlot : MonoBehaviour
             equipment = Instantiate(equipment) as cscr_Equipment;
 			equipment.FirstBuy();
             equipment.ship = unit;
+            // The ship's add-on bonuses (the searchlight's) come from the add-on installed last.
+            if (equipment is cscr_Addon)
+                unit.enabledAddon = (cscr_Addon)equipment;
 
             Transform trans = equipment.transform;
             trans.parent = transform;
@@ -164,6 +167,8 @@ public class cscr_EquipmentSlot : MonoBehaviour
                 // the caller must deal with it.
                 turret.CleanAndDestroy(fromUpgrade);
             }
+            if (equipment.ship && equipment.ship.enabledAddon == equipment)
+                equipment.ship.enabledAddon = null;
 
             eqt_equipment = null;
         }

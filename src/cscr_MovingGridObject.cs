@@ -149,11 +149,11 @@ public class cscr_MovingGridObject : MonoBehaviour {
     }
 
     /// <summary>
-    /// The pathfinder is built only after the path manager exists; until then UpdatePath returns
-    /// early.
+    /// The pathfinder is built only after the path manager exists and the owner's Start has set the
+    /// grid; until then UpdatePath returns early.
     /// </summary>
     private System.Collections.IEnumerator Start() {
-        while (cscr_PathManager.Instance == null)
+        while (cscr_PathManager.Instance == null || grid == null)
             yield return null;
 
         PathFinder = new PathFinderFast(grid);

@@ -28,7 +28,7 @@ public class cscr_RescueComponent : cscr_EquipmentComponent
     /// <summary>
     /// Rescued castaways aboard; a rescuer that destroys them leaves destroyed entries.
     /// </summary>
-    public cscr_Pirate[] arr_pirates { get; private set; }
+    public cscr_Pirate[] arr_pirates { get; private set; } = new cscr_Pirate[0];
     int int_piratesAboard;
 
     public bool IsFull
