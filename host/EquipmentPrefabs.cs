@@ -177,7 +177,7 @@ namespace Host
             boat.trf_pirateSpawns = Parts("Captive", go.transform, 3);
             boat.trf_marines = Parts("Marine", go.transform, 2);
             boat.flt_assaultTimeSmall = 2;
-            Set(boat, "bt_timer", BusyTimer(go.transform));
+            MenuScenes.Bind(boat, "bt_timer", BusyTimer(go.transform));
             dock.gobj_boat = go;
             return dock;
         }
@@ -234,7 +234,7 @@ namespace Host
                 heli.ac_flight = Clip("Rotor");
                 heli.flt_restockTime = 2;
                 heli.flt_maxVerticalVelocity = 20;
-                Set(heli, "bt_timer", BusyTimer(go.transform));
+                MenuScenes.Bind(heli, "bt_timer", BusyTimer(go.transform));
                 var assault = heli as cscr_Helicopter_Assault;
                 var attack = heli as cscr_Helicopter_Attack;
                 var rescue = heli as cscr_Helicopter_Rescue;
@@ -374,11 +374,6 @@ namespace Host
         private static Transform[] Parts(string name, Transform parent, int count)
         {
             return Enumerable.Range(0, count).Select(i => Part(name + " " + i, parent, Vector3.up)).Select(g => g.transform).ToArray();
-        }
-
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
         }
     }
 }

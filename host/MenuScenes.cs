@@ -85,7 +85,7 @@ namespace Host
         }
 
         /// <summary>Sets a private [SerializeField] field, as the inspector would.</summary>
-        private static void Bind(object target, string field, object value)
+        internal static void Bind(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
@@ -152,7 +152,7 @@ namespace Host
             menu.helpViewer = BuildHelp();
         }
 
-        private static cscr_OptionsScreen BuildOptions()
+        internal static cscr_OptionsScreen BuildOptions()
         {
             var options = new GameObject("OptionsScreen").AddComponent<cscr_OptionsScreen>();
             Transform panel = Gui<XBox>(options.transform, "Options Panel", 362, 80, 600, 600, "Options").transform;

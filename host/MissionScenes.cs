@@ -5,7 +5,6 @@
 // Each prefab has its own builder method, so later issues can add to it (equipment on the ship types).
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using static Host.MenuScenes;
 
@@ -46,12 +45,10 @@ namespace Host
             Resource("Interface/IngameMenu", IngameMenu);
             Resource("Interface/selectionManager", SelectionManager);
             // The options screen is the menu's one.
-            Resource("Interface/OptionsMenu", () => ((cscr_OptionsScreen)typeof(MenuScenes).GetMethod("BuildOptions", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).gameObject);
+            Resource("Interface/OptionsMenu", () => MenuScenes.BuildOptions().gameObject);
             Resource("Interface/EndingScreenMission", EndingScreen);
             Resource("Interface/StartLevel", StartLevel);
             Resource("Misc/PirateShips", () => new GameObject("PirateShips"));
-            Resource("Marine/Obstacles/Buoy", Buoy);
-            Resource("Marine/Obstacles/Seamine", Seamine);
             Resource("Pirate/Pirates/PirateLeaderIcon", () => Child("PirateLeaderIcon", null, Vector3.zero).AddComponent<MeshRenderer>().gameObject);
 
             s_Waypoint = Engine.Prefab(() => Child("Waypoint", null, Vector3.zero).AddComponent<MeshRenderer>().gameObject).AddComponent<cscr_Waypoint>();
@@ -127,7 +124,7 @@ namespace Host
         {
             GameObject rig = Child("RTSCamera", null, new Vector3(0, 0, -80));
             var container = rig.AddComponent<cscr_CameraContainer>();
-            Set(container, "bounds", bounds);
+            MenuScenes.Bind(container, "bounds", bounds);
             container.LocalTopPosition = new Vector3(0, 260, -200);
             container.LocalBotPosition = new Vector3(0, 60, -50);
             var input = rig.AddComponent<cscr_InputManager>();
@@ -228,7 +225,7 @@ namespace Host
             help.xbtn_previous = Button(box.transform, "PreviousButton", "PreviousButton", null, 10, 150, 90);
             help.xbtn_next = Button(box.transform, "NextButton", "NextButton", null, 105, 150, 90);
             Button(box.transform, "CloseButton", "CloseButton", null, 200, 150, 90);
-            Set(help, "arr_messages", new[] { "Select a ship with a click.", "Right-click the water to send it there.", "Protect the target from the pirates." });
+            MenuScenes.Bind(help, "arr_messages", new[] { "Select a ship with a click.", "Right-click the water to send it there.", "Protect the target from the pirates." });
         }
 
         // ---- the objective and the pirates ----
@@ -261,7 +258,7 @@ namespace Host
             civ.gobj_rescueDockPoints = Children("Rescue Dock", go.transform, 2, i => new Vector3(i == 0 ? -0.7f : 0.7f, 0, -0.4f));
             civ.trf_pirateSpawns = Children("Pirate Seat", go.transform, 4, i => new Vector3(0, 0.6f, 0.2f * (i - 2))).Select(g => g.transform).ToArray();
             civ.ps_SOS = Child("SOS", go.transform, Vector3.up).AddComponent<ParticleSystem>();
-            Set(civ, "as_noPiratesTick", Child("C4 Tick", go.transform, Vector3.zero).AddComponent<AudioSource>());
+            MenuScenes.Bind(civ, "as_noPiratesTick", Child("C4 Tick", go.transform, Vector3.zero).AddComponent<AudioSource>());
             GameObject c4 = Child("C4Container", go.transform, Vector3.up);
             c4.AddComponent<cscr_Billboard>();
             Child("Progress", Child("C4", c4.transform, Vector3.zero).transform, Vector3.zero).AddComponent<MeshRenderer>().gameObject.AddComponent<cscr_ProgressCircular>();
@@ -357,15 +354,17 @@ namespace Host
         private static GameObject Pirate()
         {
             var go = new GameObject("Pirate");
-            go.AddComponent<Animation>();
+            go.AddComponent<Animation>().clip = new AnimationClip { name = "Idle" };
             var pirate = go.AddComponent<cscr_Pirate>();
             GameObject model = Child("Model", go.transform, Vector3.zero);
             pirate.trf_body = Child("Body", model.transform, Vector3.zero).transform;
             pirate.trf_body.gameObject.AddComponent<MeshFilter>();
             pirate.trf_body.gameObject.AddComponent<MeshRenderer>();
             pirate.trf_pickupHandle = Child("PickupHandle", go.transform, Vector3.up).transform;
-            Set(pirate, "gobj_modelContainer", model);
-            Set(pirate, "gobj_drowningIcon", Child("DrowningIcon", go.transform, Vector3.up * 3));
+            pirate.ac_surrenderAnimation = new AnimationClip { name = "Surrender" };
+            pirate.ac_surrenderIdleAnimation = new AnimationClip { name = "Surrender Idle" };
+            MenuScenes.Bind(pirate, "gobj_modelContainer", model);
+            MenuScenes.Bind(pirate, "gobj_drowningIcon", Child("DrowningIcon", go.transform, Vector3.up * 3));
             return go;
         }
 
@@ -490,23 +489,6 @@ namespace Host
             return go;
         }
 
-        private static GameObject Buoy()
-        {
-            var buoy = new GameObject("Buoy").AddComponent<cscr_Buoy>();
-            buoy.str_equipmentName = "Buoy";
-            buoy.int_price = 20;
-            Child("Beam", buoy.transform, Vector3.up).AddComponent<Light>();
-            return buoy.gameObject;
-        }
-
-        private static GameObject Seamine()
-        {
-            var mine = new GameObject("Seamine").AddComponent<cscr_Mine>();
-            mine.str_equipmentName = "Seamine";
-            mine.int_price = 15;
-            return mine.gameObject;
-        }
-
         // ---- helpers ----
 
         private static void Resource(string path, Func<GameObject> build)
@@ -527,12 +509,6 @@ namespace Host
         private static GameObject[] Children(string name, Transform parent, int count, Func<int, Vector3> position)
         {
             return Enumerable.Range(0, count).Select(i => Child(name + " " + i, parent, position(i))).ToArray();
-        }
-
-        /// <summary>Sets a private [SerializeField] field, as the inspector would.</summary>
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
     }
 }

@@ -181,7 +181,6 @@ public class MenuTests
     public void MapUnlocksUpToTheSaveAndEntersTheChosenLevel()
     {
         Engine.Reset(); Fresh();
-        Engine.RegisterScene("Level_3", 3, () => { });
         cscr_SaveManager.SaveLevel(2, 1);
         Open("Map");
         XButton[] buttons = Find<cscr_MapGUI>().xbutton_buttons;
