@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -26,62 +25,6 @@ public class GridTests
         gridObject.flt_gridX = x;
         gridObject.flt_gridY = y;
         return gridObject;
-    }
-
-    [Fact]
-    public void ShipSteersAroundObstacleAndStopsWhenGoalIsUnreachable()
-    {
-        Engine.Reset();
-        cscr_Flags.Paused = false;
-        cscr_PathManager pm = null;
-        cscr_MovingGridObject ship = null;
-        cscr_GridObject wall = null;
-        Engine.Build(() =>
-        {
-            pm = PathManager();
-            new GameObject("ObjectCache").AddComponent<cscr_ObjectCache>();
-            // A wall 2 x 10 cells across the straight line from the ship to its goal.
-            wall = new GameObject("Wall").AddComponent<cscr_Obstacle>().GetComponent<cscr_GridObject>();
-            wall.transform.position = Cell(16, 16);
-            wall.Type = cscr_GridObject.GridType.Obstacle;
-            wall.flt_gridX = 2;
-            wall.flt_gridY = 10;
-            ship = new GameObject("Ship").AddComponent<cscr_MovingGridObject>();
-            ship.transform.position = Cell(8, 16);
-            ship.maxMoveSpeed = 10;
-            ship.maxTurnSpeed = 90;
-            // The path pass reads the armory's fleet and the mover flags the HUD; both are set without
-            // waking them, as their Awake needs a whole level.
-            var inactive = new GameObject("Inactive");
-            inactive.SetActive(false);
-            typeof(cscr_Armory).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static)
-                .SetValue(null, inactive.AddComponent<cscr_Armory>());
-            typeof(cscr_IngameInterface).GetProperty("Instance").SetValue(null, inactive.AddComponent<cscr_IngameInterface>());
-        });
-        ship.grid = pm.grid_marines;
-        Engine.Step(0.02f);
-        // One pass of the path thread puts the wall on the grids.
-        pm.canRun = true;
-        typeof(cscr_PathManager).GetMethod("RunOnce", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pm, null);
-
-        ship.SetPathTo(Cell(24, 16));
-        bool hitWall = false;
-        for (int i = 0; i < 1000 && !ship.hasArrived; i++)
-        {
-            // The path thread replans every half second.
-            if (i % 25 == 24) ship.UpdatePath();
-            Engine.Step(0.02f);
-            hitWall |= wall.IsInsideMe(ship.transform.position);
-        }
-        Assert.True(ship.hasArrived);
-        Assert.True(Vector3.Distance(ship.transform.position, Cell(24, 16)) < 15f);
-        Assert.False(hitWall);
-
-        Vector3 stopped = ship.transform.position;
-        ship.SetPathTo(Cell(16, 16));
-        for (int i = 0; i < 5; i++) Engine.Step(0.02f);
-        Assert.True(ship.hasArrived);
-        Assert.Equal(stopped, ship.transform.position);
     }
 
     [Theory]

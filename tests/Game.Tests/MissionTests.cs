@@ -193,6 +193,36 @@ public class MissionTests
     }
 
     [Fact]
+    public void ShipPathsAroundAnObstacleAndStaysPutForAnUnreachablePoint()
+    {
+        Open(2, deploy: true);
+        cscr_PlayerUnit ship = cscr_Armory.Instance.ChosenUnits[0];
+        Vector3 start = ship.transform.position, target = start + new Vector3(0, 0, 70);
+        // A wall 12 x 2 cells across the straight line to the target.
+        var wall = new GameObject("Wall").AddComponent<cscr_Obstacle>().GetComponent<cscr_GridObject>();
+        wall.transform.position = start + new Vector3(0, 0, 35);
+        wall.Type = cscr_GridObject.GridType.Obstacle;
+        wall.flt_gridX = 12;
+        wall.flt_gridY = 2;
+        Run(StartClick, "wait 1");
+        ClickAt(ship.transform.position);
+        ClickAt(target, 1);
+        bool hitWall = false;
+        for (int i = 0; i < 30 && (ship.transform.position - target).magnitude > 6; i++)
+        {
+            Run("wait 1");
+            hitWall |= wall.IsInsideMe(ship.transform.position);
+        }
+        Assert.True((ship.transform.position - target).magnitude < 6);
+        Assert.False(hitWall);
+
+        Vector3 stopped = ship.transform.position;
+        ClickAt(wall.transform.position, 1);
+        Run("wait 3");
+        Assert.True((ship.transform.position - stopped).magnitude < 1);
+    }
+
+    [Fact]
     public void WavesStartOnTimeOrEarlyAndPiratesSailToTheObjectiveAndBoardIt()
     {
         Open(2, deploy: true);
