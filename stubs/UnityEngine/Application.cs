@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public struct Resolution
     {
-        public int width, height, refreshRate;
+        public int width, height;
         public override string ToString() { return width + " x " + height; }
     }
 
@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         public static ThreadPriority backgroundLoadingPriority { get; set; }
         public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
-        public static int loadedLevel { get { return Engine.LoadedLevel; } }
         public static bool isPlaying { get { return true; } }
 
         /// <summary>The folder in the setting GAME_DATA_DIR, else a folder in the user's home.</summary>
@@ -47,7 +46,7 @@ namespace UnityEngine
             {
                 int[,] sizes = { { 800, 600 }, { 1024, 768 }, { 1280, 720 }, { 1280, 800 }, { 1366, 768 }, { 1600, 900 }, { 1920, 1080 } };
                 var list = new Resolution[sizes.GetLength(0)];
-                for (int i = 0; i < list.Length; i++) list[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1], refreshRate = 60 };
+                for (int i = 0; i < list.Length; i++) list[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1] };
                 return list;
             }
         }
@@ -72,10 +71,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        private static int s_Level = 5;
-
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { s_Level = index; }
-        public static int GetQualityLevel() { return s_Level; }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { }
     }
 
     public static class Resources

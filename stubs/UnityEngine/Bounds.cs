@@ -34,12 +34,6 @@ namespace UnityEngine
             Encapsulate(bounds.max);
         }
 
-        public bool Intersects(Bounds other)
-        {
-            Vector3 lo = min, hi = max, olo = other.min, ohi = other.max;
-            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
         private void SetMinMax(Vector3 lo, Vector3 hi)
         {
             m_Extents = (hi - lo) * 0.5f;

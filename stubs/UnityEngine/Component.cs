@@ -65,8 +65,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour && m_Awoken && m_GameObject.activeInHierarchy) Engine.SendEnabled((MonoBehaviour)this, value);
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -81,8 +79,6 @@ namespace UnityEngine
         }
 
         public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Stopped = true; }
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 

@@ -41,7 +41,6 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         public static int LoadedLevel { get; private set; } = -1;
         public static string LoadedLevelName { get; private set; } = "";
-        public static event Action<string> LevelLoaded;
 
         // ---- registration (host) ----
 
@@ -476,7 +475,6 @@ namespace UnityEngine
             Build(scene.Build);
             foreach (MonoBehaviour mb in Behaviours())
                 if (!mb.m_Destroyed) SendMessage(mb, "OnLevelWasLoaded", scene.Index);
-            if (LevelLoaded != null) LevelLoaded(scene.Name);
         }
 
         // ---- the frame ----

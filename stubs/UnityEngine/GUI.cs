@@ -20,22 +20,12 @@ namespace UnityEngine
     public class GUIStyleState
     {
         public Texture2D background;
-        public Color textColor = Color.black;
     }
 
     [System.Serializable]
     public class GUIStyle
     {
         public GUIStyleState normal = new GUIStyleState();
-        public string name = "";
-
-        public GUIStyle() { }
-
-        public GUIStyle(GUIStyle other)
-        {
-            normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor };
-            name = other.name;
-        }
     }
 
     public static class GUI

@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition { get { return InputDevice.s_Mouse; } }
         public static bool anyKey { get { return InputDevice.s_Held.Count > 0; } }
-        public static bool anyKeyDown { get { return InputDevice.s_Down.Count > 0; } }
 
         public static bool GetKey(KeyCode key) { return InputDevice.s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return InputDevice.s_Down.Contains(key); }

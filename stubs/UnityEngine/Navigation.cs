@@ -14,9 +14,6 @@ namespace UnityEngine
 
         public bool hasPath { get { return m_HasPath; } }
         public float speed { get; set; } = 3.5f;
-        public float stoppingDistance { get; set; }
-
-        public void ResetPath() { m_HasPath = false; }
     }
 
     public class NavMeshObstacle : Behaviour { }

@@ -64,7 +64,6 @@ namespace UnityEngine
         internal List<Particle> m_Particles = new List<Particle>();
 
         public bool emit { get; set; } = true;
-        public int particleCount { get { return m_Particles.Count; } }
 
         public Particle[] particles
         {

@@ -9,7 +9,6 @@ namespace UnityEngine
         private bool m_Enabled = true;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isTrigger { get; set; }
         public Bounds bounds { get { return Renderer.WorldBounds(transform); } }
     }
 

@@ -45,7 +45,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Prefs.Remove(key)) Write(); }
-        public static void DeleteAll() { Prefs.Clear(); Write(); }
         public static void Save() { Write(); }
 
         public static int GetInt(string key, int defaultValue = 0)

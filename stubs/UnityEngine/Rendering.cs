@@ -247,12 +247,6 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-        public Vector2 mainTextureOffset
-        {
-            get { Own(); Vector2 v; return m_Offsets.TryGetValue("_MainTex", out v) ? v : Vector2.zero; }
-            set { SetTextureOffset("_MainTex", value); }
-        }
-
         public Vector2 mainTextureScale
         {
             get { Own(); Vector2 v; return m_Scales.TryGetValue("_MainTex", out v) ? v : new Vector2(1f, 1f); }
