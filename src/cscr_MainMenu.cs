@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Main menu. After afkTimer seconds without mouse movement it may switch to the splash screen.
+/// Main menu. After afkTimer seconds without mouse movement (sound on) it switches to the splash screen.
 /// </summary>
 public class cscr_MainMenu : MonoBehaviour {
 	public cscr_HelpViewer helpViewer;
@@ -62,13 +62,9 @@ public class cscr_MainMenu : MonoBehaviour {
 	}
 	
 	private void LoadSplashScreen() {
-		// The splash scene loads only when muted, so with sound on the countdown can reach zero
-		// without leaving the menu.
-		if(cscr_Options.bool_mute) {
-			cscr_AudioManager.StopThemeSound();
-			
-			Application.LoadLevel("Splashscreen");
-		}
+		cscr_AudioManager.StopThemeSound();
+		
+		Application.LoadLevel("Splashscreen");
 	}
 	
 	public void NewGame() {

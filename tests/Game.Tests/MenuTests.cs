@@ -80,6 +80,20 @@ public class MenuTests
     }
 
     [Fact]
+    public void IdleMainMenuReturnsToTheSplashWithSoundOn()
+    {
+        Engine.Reset(); Fresh();
+        cscr_Options.bool_mute = false;
+        Open("Main Menu");
+        Run("wait 59");
+        Assert.Equal("Main Menu", Application.loadedLevelName);
+        Run("wait 2");
+        Assert.Equal("Splashscreen", Application.loadedLevelName);
+        Run("key Space", "wait 1", "key Space", "wait 1");
+        Assert.Equal("Main Menu", Application.loadedLevelName);
+    }
+
+    [Fact]
     public void NewGameResetsTheSaveAndOpensTheMapQuitEnds()
     {
         Engine.Reset(); Fresh(); Open("Main Menu");
