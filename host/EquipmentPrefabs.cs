@@ -67,12 +67,12 @@ namespace Host
             return laser;
         }
 
-        /// <summary>The laser turret in Water mode: a water jet, fired while still turning, that slows its target down.</summary>
+        /// <summary>The laser turret in Water mode: a water jet, fired while still turning, that slows its target down and scares it off for a while.</summary>
         private static cscr_Equipment WaterCannon()
         {
             var cannon = LaserTurret("WaterCannon", 0, 50, LaserTurretMode.Water);
             cannon.flt_firerate = 120;
-            cannon.pt_projectile = Projectile<cscr_Projectile>("Water", new cscr_StatusEffect(20, 0.5f, 1, 0, 0));
+            cannon.pt_projectile = Projectile<cscr_Projectile>("Water", new cscr_StatusEffect(20, 0.5f, 1, 3, 0));
             return cannon;
         }
 

@@ -255,7 +255,8 @@ namespace Host
             civ.stagesOfTarget = s_Stages;
             civ.ac_horn = Clip("Horn");
             civ.gobj_dockPoints = Children("Dock", go.transform, 3, i => new Vector3(i % 2 == 0 ? -0.7f : 0.7f, 0, 0.3f * (i - 1)));
-            civ.gobj_rescueDockPoints = Children("Rescue Dock", go.transform, 2, i => new Vector3(i == 0 ? -0.7f : 0.7f, 0, -0.4f));
+            // The rubber boat finds the ship two levels above the dock point it is parked on.
+            civ.gobj_rescueDockPoints = Children("Rescue Dock", Child("Rescue Docks", go.transform, Vector3.zero).transform, 2, i => new Vector3(i == 0 ? -0.7f : 0.7f, 0, -0.4f));
             civ.trf_pirateSpawns = Children("Pirate Seat", go.transform, 4, i => new Vector3(0, 0.6f, 0.2f * (i - 2))).Select(g => g.transform).ToArray();
             civ.ps_SOS = Child("SOS", go.transform, Vector3.up).AddComponent<ParticleSystem>();
             MenuScenes.Bind(civ, "as_noPiratesTick", Child("C4 Tick", go.transform, Vector3.zero).AddComponent<AudioSource>());
@@ -273,6 +274,9 @@ namespace Host
         /// The waves, children of the mission: "Wave 1" (two ships) and "Wave 2" (one) from the north box,
         /// and the retreat wave, whose box in the east is where fleeing pirates escape to. Where the
         /// objective counts fleeing ships, wave 1 flees at once and ships do not wait for the first wave.
+        /// From level 16 on, wave 2 wanders to a random point before it goes for the objective. Levels 12,
+        /// 16 and 20 also hide a ship in the west box ("Wave Hidden"), which flees once a player's ship
+        /// comes within its detection radius.
         /// </summary>
         private static void Waves(int level, cscr_Mission mission)
         {
@@ -282,9 +286,11 @@ namespace Host
             WinCondition win = WinOf(level);
             bool fleeing = win == WinCondition.NoFleeingPirates || win == WinCondition.KillFleeingMotherShips;
             mission.bool_holdMovementUntilFirstWave = !fleeing;
-            cscr_AIUnit lead = Wave(mission, "Wave 1", fleeing ? WaveType.InstantFleeing : WaveType.Normal, north, 30, 2)[0];
-            Wave(mission, "Wave 2", WaveType.Normal, north, 30, 1);
+            cscr_AIUnit lead = Wave(mission, "Wave 1", fleeing ? WaveType.InstantFleeing : WaveType.Normal, north, 30, 2).units[0];
+            Wave(mission, "Wave 2", WaveType.Normal, north, 30, 1).bool_goToRandomPos = level >= 16;
             Wave(mission, "Wave Retreat", WaveType.Retreat, east, 0, 0);
+            if (level % 4 == 0 && level > 10)
+                Wave(mission, "Wave Hidden", WaveType.InstantMoveWhenSeenByPlayerShip, SpawnBox("SpawnBox West", new Vector3(-272.5f, 0, 2.5f)), 0, 1);
             if (win == WinCondition.KillFleeingMotherShips)
             {
                 lead.bool_isMotherShip = true;
@@ -295,14 +301,14 @@ namespace Host
         }
 
         /// <summary>A wave with its ships, named "Pirate Ship 1.0" ... after the wave's last character.</summary>
-        private static cscr_AIUnit[] Wave(cscr_Mission mission, string name, WaveType type, cscr_SpawnBox box, int time, int ships)
+        private static cscr_Wave Wave(cscr_Mission mission, string name, WaveType type, cscr_SpawnBox box, int time, int ships)
         {
             var wave = Child(name, mission.transform, Vector3.zero).AddComponent<cscr_Wave>();
             wave.waveType = type;
             wave.spawnBoxes = new[] { box };
             wave.timeToComplete = time;
             wave.units = Enumerable.Range(0, ships).Select(i => PirateShip("Pirate Ship " + name.Last() + "." + i, wave.transform, box.transform.position)).ToArray();
-            return wave.units;
+            return wave;
         }
 
         private static cscr_SpawnBox SpawnBox(string name, Vector3 position)
@@ -329,6 +335,7 @@ namespace Host
             ai.wrk_wreck = s_Wreck;
             ai.pir_pirates = new[] { s_Pirate, s_Pirate, s_Pirate };
             ai.ac_dieSound = Clip("Explosion");
+            RadarMarker(go, Color.red);
             GameObject bar = Child("Healthbar", go.transform, new Vector3(0, 2, 0));
             bar.AddComponent<MeshRenderer>().materials = new[] { new Material((Shader)null), new Material((Shader)null) { name = "Health" } };
             Child("Pirates Left", bar.transform, Vector3.zero).AddComponent<TextMesh>();
@@ -395,7 +402,16 @@ namespace Host
                 .Select((g, i) => { var slot = g.AddComponent<cscr_EquipmentSlot>(); slot.wc_weightClass = (WeightClass)Math.Min(i, 2); return slot; }).ToArray();
             ship.ad_addons = new cscr_Addon[0];
             ship.gobj_addonPositions = new GameObject[0];
+            RadarMarker(go, Color.green);
             return ship;
+        }
+
+        /// <summary>The ship's marker on the minimap layer, a sphere in the ship's colour.</summary>
+        private static void RadarMarker(GameObject go, Color color)
+        {
+            var marker = go.AddComponent<cscr_RadarObject>();
+            marker.color = color;
+            marker.size = 20;
         }
 
         /// <summary>What every ship has: the Handle, the Models/Lights/Lights Yellow lights and a wake.</summary>

@@ -36,11 +36,29 @@ namespace Host
             for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Step(Step);
         }
 
+        /// <summary>Points at x, y for a frame, as a mouse stands over the spot before it presses, then clicks.</summary>
         public static void Click(float x, float y, int button = 0)
         {
             InputDevice.MoveMouse(x, y);
+            Engine.Step(Step);
             InputDevice.PressMouse(button);
             Engine.Step(Step);
+            InputDevice.ReleaseMouse(button);
+            Engine.Step(Step);
+        }
+
+        /// <summary>Presses the button at x1, y1, moves to x2, y2 over ten frames and releases it there.</summary>
+        public static void Drag(float x1, float y1, float x2, float y2, int button = 0)
+        {
+            InputDevice.MoveMouse(x1, y1);
+            Engine.Step(Step);
+            InputDevice.PressMouse(button);
+            Engine.Step(Step);
+            for (int i = 1; i <= 10; i++)
+            {
+                InputDevice.MoveMouse(x1 + (x2 - x1) * i / 10f, y1 + (y2 - y1) * i / 10f);
+                Engine.Step(Step);
+            }
             InputDevice.ReleaseMouse(button);
             Engine.Step(Step);
         }
@@ -69,7 +87,10 @@ namespace Host
             return false;
         }
 
-        /// <summary>Runs one typed command: click NAME, click X Y, rclick X Y, key KEYCODE, wait SECONDS, screen, quit.</summary>
+        /// <summary>
+        /// Runs one typed command: click NAME, click X Y, rclick X Y, drag X1 Y1 X2 Y2 [BUTTON], scroll AMOUNT,
+        /// key KEYCODE, hold KEYCODE, release KEYCODE, wait SECONDS, screen, quit.
+        /// </summary>
         public static void Execute(string line)
         {
             string[] p = line.Trim().Split(new[] { ' ' }, 2);
@@ -87,8 +108,27 @@ namespace Host
                     else if (!ClickNamed(arg, p[0] == "click" ? 0 : 1))
                         throw new FormatException("no GUI component named " + arg);
                     break;
+                case "drag":
+                    string[] args = arg.Split(' ');
+                    if (args.Length < 4 || args.Length > 5)
+                        throw new FormatException("drag takes X1 Y1 X2 Y2 [BUTTON]");
+                    float[] n = Array.ConvertAll(args, a => float.Parse(a, CultureInfo.InvariantCulture));
+                    Drag(n[0], n[1], n[2], n[3], args.Length == 5 ? (int)n[4] : 0);
+                    break;
+                case "scroll":
+                    InputDevice.Scroll(float.Parse(arg, CultureInfo.InvariantCulture));
+                    Engine.Step(Step);
+                    break;
                 case "key":
-                    Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                    Key(KeyNamed(arg));
+                    break;
+                case "hold":
+                    InputDevice.PressKey(KeyNamed(arg));
+                    Engine.Step(Step);
+                    break;
+                case "release":
+                    InputDevice.ReleaseKey(KeyNamed(arg));
+                    Engine.Step(Step);
                     break;
                 case "wait":
                     Frames(float.Parse(arg, CultureInfo.InvariantCulture));
@@ -102,6 +142,14 @@ namespace Host
                 default:
                     throw new FormatException("unknown command " + p[0]);
             }
+        }
+
+        private static KeyCode KeyNamed(string name)
+        {
+            KeyCode key;
+            if (!Enum.TryParse(name, true, out key) || !Enum.IsDefined(typeof(KeyCode), key))
+                throw new FormatException("no key named " + name);
+            return key;
         }
     }
 }

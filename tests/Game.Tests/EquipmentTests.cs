@@ -34,15 +34,13 @@ public class EquipmentTests
         return Armory.ChosenUnits;
     }
 
-    /// <summary>Pans the camera over a point of the world, points there and clicks.</summary>
+    /// <summary>Pans the camera over a point of the world and clicks there (button 0) or right-clicks (1).</summary>
     static void ClickAt(Vector3 world, int button = 0)
     {
         cscr_CameraContainer.MainCameraContainer.FocusCurrentTarget(false);
         cscr_CameraContainer.MainCameraContainer.transform.position = world;
         Vector3 p = Camera.main.WorldToScreenPoint(world);
-        InputDevice.MoveMouse(p.x, Screen.height - p.y);
-        Host.Program.Frames(0.02f);
-        Host.Program.Click(p.x, Screen.height - p.y, button);
+        Run(FormattableString.Invariant($"{(button == 0 ? "click" : "rclick")} {p.x} {Screen.height - p.y}"));
     }
 
     static void Buy(int item, Vector3 at)
@@ -206,8 +204,23 @@ public class EquipmentTests
         Assert.False(cscr_MinimapCamSync.instance.gameObject.activeSelf);
         Buy(4, ships[0].transform.position);
         Assert.True(cscr_MinimapCamSync.instance.gameObject.activeSelf);
+        // The ships, the pirates' among them, show as markers on the minimap's layer.
+        Run("click NextWave", "wait 1");
+        Assert.All(Pirates.Concat<Component>(ships), ship => Assert.Equal(Host.EquipmentPrefabs.MinimapLayer, ship.GetComponent<cscr_RadarObject>().radarmodel.layer));
         ClickAt(ships[0].transform.position);
         Run("click Sell 0", "wait 0.1");
         Assert.False(cscr_MinimapCamSync.instance.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ARubberBoatFreesTheBoardedObjective()
+    {
+        // On level 13 the objective starts with pirates aboard.
+        cscr_PlayerUnit ship = Open(13, 0, 0, 1, 1)[0];
+        cscr_CivilianUnit objective = Mission.arr_objectives[0];
+        Assert.True(objective.RemainingPirates > 0);
+        Buy(7, ship.transform.position);
+        Send(ship, objective.transform.position + new Vector3(-30, 0, -30));
+        Assert.True(Until(() => objective.RemainingPirates == 0, 90));
     }
 }

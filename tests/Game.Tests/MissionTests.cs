@@ -46,7 +46,7 @@ public class MissionTests
     static void ClickAt(Vector3 world, int button = 0)
     {
         Vector3 p = Camera.main.WorldToScreenPoint(world);
-        Host.Program.Click(p.x, Screen.height - p.y, button);
+        Run(FormattableString.Invariant($"{(button == 0 ? "click" : "rclick")} {p.x} {Screen.height - p.y}"));
     }
 
     static string Popup
@@ -136,9 +136,7 @@ public class MissionTests
         Open(2, deploy: true);
         Run(StartClick, "wait 1");
         Vector3 start = Rig.transform.position;
-        InputDevice.PressKey(KeyCode.RightArrow);
-        Run("wait 0.5");
-        InputDevice.ReleaseKey(KeyCode.RightArrow);
+        Run("hold RightArrow", "wait 0.5", "release RightArrow");
         Assert.True(Rig.transform.position.x > start.x + 10);
 
         // A double click focuses a ship and follows it; panning stops that and Space resumes it.
@@ -148,23 +146,15 @@ public class MissionTests
         ClickAt(ship.position);
         Run("wait 3");
         Assert.True((Rig.transform.position - ship.position).magnitude < 1);
-        InputDevice.PressKey(KeyCode.UpArrow);
-        Run("wait 0.5");
-        InputDevice.ReleaseKey(KeyCode.UpArrow);
+        Run("hold UpArrow", "wait 0.5", "release UpArrow");
         Assert.True((Rig.transform.position - ship.position).magnitude > 10);
         Run("key Space", "wait 3");
         Assert.True((Rig.transform.position - ship.position).magnitude < 1);
 
-        InputDevice.PressKey(KeyCode.LeftAlt);
-        for (int i = 0; i < 5; i++)
-        {
-            InputDevice.MoveMouse(400 + 50 * i, 384);
-            Run("wait 0.02");
-        }
-        InputDevice.ReleaseKey(KeyCode.LeftAlt);
+        // A middle-button drag turns the camera, the wheel zooms.
+        Run("drag 400 384 600 384 2");
         Assert.InRange(Rig.transform.eulerAngles.y, 10f, 90f);
-        InputDevice.Scroll(1);
-        Run("wait 1");
+        Run("scroll 1", "wait 1");
         Assert.True(Rig.ZoomLevel > 0.5f);
     }
 
@@ -174,13 +164,18 @@ public class MissionTests
         Open(2, deploy: true);
         Run(StartClick, "wait 1");
         cscr_PlayerUnit[] ships = cscr_Armory.Instance.ChosenUnits;
+        // A drag box over the first two ships selects both.
+        Vector3 a = Camera.main.WorldToScreenPoint(ships[0].transform.position), b = Camera.main.WorldToScreenPoint(ships[1].transform.position);
+        Run(FormattableString.Invariant($"drag {a.x - 20} {Screen.height - a.y - 20} {b.x + 20} {Screen.height - b.y + 20}"));
+        Assert.Equal(new[] { ships[0], ships[1] }, Find<cscr_SelectionManager>().arr_selection);
+
         ClickAt(ships[0].transform.position);
         Assert.Equal(new[] { ships[0] }, Find<cscr_SelectionManager>().arr_selection);
         Assert.True(ships[0].gobj_selectionIndicator.activeSelf);
-
-        InputDevice.PressKey(KeyCode.LeftShift);
+        // Held shift adds a clicked ship (after the double-click time).
+        Run("hold LeftShift", "wait 0.2");
         ClickAt(ships[1].transform.position);
-        InputDevice.ReleaseKey(KeyCode.LeftShift);
+        Run("release LeftShift");
         Assert.Equal(new[] { ships[0], ships[1] }, Find<cscr_SelectionManager>().arr_selection);
 
         Vector3 target = new Vector3(-60, 0, -40);
