@@ -26,8 +26,8 @@ namespace Host
             LoseCondition.InRange, LoseCondition.EnemyRetreated, LoseCondition.MotherShipRetreated,
             LoseCondition.Captured, LoseCondition.RetreatedOrCaptured, LoseCondition.TargetRetreated };
 
-        /// <summary>The level whose fleet is preset, so it skips the armory.</summary>
-        public const int PresetFleetLevel = 5;
+        /// <summary>The tutorial level, whose fleet is preset and armed with a gun a ship, so it skips the armory.</summary>
+        public const int PresetFleetLevel = 1;
 
         /// <summary>The ship types the armory sells, in its four slots; the fourth stays empty.</summary>
         public static cscr_PlayerUnit[] ShipTypes { get; private set; }
@@ -151,8 +151,8 @@ namespace Host
             armory.int_turretPoints = 10;
             armory.arr_playerUnits = ShipTypes.ToArray();
             armory.arr_preChosenUnits = level == PresetFleetLevel ? new[] { ShipTypes[0], ShipTypes[1] } : new cscr_PlayerUnit[0];
-            armory.arr_preChosenEquipment = new cscr_Equipment[0];
             EquipmentPrefabs.Equip(armory);
+            armory.arr_preChosenEquipment = level == PresetFleetLevel ? new[] { armory.arr_equipment[0], armory.arr_equipment[0] } : new cscr_Equipment[0];
             armory.dayMode = DayOf(level);
             armory.mat_nightLightWater = new Material((Shader)null) { name = "Night Water" };
             var lamp = Child("Harbour Light", null, new Vector3(0, 10, -140)).AddComponent<Light>();

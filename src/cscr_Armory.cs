@@ -190,9 +190,8 @@ public class cscr_Armory : MonoBehaviour
                 // runs out the remaining slots stay empty.
                 if (arr_preChosenEquipment.Length > int_tempindex)
                 {
-                    cscr_Turret t_equipment = (cscr_Turret) Instantiate(arr_preChosenEquipment[int_tempindex]);
-                    slot.SetEquipment(t_equipment, arr_tempvehicles[idpls], false);
-                    t_equipment.DeSelect();
+                    slot.SetEquipment(arr_preChosenEquipment[int_tempindex], arr_tempvehicles[idpls], false);
+                    slot.DeSelect();
                     int_tempindex++;
                 }
                 else

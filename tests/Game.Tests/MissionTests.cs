@@ -23,8 +23,8 @@ public class MissionTests
     }
 
     /// <summary>
-    /// Loads Level_N on a fresh engine and save folder; with deploy, buys two patrol boats and two
-    /// frigates through the briefing and the armory.
+    /// Loads Level_N on a fresh engine and save folder; with deploy, passes the briefing and, but on the
+    /// preset level, buys two patrol boats and two frigates in the armory.
     /// </summary>
     static void Open(int level, bool deploy = false)
     {
@@ -39,7 +39,9 @@ public class MissionTests
         InputDevice.MoveMouse(512, 384);
         Host.Program.Frames(0.1f);
         if (deploy)
-            Run("click EnterButton", "click PlusButton 0", "click PlusButton 0", "click PlusButton 1", "click PlusButton 1", "click EnterButton");
+            Run("click EnterButton");
+        if (deploy && level != Host.MissionScenes.PresetFleetLevel)
+            Run("click PlusButton 0", "click PlusButton 0", "click PlusButton 1", "click PlusButton 1", "click EnterButton");
     }
 
     /// <summary>Clicks the screen point of a world position.</summary>
@@ -91,6 +93,10 @@ public class MissionTests
         Open(Host.MissionScenes.PresetFleetLevel);
         Run("click EnterButton");
         Assert.Equal(new[] { "Patrol Boat(Clone)", "Frigate(Clone)" }, cscr_Armory.Instance.ChosenUnits.Select(u => u.name));
+        // One gun a ship, each made once: a second copy would be left in the scene with no ship.
+        cscr_Turret[] guns = Object.FindObjectsOfType<cscr_Turret>();
+        Assert.Equal(new[] { "Gun", "Gun" }, guns.Select(t => t.str_equipmentName));
+        Assert.All(cscr_Armory.Instance.ChosenUnits, u => Assert.Contains(u.es_equipmentslots[0].Equipment, guns));
         Assert.False(cscr_Flags.Paused);
         Assert.DoesNotContain(Engine.Drawn, d => d.Text == "Armory");
     }
@@ -122,12 +128,22 @@ public class MissionTests
         // Clicks on the help dialog close popups without starting the mission.
         Run("click 100 100", "wait 0.1");
         Assert.Equal("Tutorial 1.2", Popup);
-        Run("click 100 100", "key Alpha1", "wait 0.1");
+        Run("wait 6", "key Alpha1", "wait 0.1");
         Assert.Equal("Tutorial 1.3", Popup);
         Assert.True(Rig.AllowAllInput);
+        // The preset ship's gun lets the tutorial go on; the later popups time out.
+        foreach (string popup in new[] { "Tutorial 1.4", "Tutorial 1.5", "Tutorial 1.6" })
+        {
+            Run("wait 5");
+            Assert.Equal(popup, Popup);
+            Run("wait 6");
+        }
         Assert.Equal(MissionState.TUTORIAL, Mission.MissionState);
         Run(StartClick);
         Assert.Equal(MissionState.BEFORE_FIRST_WAVE, Mission.MissionState);
+        while (Objective.RemainingPirates == 0) Run("wait 1");
+        Run("wait 0.1");
+        Assert.Equal("Tutorial 1.7", Popup);
     }
 
     [Fact]
