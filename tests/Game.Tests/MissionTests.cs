@@ -141,7 +141,7 @@ public class MissionTests
         Assert.Equal(MissionState.TUTORIAL, Mission.MissionState);
         Run(StartClick);
         Assert.Equal(MissionState.BEFORE_FIRST_WAVE, Mission.MissionState);
-        while (Objective.RemainingPirates == 0) Run("wait 1");
+        for (int i = 0; i < 120 && Objective.RemainingPirates == 0; i++) Run("wait 1");
         Run("wait 0.1");
         Assert.Equal("Tutorial 1.7", Popup);
     }
