@@ -56,13 +56,12 @@ public class cscr_MovingGridObject : MonoBehaviour {
     /// The maximum turning speed of this AI Unit.
     /// </summary>
     public float MaxTurnSpeed {
-        // Turning uses MaxSpeedModifier, not MaxTurnModifier, and a negative modifier counts as
-        // zero.
-        get { return maxTurnSpeed * Mathf.Max(0, MaxSpeedModifier); }
+        // A negative modifier counts as zero.
+        get { return maxTurnSpeed * Mathf.Max(0, MaxTurnModifier); }
     }
     
     /// <summary>
-    /// The speed modifier of this AI Unit's <see cref="MaxMoveSpeed"/> and <see cref="MaxTurnSpeed"/>
+    /// The speed modifier of this AI Unit's <see cref="MaxMoveSpeed"/>
     /// </summary>
     public float MaxSpeedModifier {
         get { return maxSpeedModifier; }
@@ -71,7 +70,7 @@ public class cscr_MovingGridObject : MonoBehaviour {
         }
     }
     /// <summary>
-    /// The turn modifier of this AI Unit's <see cref="MaxMoveSpeed"/> and <see cref="MaxTurnSpeed"/>
+    /// The turn modifier of this AI Unit's <see cref="MaxTurnSpeed"/>
     /// </summary>
     public float MaxTurnModifier {
         get { return maxTurnModifier; }
@@ -296,7 +295,7 @@ public class cscr_MovingGridObject : MonoBehaviour {
             _transform.position += movementDelta;
 
         // Reports the yaw actually turned this frame, overriding the allowance set above.
-        RotationDelta = orientationEulerAngles.y - currentRotation.y;
+        RotationDelta = Mathf.DeltaAngle(currentRotation.y, orientationEulerAngles.y);
     }
 
     /// <summary>
@@ -315,7 +314,8 @@ public class cscr_MovingGridObject : MonoBehaviour {
             wp_waypoint.Disable();
 
         if (clearPath)
-            destinations = new Vector3[0];
+            lock (pathLock)
+                destinations = new Vector3[0];
     }
 
     /// <summary>
@@ -332,7 +332,8 @@ public class cscr_MovingGridObject : MonoBehaviour {
 
         hasArrived = false;
 
-        this.destinations = destinations;
+        lock (pathLock)
+            this.destinations = destinations;
 
         if (wp_waypoint != null) {
             wp_waypoint.Enable(destinations[destinations.Length - 1]);

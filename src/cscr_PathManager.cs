@@ -93,7 +93,9 @@ public sealed class cscr_PathManager : MonoBehaviour {
     {
         while (cscr_Mission.CurrentMission == null) yield return null;
 
-        // The water border cells become blocked rows and columns each time ClearGrid runs.
+        // The water border cells become blocked rows and columns each time ClearGrid runs; they are
+        // taken against the grid's own position, which Update may not have read yet.
+        worldPosition = _transform.position;
         corners[0] = WorldToGrid(cscr_Util.waterBorders[0]);
         corners[1] = WorldToGrid(cscr_Util.waterBorders[1]);
 
@@ -162,25 +164,27 @@ public sealed class cscr_PathManager : MonoBehaviour {
             PlaceOnGrid(cscr_ObjectCache.Instance.roc_obstacles[i].GridObject);
 
 
-        // Wrecks add weight without blocking: the centre gets +5 and neighbours get +4 of the
-        // centre's old value, capped at 255.
+        // Wrecks add weight without blocking: the centre gets +5 and neighbours are raised to at
+        // least the centre's old value +4, capped at 255; a wreck off the grid adds nothing.
         for (int i = 0; i < cscr_ObjectCache.Instance.roc_wrecks.Count; i++) {
             TwoDimensionalIndex pos = WorldToGrid(cscr_ObjectCache.Instance.roc_wrecks[i].WorldPosition);
+            if (!IsInsideGrid(pos))
+                continue;
 
             byte val = grid_pirates[pos[0], pos[1]];
             grid_pirates[pos[0], pos[1]] = (byte)Mathf.Min(255, val + 5);
 
             byte val2 = (byte) Mathf.Min(255, val + 4);
-            // The neighbour writes are not bounds-checked, so a wreck on the grid edge throws and
-            // ends the thread.
-            grid_pirates[pos[0] - 1, pos[1] - 1] = val2;
-            grid_pirates[pos[0] - 1, pos[1] + 0] = val2;
-            grid_pirates[pos[0] - 1, pos[1] + 1] = val2;
-            grid_pirates[pos[0] + 0, pos[1] - 1] = val2;
-            grid_pirates[pos[0] + 0, pos[1] + 1] = val2;
-            grid_pirates[pos[0] + 1, pos[1] - 1] = val2;
-            grid_pirates[pos[0] + 1, pos[1] + 0] = val2;
-            grid_pirates[pos[0] + 1, pos[1] + 1] = val2;
+            // Neighbours off the grid are skipped, and a higher neighbour (a blocked 255) keeps its
+            // value.
+            RaiseWeight(pos[0] - 1, pos[1] - 1, val2);
+            RaiseWeight(pos[0] - 1, pos[1] + 0, val2);
+            RaiseWeight(pos[0] - 1, pos[1] + 1, val2);
+            RaiseWeight(pos[0] + 0, pos[1] - 1, val2);
+            RaiseWeight(pos[0] + 0, pos[1] + 1, val2);
+            RaiseWeight(pos[0] + 1, pos[1] - 1, val2);
+            RaiseWeight(pos[0] + 1, pos[1] + 0, val2);
+            RaiseWeight(pos[0] + 1, pos[1] + 1, val2);
         }
 
         // Replanning runs after all grids are filled, so routes see this pass's occupancy.
@@ -209,6 +213,11 @@ public sealed class cscr_PathManager : MonoBehaviour {
         }
     }
     
+    void RaiseWeight(int x, int y, byte val) {
+        if (IsInsideGrid(new TwoDimensionalIndex(x, y)))
+            grid_pirates[x, y] = (byte)Mathf.Max(grid_pirates[x, y], val);
+    }
+
     void PlaceOnGrid(cscr_GridObject agent) {
         int maximum = Mathf.CeilToInt(Mathf.Max(agent.flt_gridX, agent.flt_gridY));
 

@@ -1,5 +1,9 @@
+using System;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class GridTests
 {
@@ -61,5 +65,36 @@ public class GridTests
         Vector3 point = footprint.GetClosestPointToThis(Cell(fromX, fromY), margin, pm.grid_pirates);
 
         Assert.True(new TwoDimensionalIndex(x, y) == pm.WorldToGrid(point));
+    }
+
+    [Fact]
+    public void WrecksWeighFreeCellsKeepBlockedOnesAndOneOnTheEdgeStopsNoPass()
+    {
+        Engine.Reset();
+        string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+        Environment.SetEnvironmentVariable("GAME_STEAM_DIR", null);
+        Host.Program.Setup();
+        Engine.LoadLevel("Level_" + Host.MissionScenes.PresetFleetLevel);
+        Host.Program.Frames(0.1f);
+        Host.Program.Execute("click EnterButton");
+        Host.Program.Frames(1f);
+        cscr_PathManager pm = cscr_PathManager.Instance;
+        // The first free cell beside a ship's blocked centre, and the last column of the grid.
+        TwoDimensionalIndex free = pm.WorldToGrid(cscr_Armory.Instance.ChosenUnits[0].transform.position);
+        while (pm.grid_pirates[free[0], free[1]] == 255) free[0]++;
+        cscr_Wreck prefab = ((cscr_Wave)Object.FindObjectOfType(typeof(cscr_Wave))).units[0].wrk_wreck;
+        cscr_Wreck[] wrecks = new[] { pm.GridToWorld(pm.grid_pirates.GetLength(0) - 1, 64), pm.GridToWorld(free) }
+            .Select(p => (cscr_Wreck)Object.Instantiate(prefab, p, Quaternion.identity)).ToArray();
+        foreach (cscr_Wreck wreck in wrecks) wreck.DeployCastaway(null, false);
+        Host.Program.Frames(1f);
+        Assert.Equal(255, pm.grid_pirates[free[0] - 1, free[1]]);
+        Assert.Equal(5, pm.grid_pirates[free[0] + 1, free[1]]);
+
+        // Gone, the wrecks leave no weight after the next pass.
+        foreach (cscr_Wreck wreck in wrecks) Object.Destroy(wreck.gameObject);
+        Host.Program.Frames(1f);
+        Assert.Equal(1, pm.grid_pirates[free[0] + 1, free[1]]);
     }
 }
