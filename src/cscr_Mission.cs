@@ -307,22 +307,24 @@ public sealed class cscr_Mission : MonoBehaviour {
         {
             // Win and loss are checked only before and during the waves. Once VICTORIOUS or
             // DEFEATED is set, the checks stop, so the end screen is started only once through
-            // this path.
+            // this path; a loss found in this frame skips the victory check.
             case MissionState.BEFORE_FIRST_WAVE:
             case MissionState.PLAYING:
                 DefeatedCheck();
-                VictoryCheck();
+                if (missionState != MissionState.DEFEATED)
+                    VictoryCheck();
                 break;
 
             default:
                 if (!bool_civExplosion)
                     break;
                 flt_civUnitExplosionTime += Time.deltaTime;
-                // Keeps starting a new end-screen coroutine on every frame after 5 seconds. Each
-                // coroutine does nothing unless the state is VICTORIOUS or DEFEATED.
+                // Starts the end-screen coroutine once, 5 seconds in. It does nothing unless the
+                // state is VICTORIOUS or DEFEATED.
                 if (flt_civUnitExplosionTime >= 5f)
                 {
                     StartCoroutine(ShowEndScreen(reason: "You destroyed the target."));
+                    bool_civExplosion = false;
                 }
                 break;
         }
@@ -473,6 +475,10 @@ public sealed class cscr_Mission : MonoBehaviour {
 
         //all waves before this are not important but need to be accounted for (else next wave would spawn immediately)
         currentTime = wave_waves[int_currentWave].startTimeInSec;
+
+        bool_justspawned = true;
+        CancelInvoke("SpawnedRecently");
+        Invoke("SpawnedRecently", 5f);
 
         //set next wave
         int_currentWave++;

@@ -269,6 +269,7 @@ public class MissionTests
     [InlineData(8, "rescue", "")]
     [InlineData(9, "board 8", "The target was fully captured by pirates.")]
     [InlineData(9, "leader", "")]
+    [InlineData(9, "board 8 leader", "The target was fully captured by pirates.")]
     [InlineData(10, "route", "The pirates escaped.")]
     public void EachWinAndLoseConditionEndsTheMission(int level, string action, string reason)
     {
@@ -279,6 +280,8 @@ public class MissionTests
         {
             case "board":
                 for (int i = 0; i < int.Parse(words[1]); i++) Objective.AddPirate();
+                // The leader captured in the same frame does not turn the loss into a win.
+                if (words.Length > 2) Mission.HasCapturedPirateLeader = true;
                 break;
             case "route":
                 Objective.GridObject.Mover.Stop(true);
@@ -310,6 +313,22 @@ public class MissionTests
         cscr_EndScreen end = Find<cscr_EndScreen>();
         Assert.True((won ? end.xbox_winningscreen : end.xbox_losingscreen).gameObject.activeSelf);
         Assert.Equal(reason, won ? "" : end.xlbl_loseReason.Text);
+    }
+
+    [Fact]
+    public void ADestroyedObjectiveShowsTheLossOnce()
+    {
+        Open(2, deploy: true);
+        Run(StartClick, NextWave, "wait 1");
+        Mission.MissionEnded(Objective);
+        Run("wait 8");
+        cscr_EndScreen end = Find<cscr_EndScreen>();
+        Assert.Equal("You destroyed the target.", end.xlbl_loseReason.Text);
+        // No other end screen waits behind this one.
+        end.HideAllSubScreens();
+        cscr_Util.Resume();
+        Run("wait 3");
+        Assert.False(end.xbox_losingscreen.gameObject.activeSelf);
     }
 
     [Theory]
