@@ -15,8 +15,8 @@ public static class cscr_SaveManager
     {
         cs_AchievementManager.Instance.init();
 
-        // Load can return null, which would make the next line throw.
-        saveGameData = cs_LocalSave.Load();
+        // Load returns null when the save cannot be read or written; the data held so far is kept.
+        saveGameData = cs_LocalSave.Load() ?? saveGameData;
         SyncMaxLevel(saveGameData.LastLevel);
 
         //Ensures Achievements that are not in save are updated

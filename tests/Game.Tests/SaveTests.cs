@@ -40,6 +40,11 @@ public class SaveTests
         // The cloud copy was written over the local file.
         Environment.SetEnvironmentVariable("GAME_STEAM_DIR", null);
         Assert.Equal(5, cs_LocalSave.Load().LastLevel);
+
+        // A damaged file leaves the progress held so far.
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "localGOASave.dat"), "damaged");
+        cscr_SaveManager.Init();
+        Assert.Equal(5, cscr_SaveManager.GetLastLevel());
     }
 
     [Fact]
