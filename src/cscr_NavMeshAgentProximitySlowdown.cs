@@ -27,10 +27,10 @@ public sealed class cscr_NavMeshAgentProximitySlowdown : MonoBehaviour {
 
 		bool atEnd = cscr_Util.WithinRange(_transform.position.ToFlat2D(), nma_agent.destination.ToFlat2D(), flt_beginTargetProximity);
 
-		float distance = Vector3.Distance(_transform.position, nma_agent.destination);
+		float distance = Mathf.Max(Vector3.Distance(_transform.position, nma_agent.destination), flt_endTargetProximity);
 
 		// Linear loss between the two radii; with 50, 20 and 0.4, at 35 the speed factor is 1 -
-		// 15/30*0.4 = 0.8. Inside 20 the factor goes back to 1.
+		// 15/30*0.4 = 0.8. Inside 20 the factor stays at its lowest, 0.6.
 		float lossModifier = (distance >= flt_endTargetProximity && distance <= flt_beginTargetProximity) ? 1f - (flt_beginTargetProximity - distance) / (flt_beginTargetProximity - flt_endTargetProximity) * flt_proximitySpeedLoss : 1f;
 		if (atEnd) {
 			nma_agent.speed = flt_nmaSpeed * lossModifier;

@@ -8,7 +8,7 @@ public class cscr_ObjectivepathRenderer : MonoBehaviour
         get;
         private set;
     }
-    int previousChilds = 0;
+    int previousChilds = -1;
 
     void Awake()
     {

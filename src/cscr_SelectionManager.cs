@@ -262,8 +262,8 @@ public sealed class cscr_SelectionManager : MonoBehaviour
 	// <param name="index">The ship index to select</param>
 	public void HotkeyForShip(int index)
 	{
-		cscr_PlayerUnit[] pus = FindObjectsOfType(typeof(cscr_PlayerUnit)) as cscr_PlayerUnit[];
-		// The order of the found units is not guaranteed to match the number shown to the player.
+		// The fleet in the armory's order, so key 1 always selects the first ship.
+		cscr_PlayerUnit[] pus = cscr_Armory.Instance.ChosenUnits;
 		if (index >= 0 && index < pus.Length)
 		{
 			this.SelectPlayer(pus[index]);

@@ -97,4 +97,15 @@ public class GridTests
         Host.Program.Frames(1f);
         Assert.Equal(1, pm.grid_pirates[free[0] + 1, free[1]]);
     }
+
+    [Fact]
+    public void AnAgentStaysAtItsSlowestInsideTheInnerRadius()
+    {
+        Engine.Reset();
+        NavMeshAgent agent = null;
+        Engine.Build(() => agent = new GameObject("Boat").AddComponent<cscr_NavMeshAgentProximitySlowdown>().GetComponent<NavMeshAgent>());
+        agent.destination = new Vector3(10, 0, 0);
+        Engine.Step(0.02f);
+        Assert.Equal(3.5f * 0.6f, agent.speed, 3);
+    }
 }
