@@ -244,17 +244,14 @@ public sealed class cscr_AIUnit : cscr_Unit
 				GridObject.Mover.Updated += ShouldUpdate;
 				break;
 			case EnemyState.Docked:
-				// A boat placed already docked claims its dock point at once and hands its whole
-				// pirate slot count to the target as pirates without skins.
+				// A boat placed already docked takes a target, which SetTarget skips for it, and
+				// claims its dock point at once; ActualDock hands its crew over to the target.
+				SetTargetOnce();
 				dockPoint = target.DockBoat(this);
-				Docked(true);
 				ActualDock();
-
-				for (int i = 0; i < pir_pirates.Length; i++)
-					target.AddPirate(null);
 				break;
 			default:
-				if (es_state == EnemyState.Idle && es_state == EnemyState.Hide)
+				if (es_state == EnemyState.Idle || es_state == EnemyState.Hide)
 					StopEngine(0f);
 				break;
 		}
@@ -331,7 +328,7 @@ public sealed class cscr_AIUnit : cscr_Unit
 
 		base.Update();
 
-		if (target && !target._transform.position.IsWithinLevel())
+		if (es_state == EnemyState.Attacking && target && !target._transform.position.IsWithinLevel())
 			SetTargetOnce();
 
 		UpdateHealthbar();
@@ -400,6 +397,7 @@ public sealed class cscr_AIUnit : cscr_Unit
 			ren_healthbar.gameObject.SetActive (false);
 			return;
 		}
+		ren_healthbar.gameObject.SetActive (true);
         ren_healthbar.enabled = true;
 		float healthPercentage = flt_currentHealth / flt_health;
 		Material healthbarMaterial = ren_healthbar.materials [1];

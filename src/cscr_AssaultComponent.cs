@@ -124,10 +124,15 @@ public class cscr_AssaultComponent : cscr_EquipmentComponent
             //play stage 2
             yield return StartCoroutine(DefaultPlayAnimation(2, false));
 
-            // The whole array is overwritten on each pass, so empty slots come back null and are
-            // skipped both here and in CapturePirate.
+            // Stops once the hold is full, as the large-ship loop does; empty slots are null and
+            // are skipped both here and in CapturePirate.
             for (int a = 0; a < arr_capturedPirates.Length; a++)
             {
+                if (int_currentPiratesAboard >= int_maxCaptives)
+                {
+                    break;
+                }
+
                 arr_capturedPirates[a] = SurrenderPirate(target);
 
                 var pirate = arr_capturedPirates[a];
@@ -289,8 +294,7 @@ public class cscr_AssaultComponent : cscr_EquipmentComponent
             foreach (var pir in arr_capturedPirates)
             {
 
-                // Civilian ships still give merit through CapturePirate, since the flag passed
-                // here is never read there.
+                // Pirates taken off a civilian ship give no merit.
                 CapturePirate(pir, !(target is cscr_CivilianUnit));
             }
 
@@ -420,8 +424,8 @@ public class cscr_AssaultComponent : cscr_EquipmentComponent
             return;
         }
 
-        // Merit is only added when an armory exists, but the pirate is still faded in.
-        if (cscr_Armory.Instance)
+        // Merit is only added when asked for and an armory exists, but the pirate is still faded in.
+        if (gainMerit && cscr_Armory.Instance)
         {
             cscr_Armory.Instance.Merit += pir.int_value;
         }

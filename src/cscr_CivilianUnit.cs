@@ -124,17 +124,15 @@ public sealed class cscr_CivilianUnit : cscr_Unit
     public override int RemainingPirates { get { return AmountPiratesSpawned; } }
     public bool ObjectiveComplete { get { return bool_objectiveComplete; } set { if (bool_objectiveComplete != value) { bool_objectiveComplete = value; } } }
 
-    private static Mesh rangeIndicatorMesh = null;
-    private static Material rangeIndicatorMaterial;
-    private static float rangeIndicatorAlpha;
+    private Mesh rangeIndicatorMesh = null;
+    private Material rangeIndicatorMaterial;
+    private float rangeIndicatorAlpha;
     
 	protected override void Awake()
     {
         base.Awake();
 
-        // Setting the count before AddPirate runs means AddPirate sees the spawn slots as taken
-        // and adds to the count again; the clamp caps the sum at int_maxPirates.
-        AmountPiratesSpawned = int_amountPiratesOnBoard;
+        // AddPirate counts each pirate and seats its model while spawn slots remain.
         for (int i = 0; i < int_amountPiratesOnBoard; i++)
         {
             AddPirate(null);
@@ -160,8 +158,8 @@ public sealed class cscr_CivilianUnit : cscr_Unit
         c_state = Civ_State.Default;
         cscr_ObjectCache.Instance.RegisterCivilianUnit(this);
         
-        // The indicator mesh and material are static and shared by all civilian units, so a new
-        // unit drops any mesh left by an earlier one before Start builds its own.
+        // Each unit owns its indicator mesh and material, which Start builds; a unit holds none
+        // before that.
         if (rangeIndicatorMesh != null)
         {
             UnityEngine.Object.Destroy(rangeIndicatorMesh);
@@ -223,10 +221,10 @@ public sealed class cscr_CivilianUnit : cscr_Unit
             }
 
             if (GridObject.HasMover)
+            {
                 SetPathTo(arr_objectivePathNodes);
-            // This subscribes even when there is no mover, so a path without a mover would throw
-            // here.
-            GridObject.Mover.Arrived += OnArrive;
+                GridObject.Mover.Arrived += OnArrive;
+            }
         }
         // The +1 leaves the base model as stage 0, so n models split the capture range into n+1
         // equal bands.
@@ -302,6 +300,7 @@ public sealed class cscr_CivilianUnit : cscr_Unit
     {
         Destroy(rangeIndicatorMesh);
         rangeIndicatorMesh = null;
+        Destroy(rangeIndicatorMaterial);
 
         cscr_ObjectCache.Instance.UnregisterCivilianUnit(this);
     }
@@ -579,13 +578,18 @@ public sealed class cscr_CivilianUnit : cscr_Unit
         }
         else                        // decrease
         {
-            // Going down removes the children above the new stage, but it does not rebuild the
-            // lower stage model.
+            // Going down removes the children above the new stage, then rebuilds the lower stage
+            // model, which going up removed.
             for (int i = stageNo + 1; i <= int_currentStageNumber; i++)
             {
                 var oldStage = _transform.FindChild("stage" + i);
                 if (oldStage)
                     Destroy(oldStage.gameObject);
+            }
+            if (stageNo > 0 && stageNo < int_currentStageNumber)
+            {
+                int_currentStageNumber = stageNo - 1;
+                LoadStage(stageNo);
             }
         }
         
@@ -833,8 +837,7 @@ public sealed class cscr_CivilianUnit : cscr_Unit
             bool_isHonking = true;
             cscr_AudioManager.Instance.Play(ac_horn, _transform, true, 0.5f*cscr_OptionsStatic.flt_SFXVolume, true);
 
-            // The wait is fixed at 10 seconds and flt_honkInterval is not read.
-            yield return new WaitForSeconds(10);
+            yield return new WaitForSeconds(flt_honkInterval);
             bool_isHonking = false;
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -195,6 +196,34 @@ public class EquipmentTests
         Assert.True(Until(() => { wrecks = Math.Max(wrecks, cscr_ObjectCache.Instance.roc_wrecks.Count); return Mission.MissionState == MissionState.VICTORIOUS; }, 200));
         if (level == 8)
             Assert.True(wrecks > 0);
+    }
+
+    sealed class Hold : IAssaulter
+    {
+        public AssaultType Type { get { return AssaultType.Helicopter; } }
+        public IEnumerator TakePirates(cscr_Pirate[] pirates) { yield break; }
+    }
+
+    [Fact]
+    public void ASmallShipAssaultTakesNoMoreCaptivesThanTheHoldHasRoomFor()
+    {
+        Open(11, 0, 0, 1, 1);
+        Run("click NextWave", "wait 1");
+        cscr_AIUnit boat = Pirates.First();
+        cscr_AssaultComponent assault = null;
+        Engine.Build(() =>
+        {
+            assault = new GameObject("Assault").AddComponent<cscr_AssaultComponent>();
+            assault.animations = new Animation[0];
+            assault.trf_pt2_LiftedPiratesSmall = new Transform[0];
+        });
+        assault.ias_assaulter = new Hold();
+        // Two of its three places are taken.
+        assault.int_currentPiratesAboard = 2;
+        assault.StartCoroutine(assault.AssaultSmallShip(boat));
+        Run("wait 3");
+        Assert.Equal(3, assault.int_currentPiratesAboard);
+        Assert.Equal(2, boat.RemainingPirates);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -252,6 +253,85 @@ public class MissionTests
         Run("wait 20");
         Assert.True(Objective.RemainingPirates >= 3);
         Assert.True(Objective.CaptureValue > 0);
+    }
+
+    /// <summary>A second civilian ship at anchor: it has the objective's path but no mover.</summary>
+    static cscr_CivilianUnit Moored(LoseCondition lose)
+    {
+        cscr_CivilianUnit ship = null;
+        Engine.Build(() =>
+        {
+            ship = new GameObject("Moored Ship").AddComponent<cscr_CivilianUnit>();
+            ship.transform.position = new Vector3(60, 0, 40);
+            ship.loseCondition = lose;
+            ship.DetectionRadius = new cscr_GridObjectRadius(6);
+            ship.gobj_objectivePath = Objective.gobj_objectivePath;
+            ship.gobj_dockPoints = new GameObject[0];
+            ship.trf_pirateSpawns = new Transform[0];
+            ship.pir_pirates = new cscr_Pirate[0];
+            ship.stagesOfTarget = new GameObject[0];
+        });
+        return ship;
+    }
+
+    static Mesh Indicator(cscr_CivilianUnit ship)
+    {
+        return (Mesh)typeof(cscr_CivilianUnit).GetField("rangeIndicatorMesh", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(ship);
+    }
+
+    [Fact]
+    public void PiratesAboardAtTheStartAreSeatedOnceAndTheStageModelFollowsTheirCount()
+    {
+        // Level 4's objective starts with four pirates aboard.
+        Open(4, deploy: true);
+        Assert.Equal(4, Objective.RemainingPirates);
+        Assert.Equal(4, Objective.InstancedPirates.Count);
+        Run(StartClick, NextWave, "wait 1");
+        Objective.AddPirate();
+        Objective.AddPirate();
+        Run("wait 0.1");
+        Assert.True(Objective.transform.Find("stage2") != null);
+        // Down one stage: the lower model comes back.
+        Objective.GetPirate(false);
+        Run("wait 0.1");
+        Assert.True(Objective.transform.Find("stage2") == null);
+        Assert.True(Objective.transform.Find("stage1") != null);
+    }
+
+    [Fact]
+    public void EachInRangeShipKeepsItsOwnRangeIndicatorAShipWithAPathButNoMoverToo()
+    {
+        Open(5, deploy: true);
+        Run(StartClick, NextWave, "wait 1");
+        Mesh own = Indicator(Objective);
+        Assert.True(own != null);
+        cscr_CivilianUnit moored = Moored(LoseCondition.InRange);
+        Run("wait 0.5");
+        Assert.True(Indicator(moored) != null);
+        Assert.Same(own, Indicator(Objective));
+        Object.Destroy(moored.gameObject);
+        Run("wait 0.1");
+        Assert.True(Indicator(Objective) == own && own != null);
+    }
+
+    [Fact]
+    public void ABoatPlacedDockedHandsItsCrewToTheObjectiveOnceAndARetreatingBoatKeepsRetreating()
+    {
+        Open(2, deploy: true);
+        Run(StartClick, NextWave, "wait 1");
+        cscr_AIUnit docked = Mission.wave_waves[1].units[0];
+        docked.es_state = EnemyState.Docked;
+        Run(NextWave, "wait 1");
+        Assert.Equal(EnemyState.Docked, docked.es_state);
+        Assert.Equal(3, Objective.RemainingPirates);
+
+        // Its target leaves the level while another objective is in it.
+        cscr_AIUnit boat = Mission.wave_waves[0].units[0];
+        Mission.arr_objectives = new[] { Objective, Moored(LoseCondition.Captured) };
+        boat.Retreat();
+        Objective.transform.position = new Vector3(1000, 0, 1000);
+        Run("wait 0.5");
+        Assert.Equal(EnemyState.Retreating, boat.es_state);
     }
 
     [Theory]
