@@ -144,6 +144,11 @@ public sealed class cscr_Addon_Radar : cscr_Addon {
     private void OnDestroy()
     {
         cscr_ObjectCache.Instance.UnregisterRadar(this);
+        // The level border cubes are scene objects of their own, so they go with the radar.
+        Destroy(levelBorderNorth);
+        Destroy(levelBorderSouth);
+        Destroy(levelBorderEast);
+        Destroy(levelBorderWest);
     }
 
     protected override void Update () {

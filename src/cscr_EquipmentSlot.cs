@@ -47,6 +47,9 @@ public class cscr_EquipmentSlot : MonoBehaviour
 
     bool previewing = false;
 
+    // The hologram's materials, one per mesh of preview_equipment, made when its preview starts.
+    Material[] previewMaterials = new Material[0];
+
     /// <summary>
     /// Attaches new equipment. I'll put this to install/upgrade if yu want to have it in menu or interface
     /// </summary>
@@ -56,12 +59,8 @@ public class cscr_EquipmentSlot : MonoBehaviour
     /// <returns> returns the equipment that wes uninstalled </returns>
     public virtual cscr_Equipment SetEquipment(cscr_Equipment equipment, cscr_PlayerUnit unit, bool fromUpgrade)
     {
-        // An occupied slot is never replaced: the current equipment is returned and nothing is
-        // installed, so callers must call RemoveEquipment first.
-        if (eqt_equipment != null)
-        {
-            return eqt_equipment;
-        }
+        // Equipment already in the slot is uninstalled first and returned; RemoveEquipment cleans up
+        // turrets only, so a returned add-on is the caller's to deal with.
         var old = RemoveEquipment(fromUpgrade);
         if (equipment != null)
         {
@@ -106,15 +105,24 @@ public class cscr_EquipmentSlot : MonoBehaviour
             var preview = transform.localToWorldMatrix;
             //draw hologram
             var renderers = equipment.trf_modelContainer.GetComponentsInChildren<MeshFilter>(true);
+            if (preview_equipment != equipment)
+            {
+                foreach (var old in previewMaterials) Destroy(old);
+                previewMaterials = new Material[renderers.Length];
+            }
             for (int q = 0; q < renderers.Length; ++q)
             {
                 if (!renderers[q]) continue;
                 if (!renderers[q].sharedMesh) continue;
-                // A new material is made for each mesh on every call.
-                var material = new Material(TransparentShader);
-                material.SetFloat("_Opacity", 0.8f);
-                material.color = renderers[q].GetComponent<Renderer>().sharedMaterial.color;
-                material.mainTexture = renderers[q].GetComponent<Renderer>().sharedMaterial.mainTexture;
+                // Each mesh's material is made on the preview's first call and reused after.
+                var material = previewMaterials[q];
+                if (!material)
+                {
+                    material = previewMaterials[q] = new Material(TransparentShader);
+                    material.SetFloat("_Opacity", 0.8f);
+                    material.color = renderers[q].GetComponent<Renderer>().sharedMaterial.color;
+                    material.mainTexture = renderers[q].GetComponent<Renderer>().sharedMaterial.mainTexture;
+                }
 
                 Graphics.DrawMesh(renderers[q].sharedMesh, preview * renderers[q].transform.localToWorldMatrix, material, equipment.gameObject.layer);
             }

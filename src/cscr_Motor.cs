@@ -46,8 +46,8 @@ public class cscr_Motor:MonoBehaviour {
   public IEnumerator Stop()
   {
     flt_timer                =0;
-    // Eases down from the full top speed, not from the current speed.
-    vct3_from                =vct3_maxAngularVelocity;
+    // Eases down from the current speed, which is below the top speed while still spinning up.
+    vct3_from                =vct3_angularVelocity;
     vct3_to                  =Vector3.zero;
 
     yield return new WaitForSeconds(flt_accelerationTime);

@@ -182,7 +182,7 @@ public sealed class cscr_PlayerUnit : cscr_Unit {
 		foreach (cscr_Addon addon in ad_addons) {
 			// Counts only add-ons named "RubberBoat", so number is an index among rubber boats,
 			// not among all add-ons.
-			if (addon.str_equipmentName == "RubberBoat") {
+			if (addon && addon.str_equipmentName == "RubberBoat") {
 				if (i == number) {
 					return (cscr_Addon_Boats)addon;
 				}
@@ -210,7 +210,7 @@ public sealed class cscr_PlayerUnit : cscr_Unit {
 
 	public GameObject GetGobjByScript(string script) {
 		foreach (cscr_Addon addon in ad_addons) {
-			if (addon.gameObject.GetComponent(script) != null) {
+			if (addon && addon.gameObject.GetComponent(script) != null) {
 				return addon.gameObject;
 			}	
 		}

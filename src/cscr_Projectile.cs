@@ -78,16 +78,16 @@ public class cscr_Projectile : MonoBehaviour
 	private void OnDestroy()
 	{
 		if (dtn_muzzleFlashInstance)
-			Destroy(dtn_muzzleFlashInstance);
+			Destroy(dtn_muzzleFlashInstance.gameObject);
 
 		if (dtn_hitExplosionInstance)
-			Destroy(dtn_hitExplosionInstance);
+			Destroy(dtn_hitExplosionInstance.gameObject);
 
 		if (ps_hitExplosionInstance)
-			Destroy(ps_hitExplosionInstance);
+			Destroy(ps_hitExplosionInstance.gameObject);
 
 		if (ps_hitExplosionInstanceCached)
-			Destroy(ps_hitExplosionInstanceCached);
+			Destroy(ps_hitExplosionInstanceCached.gameObject);
 	}
 
 	

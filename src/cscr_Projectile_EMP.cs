@@ -45,15 +45,16 @@ public class cscr_Projectile_EMP : cscr_Projectile
 			flt_timeToNextExplosion -= Time.deltaTime;
 			if(flt_timeToNextExplosion <= 0)
 			{
-				flt_timeToNextExplosion += flt_rechargeTime;
 				bool_recharging = false;
 			}
 		}
 
-		// The first frame spawns a blast at once, because bool_recharging starts false.
+		// The first frame spawns a blast at once, because bool_recharging starts false; each blast
+		// starts the wait for the next one.
 		if(!bool_recharging)
 		{
 			bool_recharging = true;
+			flt_timeToNextExplosion += flt_rechargeTime;
 			if(dtn_travelExplosion)
 			{
 				Detonator travelExplosion = Instantiate(dtn_travelExplosion) as Detonator;

@@ -12,8 +12,8 @@ public class cscr_RangeIndicator : MonoBehaviour {
 	
 #region LineProperties
 	/// <summary>
-	/// An inner ring is drawn only when the minimum range is above this, otherwise the arc closes
-	/// at the origin.
+	/// An arc gets an inner ring only when the minimum range is above this, otherwise it closes at
+	/// the origin; a full ring is the outer ring alone.
 	/// </summary>
 	private const float minr = 5f;
 	const float flt_abovewater = 0.15f;
@@ -202,7 +202,7 @@ public class cscr_RangeIndicator : MonoBehaviour {
 			linePoints = new Vector3[length];
 		
 		n-=mn;
-		if(equipment.flt_minRange > minr){
+		if(angleOfSight > 0 && equipment.flt_minRange > minr){
 			float q = p;
 			// Outer arc runs left to right leaving three slots at each end for the rounded
 			// corners.
@@ -437,7 +437,7 @@ public class cscr_RangeIndicator : MonoBehaviour {
 		Vector3[] linePoints = new Vector3[length];
 		
 		n-=mn;
-		if(flt_minRange > minr){
+		if(angleOfSight > 0 && flt_minRange > minr){
 			float q = p;
 			for(int i=2; i<k-2; i++){
 				SetLinePoint(ref linePoints, i, CalculateCirclePoint(p, flt_maxRange)) ;
@@ -526,8 +526,9 @@ public class cscr_RangeIndicator : MonoBehaviour {
 		// later calls reuse the mesh even with different ranges.
 		if(sriMesh == null || forceUpdate){
 			
-			sriMesh = new Mesh();
-			sriMat = new Material(Shader.Find("Particles/Alpha Blended"));
+			// A forced update refills the mesh made before and keeps its material, making no new ones.
+			if(!sriMesh) sriMesh = new Mesh();
+			if(!sriMat) sriMat = new Material(Shader.Find("Particles/Alpha Blended"));
 			sriMat.SetColor("_TintColor",new Color(1.0f, 1.0f, 1.0f, 0.0f));
 			Vector3[] linePoints = CalculateIndicatorStatic(angleOfSight, flt_minRange, flt_maxRange);
 			CreateLines(sriMesh, linePoints, lineSize);

@@ -308,15 +308,15 @@ public class cscr_Turret_Fire : cscr_Turret, IProjectilePool
 		// yaw.
 		targetX = 360 - _transform.rotation.eulerAngles.y + targetX;
 		float angle = Mathf.MoveTowardsAngle(currentRotation.z, targetX, BaseTurnSpeed * Time.deltaTime);
-		// Both angles are wrapped to 0..360 before the difference, so 359 and 1 give 358 and count
-		// as not aligned.
+		// Both angles are wrapped to 0..360; the difference is taken the short way round, so 359
+		// and 1 are 2 apart.
 		targetX = Mathf.Repeat(targetX, 360);
 		angle = Mathf.Repeat(angle, 360);
 		Quaternion rotation = Quaternion.AngleAxis(angle, Vector3.forward);
 		trf_base.localRotation = rotation;
 
 
-		float diffAbsX = Mathf.Abs(targetX - angle);
+		float diffAbsX = Mathf.Abs(Mathf.DeltaAngle(angle, targetX));
 		// The base counts as aligned within 1 degree, the head within 10.
 		bool isRotated =  diffAbsX < 1;
 		
@@ -335,7 +335,7 @@ public class cscr_Turret_Fire : cscr_Turret, IProjectilePool
 			rotation = Quaternion.AngleAxis(angle, Vector3.right);
 			trf_head.localRotation = rotation;
 
-			float diffAbsY = Mathf.Abs(targetX - angle);
+			float diffAbsY = Mathf.Abs(Mathf.DeltaAngle(angle, targetX));
 			isRotated = isRotated && diffAbsY < 10;
 		}
 

@@ -252,4 +252,63 @@ public class EquipmentTests
         Send(ship, objective.transform.position + new Vector3(-30, 0, -30));
         Assert.True(Until(() => objective.RemainingPirates == 0, 90));
     }
+
+    static T Template<T>(string name) where T : Component
+    {
+        return Engine.Prefab(() => new GameObject(name).AddComponent<T>().gameObject).GetComponent<T>();
+    }
+
+    [Fact]
+    public void AFullSlotTakesTheNewEquipmentAndReturnsTheOldOne()
+    {
+        Engine.Reset();
+        cscr_EquipmentSlot slot = null;
+        Engine.Build(() => slot = new GameObject("Slot").AddComponent<cscr_EquipmentSlot>());
+        Assert.Null(slot.SetEquipment(Template<cscr_Turret>("Gun"), null, false));
+        cscr_Equipment gun = slot.Equipment;
+        Assert.Same(gun, slot.SetEquipment(Template<cscr_Turret>("Laser"), null, false));
+        Assert.Equal("Laser(Clone)", slot.Equipment.name);
+        Engine.Step(0.02f);
+        Assert.False(gun);
+    }
+
+    [Fact]
+    public void AnEmpPulseBlastsOnItsFirstFrameAndThenOncePerRechargeTime()
+    {
+        Engine.Reset();
+        cscr_Flags.Paused = false;
+        Engine.Build(() => new GameObject("Pulse").AddComponent<cscr_Projectile_EMP>().dtn_travelExplosion = Template<Detonator>("Heatwave"));
+        Func<int> blasts = () => Object.FindObjectsOfType<Detonator>().Length;
+        Host.Program.Frames(0.4f);
+        Assert.Equal(1, blasts());
+        Host.Program.Frames(0.2f);
+        Assert.Equal(2, blasts());
+    }
+
+    [Fact]
+    public void ARotorStoppedWhileSpinningUpSlowsDownFromItsSpeed()
+    {
+        Engine.Reset();
+        cscr_Flags.Paused = false;
+        cscr_Motor rotor = null;
+        Engine.Build(() => rotor = new GameObject("Rotor").AddComponent<cscr_Motor>());
+        rotor.vct3_maxAngularVelocity = new Vector3(0, 360, 0);
+        rotor.StartIt();
+        Host.Program.Frames(0.5f);
+        float before = rotor.transform.eulerAngles.y;
+        Host.Program.Frames(0.02f);
+        float spinning = rotor.transform.eulerAngles.y - before;
+        rotor.StartCoroutine(rotor.Stop());
+        before = rotor.transform.eulerAngles.y;
+        Host.Program.Frames(0.02f);
+        Assert.InRange(rotor.transform.eulerAngles.y - before, 0, spinning);
+    }
+
+    // Without an angle of sight the ring is whole, at the maximum range, whatever the minimum range.
+    [Fact]
+    public void AFullRangeRingWithAMinimumRangeIsOneCircleAtTheMaximumRange()
+    {
+        Vector3[] ring = cscr_RangeIndicator.CalculateIndicatorStatic(0, 10, 50);
+        Assert.All(ring.Skip(1).Take(ring.Length - 2), point => Assert.InRange(new Vector2(point.x, point.z).magnitude, 49.9f, 50.1f));
+    }
 }
