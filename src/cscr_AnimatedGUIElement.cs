@@ -47,7 +47,7 @@ public class cscr_AnimatedGUIElement
                     }
                 }
 
-                animationTimer.StartTimer(frames[currentFrame].FrameTime - (animationTimer.Time - (animationTimer.Time * frameGain)));
+                animationTimer.StartTimer(frames[currentFrame].FrameTime - (animationTimer.Time - (animationTimer.TotalTime * frameGain)));
             }
 
             return frames[currentFrame];
@@ -85,6 +85,14 @@ public class cscr_AnimatedGUIElement
         // The frame index is kept. BeginAnimation then starts the current frame from zero.
         animationTimer.IsRunning = false;
     }
+
+    /// <summary>
+    /// Removes the timer from the shared Timers object, which outlives the element's owner.
+    /// </summary>
+    public void ReleaseAnimation()
+    {
+        Object.Destroy(animationTimer);
+    }
 }
 
 /// <summary>
@@ -116,7 +124,7 @@ public sealed class cscr_AnimatedPingPongGUIElement : cscr_AnimatedGUIElement
                     else if (loop)
                     {
                         isGoingBack = false;
-                        currentFrame--;
+                        currentFrame = Mathf.Max(currentFrame - 1, 0);
                     }
                 }
                 else
@@ -128,7 +136,7 @@ public sealed class cscr_AnimatedPingPongGUIElement : cscr_AnimatedGUIElement
                     else if (loop)
                     {
                         isGoingBack = true;
-                        currentFrame++;
+                        currentFrame = Mathf.Min(currentFrame + 1, frames.Length - 1);
                     }
                 }
 

@@ -24,8 +24,8 @@ public class cscr_BusyTimer : MonoBehaviour
 
         while ((Time.time - startTime) < seconds)
         {
-            //If the game is paused and bool_playWhenPaused is set, hold the timer
-            if (cscr_Flags.Paused && bool_playWhenPaused)
+            //If the game is paused and bool_playWhenPaused is not set, hold the timer
+            if (cscr_Flags.Paused && !bool_playWhenPaused)
             {
                 startTime += Time.deltaTime;
             }

@@ -26,6 +26,15 @@ public sealed class cscr_CursorManager : MonoBehaviour
         anim_cursorAnimation.BeginAnimation();
     }
 
+    private void OnDestroy()
+    {
+        // Null when Start never ran.
+        if (anim_cursorAnimation != null)
+        {
+            anim_cursorAnimation.ReleaseAnimation();
+        }
+    }
+
     /// <summary>
     /// The hardware cursor is only reset when the frame changes or the cross mode toggles, not
     /// every frame.

@@ -30,7 +30,7 @@ public sealed class cscr_PingPongTextureAnimator : cscr_TextureAnimator
                         else
                         {
                             isGoingBack = false;
-                            currentFrame--;
+                            currentFrame = Mathf.Max(currentFrame - 1, 0);
                         }
                     }
                     else
@@ -42,7 +42,7 @@ public sealed class cscr_PingPongTextureAnimator : cscr_TextureAnimator
                         else
                         {
                             isGoingBack = true;
-                            currentFrame++;
+                            currentFrame = Mathf.Min(currentFrame + 1, AnimationFrames.Length - 1);
                         }
                     }
 

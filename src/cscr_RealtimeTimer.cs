@@ -21,8 +21,8 @@ public sealed class cscr_RealtimeTimer : cscr_Timer
 
         if (!paused)
         {
-            // On resume the whole paused span is added at once, even when IsRunning is false.
-            UpdateTime();
+            // On resume a running timer adds the whole paused span at once.
+            if (IsRunning) UpdateTime();
         }
     }
 
@@ -38,6 +38,8 @@ public sealed class cscr_RealtimeTimer : cscr_Timer
                 UpdateTime();
                 lastFrameTime = UnityEngine.Time.realtimeSinceStartup;
             } else {
+                // Kept current, so a restart does not add the time spent stopped.
+                lastFrameTime = UnityEngine.Time.realtimeSinceStartup;
                 yield return null;
                 continue;
             }

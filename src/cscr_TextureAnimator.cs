@@ -6,7 +6,8 @@ using UnityEngine;
 public class cscr_TextureAnimator : MonoBehaviour
 {
     /// <summary>
-    /// Written only through currentFrame, so the material texture always matches the index.
+    /// Written only through currentFrame, so the material texture always matches the index once
+    /// FrameStep has wrapped or held an index past the last frame.
     /// </summary>
     private int _currentFrame;
     protected cscr_Timer animationTimer;
@@ -27,7 +28,7 @@ public class cscr_TextureAnimator : MonoBehaviour
         set
         {
             _currentFrame = value;
-            AnimatedMaterial.mainTexture = AnimationFrames[_currentFrame].Image;
+            if (_currentFrame < AnimationFrames.Length) AnimatedMaterial.mainTexture = AnimationFrames[_currentFrame].Image;
         }
     }
 
@@ -55,6 +56,12 @@ public class cscr_TextureAnimator : MonoBehaviour
 
         // Created in Awake because OnEnable, which starts FrameStep, runs before Start.
         animationTimer = cscr_Timer.CreateTimer("TextureAnimTimer", AnimationFrames[0].FrameTime, false, Realtime);
+    }
+
+    private void OnDestroy()
+    {
+        // The timer lives on the shared Timers object, which outlives this animator.
+        Destroy(animationTimer);
     }
 
     private void Start()
@@ -92,10 +99,12 @@ public class cscr_TextureAnimator : MonoBehaviour
                         {
                             currentFrame = AnimationFrames.Length - 1;
                             animationTimer.Reset();
+                            // The stopped timer is not restarted below.
+                            continue;
                         }
                     }
 
-                    animationTimer.StartTimer(AnimationFrames[currentFrame].FrameTime - (animationTimer.Time - (animationTimer.Time * frameGain)));
+                    animationTimer.StartTimer(AnimationFrames[currentFrame].FrameTime - (animationTimer.Time - (animationTimer.TotalTime * frameGain)));
                 }
             }
 

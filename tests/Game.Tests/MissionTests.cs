@@ -429,6 +429,8 @@ public class MissionTests
             for (int i = 0; i < 8; i++) Objective.AddPirate();
         Run("wait 6", "click " + button, "wait 1");
         Assert.Equal(scene, Application.loadedLevelName);
+        // Only the reloaded level's cursor keeps a timer.
+        Assert.Equal(scene == "Level_2" ? 1 : 0, Object.FindObjectsOfType<cscr_Timer>().Length);
         if (scene != "Level_2")
             return;
         Run("click EnterButton");
@@ -495,5 +497,71 @@ public class MissionTests
         if (night) Assert.True(RenderSettings.fog);
         Assert.Equal(mode != DayMode.LIGHT, Objective.transform.Find("Models/Lights/Lights Yellow").GetComponent<Light>().enabled);
         Assert.Equal(mode != DayMode.LIGHT, cscr_Armory.Instance.ChosenUnits[0].transform.Find("Models/Lights/Lights Yellow").GetComponent<Light>().enabled);
+    }
+
+    /// <summary>Brings the application back at its next Update, that frame's time having passed while it was away.</summary>
+    public class ApplicationResume : MonoBehaviour
+    {
+        void Update() { SendMessageUpwards("OnApplicationPause", false); Destroy(this); }
+    }
+
+    // The cursor's animation runs on a real-time timer and moves on only when its frame is read.
+    [Fact]
+    public void TheCursorAnimationCountsOnlyRunningTimeAndShortensTheFrameAfterAnOverrun()
+    {
+        Engine.Reset();
+        cscr_GUIAnimationFrame[] frames = Enumerable.Range(0, 4).Select(i => new cscr_GUIAnimationFrame(new Texture2D(), 0.1f)).ToArray();
+        var cursor = new cscr_AnimatedGUIElement(true, true, frames);
+        cscr_Timer timer = Find<cscr_RealtimeTimer>();
+        Engine.Step(1);
+        cursor.BeginAnimation();
+        Engine.Step(0.05f);
+        Assert.Same(frames[0], cursor.CurrentFrame);
+        // Two frame times and a half: the third frame shows for the half that is left.
+        Engine.Step(0.2f);
+        Assert.Same(frames[2], cursor.CurrentFrame);
+        Engine.Step(0.06f);
+        Assert.Same(frames[3], cursor.CurrentFrame);
+
+        cursor.StopAnimation();
+        float stoppedAt = timer.Time;
+        timer.gameObject.AddComponent<ApplicationResume>();
+        Engine.Step(3);
+        Assert.Equal(stoppedAt, timer.Time);
+    }
+
+    static cscr_TextureAnimator TextureAnimator(Texture2D[] images, bool loop)
+    {
+        var animator = new GameObject("Animated").AddComponent<cscr_TextureAnimator>();
+        animator.Loop = loop;
+        animator.AnimatedMaterial = new Material((Shader)null);
+        animator.AnimationFrames = images.Select(image => new cscr_AnimationFrame(image, 0.1f)).ToArray();
+        return animator;
+    }
+
+    [Fact]
+    public void TextureAnimationsSkipOverrunFramesThenWrapOrStopAndReleaseTheirTimers()
+    {
+        Engine.Reset();
+        Texture2D[] images = Enumerable.Range(0, 4).Select(i => new Texture2D { name = "Frame " + i }).ToArray();
+        cscr_TextureAnimator looping = null, once = null;
+        Engine.Build(() =>
+        {
+            looping = TextureAnimator(images, true);
+            once = TextureAnimator(images, false);
+        });
+        // 0.25 s in, frame 2 with half a frame time left; at 0.31 s, frame 3; at 0.41 s, past the last frame.
+        Engine.Step(0.02f);
+        Engine.Step(0.23f);
+        Engine.Step(0.06f);
+        Assert.Equal(new[] { "Frame 3", "Frame 3" }, new[] { looping.AnimatedMaterial.mainTexture.name, once.AnimatedMaterial.mainTexture.name });
+        Engine.Step(0.1f);
+        Assert.Equal(new[] { "Frame 0", "Frame 3" }, new[] { looping.AnimatedMaterial.mainTexture.name, once.AnimatedMaterial.mainTexture.name });
+        Assert.Equal(new[] { true, false }, Object.FindObjectsOfType<cscr_Timer>().Select(t => t.IsRunning));
+
+        Object.Destroy(looping.gameObject);
+        Object.Destroy(once.gameObject);
+        Engine.Step(0.02f);
+        Assert.Empty(Object.FindObjectsOfType<cscr_Timer>());
     }
 }
