@@ -477,7 +477,7 @@ public abstract class cscr_Helicopter : MonoBehaviour, IMover {
 
                 // Descent mirrors the climb: it damps toward an equally distant point above and
                 // moves down by that step.
-                var target = position.y + flt_targetAltitude;
+                var target = position.y + ( position.y - flt_targetAltitude );
                 
                 position.y -= Mathf.SmoothDamp( 
                     position.y, 
@@ -669,7 +669,7 @@ public abstract class cscr_Helicopter : MonoBehaviour, IMover {
         var euler = localRot.eulerAngles;
         
         while ( _transform.parent && target 
-            && ( localPosFlat != Vector2.zero || Mathf.Abs( ( euler = localRot.eulerAngles ).y ) > 0.1f ) 
+            && ( localPosFlat != Vector2.zero || Mathf.Abs( Mathf.DeltaAngle( ( euler = localRot.eulerAngles ).y, 0 ) ) > 0.1f ) 
         ) {
 
             _transform.localPosition = Vector2.MoveTowards( localPosFlat, Vector2.zero, Time.deltaTime * GridObject.Mover.MaxMoveSpeed )

@@ -64,7 +64,7 @@ public class cscr_Helicopter_Assault : cscr_Helicopter, IAssaulter {
         
         }
 
-        if ( !thp_helipad ) { 
+        while ( !thp_helipad ) { 
             
             yield return null;
         
@@ -490,7 +490,8 @@ public class cscr_Helicopter_Assault : cscr_Helicopter, IAssaulter {
     }
 
     /// <summary>
-    /// Releases the target only when this heli holds it, leaving other helis' claims alone.
+    /// Releases the target only when this heli holds it, leaving other helis' claims alone; a target
+    /// no heli boards yet was claimed at takeoff, so its targeting flag is released too.
     /// </summary>
     private void FreeTarget() {
 
@@ -498,6 +499,12 @@ public class cscr_Helicopter_Assault : cscr_Helicopter, IAssaulter {
 
             unitTarget.Heli_AssaultedBy = null;
 			unitTarget.AssaultTargeting = false;
+
+        }
+
+        else if ( unitTarget && !unitTarget.AssaultBoarding ) {
+
+            unitTarget.AssaultTargeting = false;
 
         }
 

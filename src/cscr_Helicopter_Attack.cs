@@ -119,7 +119,7 @@ public class cscr_Helicopter_Attack : cscr_Helicopter, IProjectilePool
 	    if (hpm_mode == HelicopterMode.Landed)
 			mtr_mainRotor.enabled = false;
 
-		if (!thp_helipad)
+		while (!thp_helipad)
 			yield return null;
 
 		while (true)

@@ -65,9 +65,10 @@ public class cscr_Helicopter_Rescue : cscr_Helicopter, IRescuer
             if (hpm_mode == HelicopterMode.Landed)
                 mtr_mainRotor.enabled = false;
 
-            if (!thp_helipad)
+            while (!thp_helipad)
                 yield return null;
 
+            FreeWreck();
             wreckTarget = null;
             if (hpm_mode != HelicopterMode.Landed)
                 GridObject.Mover.Stop();

@@ -76,7 +76,7 @@ public sealed class cscr_Rubberboat : MonoBehaviour, IAssaulter, IRescuer, IMove
 			// castaways.
 			if (wrk_target
 				&& wrk_target.RemainingCastaways > 0
-				&& !wrk_target.BeingTargeted
+				&& (!wrk_target.BeingTargeted || ReferenceEquals(wrk_target.TargetedBy, this))
 				&& cscr_Util.WithinRange(ab_dock._transform.position, wrk_target._transform.position, ab_dock.flt_minRange, ab_dock.flt_maxRange))
 				return true;
 
@@ -407,7 +407,7 @@ public sealed class cscr_Rubberboat : MonoBehaviour, IAssaulter, IRescuer, IMove
 				// Picks the boarding animation by side: 0 when the boat is on the ship's local
 				// negative-x side, otherwise 1. The parameters are reset afterwards so later
 				// assaults don't reuse them.
-				ascom_assault.int_animationIndex = ai_target._transform.InverseTransformDirection(_transform.position).x < 0 ? 0 : 1;
+				ascom_assault.int_animationIndex = ai_target._transform.InverseTransformPoint(_transform.position).x < 0 ? 0 : 1;
 				ascom_assault.trf_animationHandle = ai_target.trf_animationHandle;
 				yield return StartCoroutine(ascom_assault.AssaultLargeShip(ai_target));
 				ascom_assault.bool_fadeAnimations = false;
@@ -457,7 +457,7 @@ public sealed class cscr_Rubberboat : MonoBehaviour, IAssaulter, IRescuer, IMove
 		civ_target.RB_AssaultedBy = this;
 
 		ascom_assault.bool_fadeAnimations = true;
-		ascom_assault.int_animationIndex = civ_target._transform.InverseTransformDirection(_transform.position).x < 0 ? 0 : 1;
+		ascom_assault.int_animationIndex = civ_target._transform.InverseTransformPoint(_transform.position).x < 0 ? 0 : 1;
 		ascom_assault.trf_animationHandle = civ_target.trf_animationHandle;
 
 		yield return StartCoroutine(ascom_assault.AssaultLargeShip(target));
@@ -597,6 +597,9 @@ public sealed class cscr_Rubberboat : MonoBehaviour, IAssaulter, IRescuer, IMove
 			ai_target.RB_AssaultedBy = null;
 			ai_target.RubberboatTargeting = false;
 		}
+		// A target no boat boards yet was only claimed for the trip out, so that claim goes too.
+		else if (ai_target && !ai_target.RubberboatBoarding)
+			ai_target.RubberboatTargeting = false;
 	}
 	void FreeCivTarget()
 	{
@@ -605,6 +608,8 @@ public sealed class cscr_Rubberboat : MonoBehaviour, IAssaulter, IRescuer, IMove
 			civ_target.RB_AssaultedBy = null;
 			civ_target.RubberboatTargeting = false;
 		}
+		else if (civ_target && !civ_target.RubberboatBoarding)
+			civ_target.RubberboatTargeting = false;
 	}
 	public void FreeWreck()
 	{

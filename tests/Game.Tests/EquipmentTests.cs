@@ -311,4 +311,21 @@ public class EquipmentTests
         Vector3[] ring = cscr_RangeIndicator.CalculateIndicatorStatic(0, 10, 50);
         Assert.All(ring.Skip(1).Take(ring.Length - 2), point => Assert.InRange(new Vector2(point.x, point.z).magnitude, 49.9f, 50.1f));
     }
+
+    [Fact]
+    public void TheCraftThatLosesTheRaceForTheBoardedObjectiveLetsItGo()
+    {
+        cscr_PlayerUnit[] ships = Open(13, 0, 0, 1, 1);
+        cscr_CivilianUnit objective = Mission.arr_objectives[0];
+        Armory.Merit = 1000;
+        Buy(7, ships[0].transform.position);
+        Buy(7, ships[1].transform.position);
+        Buy(8, ships[2].transform.position);
+        foreach (cscr_PlayerUnit ship in ships)
+            Send(ship, Ambush + new Vector3(ship.transform.position.x / 4, 0, 0));
+        Assert.True(Until(() => objective.RemainingPirates == 0, 90));
+        // The boats and the assault helicopter all set out for it; the late ones drop their claim, so it
+        // is taken on again when pirates board it once more.
+        Assert.True(Until(() => !objective.AssaultTargeting && !objective.RubberboatTargeting, 30));
+    }
 }
