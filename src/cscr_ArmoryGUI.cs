@@ -104,6 +104,7 @@ public class cscr_ArmoryGUI : MonoBehaviour {
             for (int i = 0; i < int_chosenPlayerUnits.Length; i++) {
                 int_chosenPlayerUnits[i] = 0;
             }
+            int_turretPointsRemoved = 0;
         }
 
         int_turretPoints -= int_turretPointsRemoved;

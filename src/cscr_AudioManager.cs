@@ -21,7 +21,7 @@ public class cscr_AudioManager : MonoBehaviour
 
 	private static cscr_AudioManager manager;
 
-	private float targetVolume;
+	private readonly Dictionary<AudioSource, float> targetVolume = new Dictionary<AudioSource, float>();
 	private GameObject themesound;
 	public AudioClip mainSound;
 	public AudioClip briefingSound;
@@ -98,9 +98,8 @@ public class cscr_AudioManager : MonoBehaviour
 
 	public void Play(AudioClip clip, Transform emitter, bool threeDimensional, bool overwrite = true)
 	{
-		// The volume is already multiplied by the setting here and is multiplied again in the full
-		// overload, so this path scales twice.
-		Play(clip, emitter, threeDimensional, (1.0f * cscr_OptionsStatic.flt_SFXVolume), overwrite);
+		// Full volume; the full overload multiplies it by the setting.
+		Play(clip, emitter, threeDimensional, 1.0f, overwrite);
 	}
 
 	public void Play(AudioClip clip, Transform emitter, bool threeDimensional, float volume, bool overwrite = true)
@@ -139,6 +138,8 @@ public class cscr_AudioManager : MonoBehaviour
 		{
 			return;
 		}
+		// The requested volume is the base that a later setting change scales.
+		lst_AudioSources[audioSource] = volume;
 
 		if (!audioSource.enabled)
 		{
@@ -179,6 +180,7 @@ public class cscr_AudioManager : MonoBehaviour
 		aSource.volume = (volume * Mathf.Clamp(cscr_OptionsStatic.flt_SFXVolume,0.001f, 1.0f));
 		aSource.spatialBlend = 1.0f;
 		AddAudioSource(aSource);
+		lst_AudioSources[aSource] = volume;
 		aSource.Play();
 		// The temporary object lives exactly as long as the clip.
 		Destroy(go, clip.length);
@@ -204,9 +206,13 @@ public class cscr_AudioManager : MonoBehaviour
 
 	private IEnumerator FadeVolume(AudioSource source, float fadeTime, float volume)
 	{
-		// A single shared target; a newer fade on any source makes older fades stop at their next
-		// step.
-		targetVolume = volume;
+		// One target per source; a newer fade on the same source makes older fades stop at their
+		// next step. Destroyed sources are dropped first.
+		foreach (AudioSource @as in targetVolume.Keys.Where(s => s == null).ToList())
+		{
+			targetVolume.Remove(@as);
+		}
+		targetVolume[source] = volume;
 		yield return StartCoroutine(fade(source,fadeTime,volume));
 	}
 
@@ -227,7 +233,7 @@ public class cscr_AudioManager : MonoBehaviour
 				source.volume = tv;
 			}
 
-			if (source.volume == tv || targetVolume != tv)
+			if (source.volume == tv || targetVolume[source] != tv)
 			{
 				break;
 			}
@@ -239,7 +245,7 @@ public class cscr_AudioManager : MonoBehaviour
 		}
 
 		// Only a fade to silence that was not superseded stops the source and unregisters it.
-		if (source.volume == 0.0f && tv == targetVolume)
+		if (source.volume == 0.0f && tv == targetVolume[source])
 		{
 			source.Stop();
 			lst_AudioSources.Remove(source);
@@ -406,7 +412,7 @@ public class cscr_AudioManager : MonoBehaviour
 		{
 			AddBackgroundSource(themesound.GetComponent<AudioSource>());
 			// Play d theme sound!
-			if (themesound.GetComponent<AudioSource>().clip != clip)
+			if (themesound.GetComponent<AudioSource>().clip != clip || !themesound.GetComponent<AudioSource>().isPlaying)
 			{
 				themesound.GetComponent<AudioSource>().clip = clip;
 				themesound.GetComponent<AudioSource>().Play();

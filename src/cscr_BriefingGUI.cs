@@ -130,6 +130,8 @@ public class cscr_BriefingGUI : MonoBehaviour{
 	
 	public void Disable()
 	{
+		// Deactivating stops a running click sound coroutine before it clears its flag.
+		bool_buttonClicked = false;
 		gameObject.SetActive(false);
 	}
 	

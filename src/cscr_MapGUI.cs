@@ -91,10 +91,14 @@ public class cscr_MapGUI : MonoBehaviour {
 	
 	[ContextMenu("NewGame")]
 	public void NewGame() {
-		StartCoroutine(PlayButtonSound());
 		cscr_SaveManager.NewGame();
-		// Running Start again rebuilds the unlock state from the fresh save.
+		// The old highlight is undone first, as Start takes the current backgrounds as normal.
+		if(int_selectedlevel > 0)
+			xbutton_buttons[int_selectedlevel - 1].style.normal.background = t2d_normalImage[int_selectedlevel - 1];
+		// Running Start again rebuilds the unlock state from the fresh save; it runs before the
+		// click sound, whose flag would make it keep the old selection.
 		Start();
+		StartCoroutine(PlayButtonSound());
 	}
 	
 	public void EnterMission() {
@@ -105,13 +109,15 @@ public class cscr_MapGUI : MonoBehaviour {
 		if(bool_isEnteringMission) yield break;
 		if(bool_buttonClicked) yield break;
 		
-		// Set before the sound coroutine so a second click during the wait is ignored; it is never
-		// cleared, since the scene is replaced.
+		// Set before the sound coroutine so a second click during the wait is ignored; it is only
+		// cleared when nothing loads, since otherwise the scene is replaced.
 		bool_isEnteringMission = true;
 		yield return StartCoroutine(PlayButtonSound());
-		// With no selection (-1) nothing loads and the map stays blocked.
+		// With no selection (-1) nothing loads and the map takes a level choice again.
 		if(int_selectedlevel >= 0)
 			cscr_LoadingBar.LoadScene(str_levelPrefix + int_selectedlevel.ToString());
+		else
+			bool_isEnteringMission = false;
 	}
 	
 	private IEnumerator PlayButtonSound() {

@@ -42,8 +42,10 @@ public class cscr_OptionsScreen : MonoBehaviour {
 		
 		// Volumes follow the sliders live for preview; Cancel restores the slider values from
 		// cscr_Options.
-		cscr_AudioManager.Instance.BackgroundAudioVolume = xsl_background_volume.flt_Slider;
-		cscr_AudioManager.Instance.SFXAudioVolume = xsl_sfx_volume.flt_Slider;
+		if(cscr_AudioManager.Instance != null) {
+			cscr_AudioManager.Instance.BackgroundAudioVolume = xsl_background_volume.flt_Slider;
+			cscr_AudioManager.Instance.SFXAudioVolume = xsl_sfx_volume.flt_Slider;
+		}
 	}
 
 	private static Dictionary<string, int> fg;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -211,6 +212,52 @@ public class MenuTests
         Assert.True(Theme.volume < volume);
         Run("wait 0.2");
         Assert.Equal("Level_3", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void MapNewGameSelectsLevel1AndEnterWithNoSelectionLeavesTheMapUsable()
+    {
+        Engine.Reset(); Fresh();
+        cscr_SaveManager.SaveLevel(5, 4);
+        Open("Map");
+        // The click sound lasts 0.1 s, so its flag is set while NewGame runs.
+        FieldInfo length = typeof(AudioClip).GetField("m_Length", BindingFlags.NonPublic | BindingFlags.Instance);
+        length.SetValue(cscr_OptionsStatic.ac_button_menu, 0.1f);
+        try
+        {
+            cscr_MapGUI map = Find<cscr_MapGUI>();
+            map.NewGame();
+            Assert.Equal("Level 5", map.xbutton_buttons[4].style.normal.background.name);
+            Assert.Equal("Level 1 Highlight", map.xbutton_buttons[0].style.normal.background.name);
+            Run("wait 0.2", "click EnterMission", "wait 0.3");
+            Assert.Equal("Level_1", Application.loadedLevelName);
+
+            // After the last mission the last played index has no button, so nothing is selected.
+            Engine.Reset(); Fresh();
+            cscr_SaveManager.SaveLevel(20);
+            Open("Map");
+            Run("click EnterMission", "wait 0.2", "click Level 4", "click EnterMission", "wait 0.3");
+            Assert.Equal("Level_4", Application.loadedLevelName);
+        }
+        finally { length.SetValue(cscr_OptionsStatic.ac_button_menu, 0f); }
+    }
+
+    [Fact]
+    public void PlayScalesByTheEffectVolumeOnceAndAFadeOutEndsWhileOtherSoundsStart()
+    {
+        Engine.Reset(); Fresh(); Open("Map");
+        cscr_AudioManager audio = cscr_AudioManager.Instance;
+        audio.SFXAudioVolume = 0.5f;
+        AudioSource a = new GameObject("A").AddComponent<AudioSource>(), b = new GameObject("B").AddComponent<AudioSource>();
+        audio.Play(audio.mainSound, a.transform, false);
+        Assert.Equal(0.5f, a.volume);
+        audio.Play(audio.mainSound, a.transform, false, 1f, true, 1f);
+        audio.Stop(a.transform, 1f);
+        Run("wait 0.1");
+        audio.Play(audio.mainSound, b.transform, false, 1f, true, 1f);
+        Run("wait 1.5");
+        Assert.False(a.isPlaying);
+        Assert.True(b.isPlaying);
     }
 
     [Theory]

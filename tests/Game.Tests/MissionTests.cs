@@ -71,12 +71,31 @@ public class MissionTests
         Open(3);
         Run("click PostponeButton", "wait 1");
         Assert.Equal("Map", Application.loadedLevelName);
+
+        // With a click sound that lasts, Enter leaves the panel in the middle of it; shown again, its
+        // buttons still answer.
+        Open(3);
+        FieldInfo length = typeof(AudioClip).GetField("m_Length", BindingFlags.NonPublic | BindingFlags.Instance);
+        length.SetValue(cscr_OptionsStatic.ac_button_menu, 0.1f);
+        try
+        {
+            cscr_BriefingGUI briefing = Find<cscr_BriefingGUI>();
+            Run("click EnterButton");
+            briefing.Enable();
+            briefing.PostponeButton();
+            Run("wait 1");
+            Assert.Equal("Map", Application.loadedLevelName);
+        }
+        finally { length.SetValue(cscr_OptionsStatic.ac_button_menu, 0f); }
     }
 
     [Fact]
     public void ArmoryDeploysOnlyWhenAllPointsAreSpentAndAPresetFleetSkipsIt()
     {
         Open(2);
+        // A saved fleet that does not spend the budget exactly is dropped, its points too.
+        PlayerPrefs.SetInt(cscr_OptionsStatic.id_savedUnits, 1);
+        PlayerPrefs.SetString(cscr_OptionsStatic.key_savedUnits, "1,0,0,0");
         Run("click EnterButton", "click PlusButton 2", "click EnterButton");
         Assert.Equal("5 / 10", Find<cscr_ArmoryGUI>().xlabel_counter.Text);
         Assert.Empty(cscr_Armory.Instance.ChosenUnits);
@@ -433,6 +452,8 @@ public class MissionTests
         Assert.Equal(scene == "Level_2" ? 1 : 0, Object.FindObjectsOfType<cscr_Timer>().Length);
         if (scene != "Level_2")
             return;
+        // The briefing theme plays again after the loading fade.
+        Assert.True(GameObject.FindWithTag("ThemeSound").GetComponent<AudioSource>().isPlaying);
         Run("click EnterButton");
         Assert.Equal(new[] { "2", "2", "0", "0" }, Find<cscr_ArmoryGUI>().xlabel_unitcounters.Select(l => l.Text));
         Assert.Equal("10 / 10", Find<cscr_ArmoryGUI>().xlabel_counter.Text);
