@@ -717,7 +717,7 @@ public sealed class cscr_AIUnit : cscr_Unit
             cscr_AudioManager.Instance.Play(ac_happyPirate,
                 Camera.main.transform,
                 false,
-                0.0001f * cscr_OptionsStatic.flt_SFXVolume,
+                0.0001f,
                 false,
                 1.0f,
                 375.0f,

@@ -111,6 +111,6 @@ public class cscr_Addon_Propaganda : cscr_Addon {
         muzzleFlash.Explode();
 
         if (ac_speakerAnnounce != null && !(cscr_AudioManager.Instance.IsPlaying(_transform)))
-            cscr_AudioManager.Instance.Play(ac_speakerAnnounce, _transform, true, 0.2f * cscr_OptionsStatic.flt_SFXVolume, true);    //play the propaganda spread sound, but only if it’s not already playing to prevent “your mom” style radio stations with a yapper machine
+            cscr_AudioManager.Instance.Play(ac_speakerAnnounce, _transform, true, 0.2f, true);    //play the propaganda spread sound, but only if it’s not already playing to prevent “your mom” style radio stations with a yapper machine
     }
 }

@@ -835,7 +835,7 @@ public sealed class cscr_CivilianUnit : cscr_Unit
             }
 
             bool_isHonking = true;
-            cscr_AudioManager.Instance.Play(ac_horn, _transform, true, 0.5f*cscr_OptionsStatic.flt_SFXVolume, true);
+            cscr_AudioManager.Instance.Play(ac_horn, _transform, true, 0.5f, true);
 
             yield return new WaitForSeconds(flt_honkInterval);
             bool_isHonking = false;

@@ -157,7 +157,7 @@ public abstract class cscr_Helicopter : MonoBehaviour, IMover {
             ac_flight,
             _transform,
             true,
-            ac_flight_volume * cscr_OptionsStatic.flt_SFXVolume,
+            ac_flight_volume,
             true,
             1f,
             120f,

@@ -244,7 +244,7 @@ public class cscr_Helicopter_Attack : cscr_Helicopter, IProjectilePool
 
 				if (ac_firingSound)
 				{
-					cscr_AudioManager.Instance.Play(ac_firingSound, projectileInstance._transform, true, 0.05f * cscr_OptionsStatic.flt_SFXVolume, true);
+					cscr_AudioManager.Instance.Play(ac_firingSound, projectileInstance._transform, true, 0.05f, true);
 				}
 
 				//Select next muzzle

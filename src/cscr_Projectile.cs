@@ -160,7 +160,7 @@ public class cscr_Projectile : MonoBehaviour
 
 		if (ac_hitSoundEffect && !cscr_AudioManager.Instance.IsPlaying(_transform))
 		{
-			cscr_AudioManager.Instance.Play(ac_hitSoundEffect, _transform, true, 1f * cscr_OptionsStatic.flt_SFXVolume, true, 1f, 120f, 0f, true);
+			cscr_AudioManager.Instance.Play(ac_hitSoundEffect, _transform, true, 1f, true, 1f, 120f, 0f, true);
 		}
 
 		var pss = GetComponentsInChildren<ParticleSystem>();

@@ -526,7 +526,7 @@ public class cscr_Turret_Fire : cscr_Turret, IProjectilePool
 
 		//Sound effects
 		if(ac_firingSound != null)
-			cscr_AudioManager.Instance.Play(ac_firingSound, _transform, true, firingVolume * cscr_OptionsStatic.flt_SFXVolume, false, 1f, 390f);
+			cscr_AudioManager.Instance.Play(ac_firingSound, _transform, true, firingVolume, false, 1f, 390f);
 
 		//Update active wheel index
 		int_activeMuzzle = (int_activeMuzzle + 1) % trf_muzzles.Length;

@@ -137,7 +137,7 @@ public sealed class cscr_Turret_Laser : cscr_Turret_Fire
 		
 		//Firing-Sound
 		if(ac_firingSound && !cscr_AudioManager.Instance.IsPlaying(_transform))
-			cscr_AudioManager.Instance.Play(ac_firingSound, _transform, true, firingVolume * cscr_OptionsStatic.flt_SFXVolume, true, 0.5f, 400);
+			cscr_AudioManager.Instance.Play(ac_firingSound, _transform, true, firingVolume, true, 0.5f, 400);
 		
 		//Update active wheel index
 		int_activeMuzzle = (int_activeMuzzle + 1) % trf_muzzles.Length;

@@ -129,6 +129,8 @@ public class EquipmentTests
         for (int i = 0; i < 5 && !gun.targeter.lockedTarget; i++)
             ClickAt(pirate.transform.position);
         Assert.True(gun.targeter.lockedTarget);
+        // The firing sound takes the effect volume setting once.
+        Assert.True(Until(() => gun.GetComponent<AudioSource>() && Mathf.Approximately(gun.GetComponent<AudioSource>().volume, gun.firingVolume * cscr_OptionsStatic.flt_SFXVolume), 30));
         Assert.True(Until(() => cscr_ObjectCache.Instance.roc_wrecks.Count > 0, 90));
         Assert.True(Armory.Merit > merit);
     }
