@@ -392,7 +392,7 @@ public sealed class cscr_CivilianUnit : cscr_Unit
 
             if (bool_oppositeDay)
             {
-                if (GridObject.Mover.CanMove)
+                if (GridObject.HasMover && GridObject.Mover.CanMove)
                     StopEngine(0f);
             }
             else
