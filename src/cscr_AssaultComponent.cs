@@ -145,10 +145,10 @@ public class cscr_AssaultComponent : cscr_EquipmentComponent
                 // no lifted model.
                 if (a < trf_pt2_LiftedPiratesSmall.Length)
                 {
-                    var fade = trf_pt2_LiftedPiratesSmall[a];
-                    fade.GetComponent<Renderer>().material = pirate.OrginalMaterial;
-                    fade.gameObject.SetActive(true);
-                    cscr_Util.Fade(fade.gameObject, true, 0f, true);
+                    var liftedPirate = trf_pt2_LiftedPiratesSmall[a];
+                    liftedPirate.GetComponent<Renderer>().material = pirate.OrginalMaterial;
+                    liftedPirate.gameObject.SetActive(true);
+                    cscr_Util.Fade(liftedPirate.gameObject, true, 0f, true);
                 }
             }
 
@@ -195,11 +195,11 @@ public class cscr_AssaultComponent : cscr_EquipmentComponent
 
             // Fades out every lifted model, including ones never shown this pass; didFade is true
             // whenever the array is not empty.
-            foreach (var a in trf_pt2_LiftedPiratesSmall)
+            foreach (var liftedPirate in trf_pt2_LiftedPiratesSmall)
             {
                 didFade = true;
-                a.gameObject.SetActive(true);
-                cscr_Util.Fade(a.gameObject, false, flt_pirateFadeTime, true);
+                liftedPirate.gameObject.SetActive(true);
+                cscr_Util.Fade(liftedPirate.gameObject, false, flt_pirateFadeTime, true);
             }
 
             //If there is no assaulter, finish after fading

@@ -320,9 +320,9 @@ public sealed class cscr_Rubberboat : MonoBehaviour, IAssaulter, IRescuer, IMove
 		while (cscr_Flags.Paused) yield return null;
 
 		_transform.parent = null;
-		var temp = _transform.position;
-		temp.y = 0;
-		_transform.position = temp;
+		var pos = _transform.position;
+		pos.y = 0;
+		_transform.position = pos;
 
 		GridObject.Mover.CanMove = true;
 		state = MovingState.Moving;
@@ -449,7 +449,7 @@ public sealed class cscr_Rubberboat : MonoBehaviour, IAssaulter, IRescuer, IMove
 		// The civilian unit is found two levels above its dockpoint in the hierarchy.
 		yield return StartCoroutine(RescueCivilian(trf_dockpoint.parent.parent.GetComponent<cscr_CivilianUnit>()));
 	}
-	IEnumerator RescueCivilian(cscr_CivilianUnit target)
+	IEnumerator RescueCivilian(cscr_CivilianUnit civilian)
 	{
 		while (cscr_Flags.Paused) yield return null;
 
@@ -460,22 +460,22 @@ public sealed class cscr_Rubberboat : MonoBehaviour, IAssaulter, IRescuer, IMove
 		ascom_assault.int_animationIndex = civ_target._transform.InverseTransformPoint(_transform.position).x < 0 ? 0 : 1;
 		ascom_assault.trf_animationHandle = civ_target.trf_animationHandle;
 
-		yield return StartCoroutine(ascom_assault.AssaultLargeShip(target));
+		yield return StartCoroutine(ascom_assault.AssaultLargeShip(civilian));
 
 		ascom_assault.bool_fadeAnimations = false;
 		ascom_assault.int_animationIndex = -1;
 		ascom_assault.trf_animationHandle = null;
 
 		// Keeps the rescued civilian from moving for 3 s while the boat leaves.
-		target.DelayForMovement = 3f;
+		civilian.DelayForMovement = 3f;
 		
 		FreeCivTarget();
 		state = MovingState.Moving;
 		yield return StartCoroutine(Recall());
 	}
-	IEnumerator Rescue(cscr_Wreck target)
+	IEnumerator Rescue(cscr_Wreck wreck)
 	{
-		yield return StartCoroutine(recom_rescue.Rescue(target));
+		yield return StartCoroutine(recom_rescue.Rescue(wreck));
 		yield return StartCoroutine(Recall());
 	}
 	/// <summary>
