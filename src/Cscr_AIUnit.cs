@@ -281,16 +281,16 @@ public sealed class cscr_AIUnit : cscr_Unit
 
 	private void OnDestroy()
 	{
-		var arr_transform = GetComponentsInChildren<cscr_Helicopter>();
-		foreach (cscr_Helicopter t in arr_transform)
+		var helicopters = GetComponentsInChildren<cscr_Helicopter>();
+		foreach (cscr_Helicopter helicopter in helicopters)
 		{
-			t._transform.parent = null;
+			helicopter._transform.parent = null;
 		}
 
-		var boat_transform = GetComponentsInChildren<cscr_Rubberboat>();
-		foreach (cscr_Rubberboat t in boat_transform)
+		var rubberboats = GetComponentsInChildren<cscr_Rubberboat>();
+		foreach (cscr_Rubberboat rubberboat in rubberboats)
 		{
-			t._transform.parent = null;
+			rubberboat._transform.parent = null;
 		}
 
 		cscr_ObjectCache.Instance.UnregisterAIUnit(this);
@@ -781,8 +781,8 @@ public sealed class cscr_AIUnit : cscr_Unit
 			if (!pirSpawn)
 				continue;
 
-			cscr_Pirate oldPirate = pir_pirates[i];
-			cscr_Pirate pirate = Instantiate(oldPirate, pirSpawn.position, pirSpawn.rotation) as cscr_Pirate;
+			cscr_Pirate piratePrefab = pir_pirates[i];
+			cscr_Pirate pirate = Instantiate(piratePrefab, pirSpawn.position, pirSpawn.rotation) as cscr_Pirate;
 			// The skin index is drawn from 0 to 5, because the int overload of Random.Range
 			// excludes its upper bound. The wreck's skin array must therefore hold at least six
 			// entries.

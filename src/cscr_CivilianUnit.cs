@@ -786,15 +786,15 @@ public sealed class cscr_CivilianUnit : cscr_Unit
     {
         // Distances are squared here. With no enemy in detection range the result is sqrt(999),
         // about 31.6, rather than a sentinel.
-        var d = 999f;
+        var closestSqr = 999f;
         foreach (var ai in cscr_ObjectCache.Instance.roc_aiUnits)
         {
             if (!cscr_Util.WithinRange(_transform.position.ToFlat2D(), ai._transform.position.ToFlat2D(), flt_detectionRadius)) continue;
 
-            var v = (_transform.position - ai.transform.position).sqrMagnitude;
-            if (v < d) d = v;
+            var sqrDistance = (_transform.position - ai.transform.position).sqrMagnitude;
+            if (sqrDistance < closestSqr) closestSqr = sqrDistance;
         }
-        return Mathf.Sqrt(d);
+        return Mathf.Sqrt(closestSqr);
     }
     
     //Timers
