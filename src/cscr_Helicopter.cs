@@ -230,14 +230,14 @@ public abstract class cscr_Helicopter : MonoBehaviour, IMover {
         
         }
 
-        var fw = -_transform.InverseTransformPoint( previousPosition );
+        var displacement = -_transform.InverseTransformPoint( previousPosition );
 
-        var fwd = fw.z;
+        var fwd = displacement.z;
         
         fwd /= Time.deltaTime;
         fwd /= GridObject.Mover.MaxMoveSpeed;
         
-        var side = fw.x;
+        var side = displacement.x;
         
         side /= Time.deltaTime;
         side /= GridObject.Mover.MaxMoveSpeed;
@@ -477,13 +477,13 @@ public abstract class cscr_Helicopter : MonoBehaviour, IMover {
 
                 // Descent mirrors the climb: it damps toward an equally distant point above and
                 // moves down by that step.
-                var target = position.y + ( position.y - flt_targetAltitude );
+                var mirroredAltitude = position.y + ( position.y - flt_targetAltitude );
                 
                 position.y -= Mathf.SmoothDamp( 
                     position.y, 
-                    target, 
+                    mirroredAltitude, 
                     ref currentVelocity, 
-                    ( target - position.y ) / flt_maxVerticalVelocity  
+                    ( mirroredAltitude - position.y ) / flt_maxVerticalVelocity  
                 ) - position.y;
                 
                 if ( position.y <= flt_targetAltitude ) {
@@ -620,21 +620,21 @@ public abstract class cscr_Helicopter : MonoBehaviour, IMover {
 
         // Temporary point above the pad at current height, so the approach is flat before the
         // descent in Land.
-        var temp = new GameObject { name = "HighLandingPosition" }.transform;
+        var highLanding = new GameObject { name = "HighLandingPosition" }.transform;
 
-        var handle = thp_helipad.AnchorPosition.position;
-        handle.y = _transform.position.y;
+        var highLandingPosition = thp_helipad.AnchorPosition.position;
+        highLandingPosition.y = _transform.position.y;
 
-        temp.parent = thp_helipad.AnchorPosition;
-        temp.position = handle;
-        temp.localRotation = Quaternion.identity;
+        highLanding.parent = thp_helipad.AnchorPosition;
+        highLanding.position = highLandingPosition;
+        highLanding.localRotation = Quaternion.identity;
 
         hpm_mode = HelicopterMode.Maneuver;
 
-        yield return StartCoroutine( CruiseTo( temp, 10f ) );
-        yield return StartCoroutine( Maneuver( temp ) );
+        yield return StartCoroutine( CruiseTo( highLanding, 10f ) );
+        yield return StartCoroutine( Maneuver( highLanding ) );
 
-        Destroy( temp.gameObject );
+        Destroy( highLanding.gameObject );
 
         yield return StartCoroutine( Land() );
 

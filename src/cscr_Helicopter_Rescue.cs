@@ -166,9 +166,9 @@ public class cscr_Helicopter_Rescue : cscr_Helicopter, IRescuer
 
 	public cscr_Wreck FindWreck()
 	{
-		var target = recom_rescue.FindTarget();
+		var wreck = recom_rescue.FindTarget();
 
-		if (target == null)
+		if (wreck == null)
 		{
 			if (thp_helipad.rangeIndicator != null)
 				thp_helipad.rangeIndicator.SetInRange(false);
@@ -179,7 +179,7 @@ public class cscr_Helicopter_Rescue : cscr_Helicopter, IRescuer
 		if (thp_helipad.rangeIndicator != null)
 			thp_helipad.rangeIndicator.SetInRange();
 
-		return target;
+		return wreck;
 	}
 
 	public IEnumerator TakePirates(cscr_Pirate[] pirates, Action<bool> destroyPirates)
