@@ -195,10 +195,10 @@ public sealed class cscr_PlayerUnit : cscr_Unit {
 	public GameObject GetGobjBoat(int number) {
 		int i = 0;
 		foreach (GameObject gobj in gobj_addonPositions) {
-			cscr_Addon_Boats RB = gobj.GetComponentInChildren<cscr_Addon_Boats>();
-			if (RB != null)
+			cscr_Addon_Boats boats = gobj.GetComponentInChildren<cscr_Addon_Boats>();
+			if (boats != null)
 				if (i == number) {
-					return RB.gameObject;
+					return boats.gameObject;
 				}
 			// i advances for every position, boat or not, so number is a position index and an
 			// empty position returns null.

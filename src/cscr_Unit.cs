@@ -103,24 +103,24 @@ public abstract class cscr_Unit : MonoBehaviour, IMover {
 	void SetLights() {
 		// Lights are looked up as Models/Lights/Lights Yellow; if any level is missing the lights
 		// are left as they are.
-		Transform children = _transform.FindChild("Models");
-		if (!children) return;
-		Transform lights = children.FindChild("Lights");
+		Transform models = _transform.FindChild("Models");
+		if (!models) return;
+		Transform lights = models.FindChild("Lights");
 		if (!lights) return;
-		Transform color = lights.FindChild("Lights Yellow");
-		if (!color) return;
-		Light[] lightANDcolor = color.gameObject.GetComponentsInChildren<Light>();
+		Transform yellowLights = lights.FindChild("Lights Yellow");
+		if (!yellowLights) return;
+		Light[] yellowLightComponents = yellowLights.gameObject.GetComponentsInChildren<Light>();
 
 		// Dusk and night switch the lights on, every other mode switches them off.
 		switch (cscr_Armory.Instance.dayMode) {
 			case DayMode.DUSK:
 			case DayMode.NIGHT:
-				foreach (Light light in lightANDcolor) {
+				foreach (Light light in yellowLightComponents) {
 					light.enabled = true;
 				}
 				break;
 			default:
-				foreach (Light light in lightANDcolor) {
+				foreach (Light light in yellowLightComponents) {
 					light.enabled = false;
 				}
 				break;
@@ -160,8 +160,8 @@ public abstract class cscr_Unit : MonoBehaviour, IMover {
 		if (dtn_killExplosion.Length > 0) {
 			// One explosion prefab is chosen at random; the int Range excludes the upper bound, so
 			// every index is valid.
-			Detonator mDtn_killExplosion = Instantiate(dtn_killExplosion[Random.Range(0, dtn_killExplosion.Length)], _transform.position, _transform.rotation) as Detonator;
-			mDtn_killExplosion.name = name + "_Explosion(Instantiated)";
+			Detonator explosion = Instantiate(dtn_killExplosion[Random.Range(0, dtn_killExplosion.Length)], _transform.position, _transform.rotation) as Detonator;
+			explosion.name = name + "_Explosion(Instantiated)";
 		}
 
 		StopEngine();
@@ -195,13 +195,13 @@ public abstract class cscr_Unit : MonoBehaviour, IMover {
 		if (RemainingPirates == 0) throw new System.IndexOutOfRangeException();
 
 		// Pirates are handed out last in, first out.
-		cscr_Pirate mPirate = list_InstancedPirates[list_InstancedPirates.Count - 1];
+		cscr_Pirate pirate = list_InstancedPirates[list_InstancedPirates.Count - 1];
 		if (fade) {
-			mPirate.gameObject.SetActive(true);
-			cscr_Util.Fade(mPirate.gameObject, false, 0f, true, destroy);
+			pirate.gameObject.SetActive(true);
+			cscr_Util.Fade(pirate.gameObject, false, 0f, true, destroy);
 		}
-		list_InstancedPirates.Remove(mPirate);
-		return mPirate;
+		list_InstancedPirates.Remove(pirate);
+		return pirate;
 	}
 	
 
