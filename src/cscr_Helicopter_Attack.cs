@@ -142,7 +142,7 @@ public class cscr_Helicopter_Attack : cscr_Helicopter, IProjectilePool
 				// While docked the start time keeps resetting, so the 5 s timeout only counts once
 				// airborne.
 				timeWithoutTarget = (Time.time - startTime);
-				if (timeWithoutTarget >= 5f)
+				if (timeWithoutTarget >= noTargetTime)
 				{
 					bool_timedOut = true;
 					break;

@@ -86,7 +86,7 @@ public class cscr_Helicopter_Rescue : cscr_Helicopter, IRescuer
                     startTime = Time.time;
 
                 timeWithoutTarget = (Time.time - startTime);
-                if (timeWithoutTarget >= 5f)
+                if (timeWithoutTarget >= noTargetTime)
                 {
                     bool_timedOut = true;
                     break;
