@@ -511,7 +511,7 @@ public abstract class cscr_Helicopter : MonoBehaviour, IMover {
 
     /// <summary>
     /// Starts the engine, switches to Airborne so KeepAltitude acts, and climbs to helipad height +
-    /// maxPitchAngle (20 units). It finishes only after the climb and the delayed unparenting both
+    /// 20 units. It finishes only after the climb and the delayed unparenting both
     /// end.
     /// </summary>
     protected virtual IEnumerator TakeOff() {
@@ -536,7 +536,7 @@ public abstract class cscr_Helicopter : MonoBehaviour, IMover {
 
         hpm_mode = HelicopterMode.Airborne;
 
-        flt_targetAltitude = thp_helipad.AnchorPosition.position.y + maxPitchAngle;
+        flt_targetAltitude = thp_helipad.AnchorPosition.position.y + 20f;
 
         yield return StartCoroutine( WaitForAltitude() );
 
