@@ -18,8 +18,6 @@ public class cscr_CivilianUnitPlayerCheck : MonoBehaviour
 
         // Players are counted when their position, in this object's local space, falls inside the
         // size vector; the result is written to the ship every physics step.
-        var pc = cscr_Armory.Instance.ChosenUnits.Count(player => size.Contains(transform.InverseTransformPoint(player._transform.position)));
-
-        civ_unit.int_playersInTheWay = pc;
+        civ_unit.int_playersInTheWay = cscr_Armory.Instance.ChosenUnits.Count(player => size.Contains(transform.InverseTransformPoint(player._transform.position)));
     }
 }
