@@ -26,19 +26,19 @@ public class XTexture : XGUIComponent {
 			Debug.LogWarning("Can't draw texture when texture equals null",this);
 			return;
 		}
-		bool tempClick = false;
+		bool clicked = false;
 		// Once checked, the texture is drawn as a button so a second click can uncheck it.
 		// Unchecked checkboxes draw an empty texture, so only the checked state is visible.
 		if (bool_checkbox_enabled) {
-			tempClick = GUI.Button(GetPosition(),texture, new GUIStyle());
+			clicked = GUI.Button(GetPosition(),texture, new GUIStyle());
 		}   else {
 			if (!bool_checkbox) {
 				GUI.DrawTexture(GetPosition(),texture,scaleMode,alphaBlend,imageAspect);
 			}   else {
-				tempClick = GUI.Button(GetPosition(),new Texture(), new GUIStyle());
+				clicked = GUI.Button(GetPosition(),new Texture(), new GUIStyle());
 			}
 		}
-		if(tempClick) {
+		if(clicked) {
 			// The new state is sent to parents through the Click message. No receiver is required,
 			// so an empty or unmatched name does nothing.
 			bool_checkbox_enabled = !bool_checkbox_enabled;
