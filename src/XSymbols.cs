@@ -33,8 +33,7 @@ public class XSymbols : XGUIComponent {
 		
 		Rect r = this.GetPosition();
 		for(int i=0; i<this.cachedText.Length; i++) {
-			string text = this.cachedText[i];
-			GUI.Box(r,text,this.style);
+			GUI.Box(r,this.cachedText[i],this.style);
 			r.x += this.width;
 		}
 	}
