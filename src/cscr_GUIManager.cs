@@ -23,7 +23,7 @@ public class cscr_GUIManager : MonoBehaviour
     }
 
     private List<GUICallback> GUIEvent;
-    private Matrix4x4 gmtx;
+    private Matrix4x4 savedMatrix;
 
     private void Awake()
     {
@@ -52,9 +52,9 @@ public class cscr_GUIManager : MonoBehaviour
         return Matrix4x4.TRS(new Vector3((1f - fS) * Screen.width * 0.5f, (1f - fY) * Screen.height, 0), Quaternion.identity, new Vector3(fS, fY, 1));
     }
 
-    private Matrix4x4 RescaleMatrix(int i)
+    private Matrix4x4 RescaleMatrix(int scaleMode)
     {
-        switch (i)
+        switch (scaleMode)
         {
             case 1:
                 return CenterRescaleMatrix();
@@ -62,7 +62,7 @@ public class cscr_GUIManager : MonoBehaviour
                 return BottomCenterRescaleMatrix();
             // Mode 0 or unknown modes keep the matrix already in effect.
             default:
-                return gmtx;
+                return savedMatrix;
         }
     }
 
@@ -76,7 +76,7 @@ public class cscr_GUIManager : MonoBehaviour
                 {
                     // The matrix is saved per callback so one callback's changes to matrix or
                     // colour cannot leak into the next.
-                    gmtx = GUI.matrix;
+                    savedMatrix = GUI.matrix;
 
                     if (call.ScaleMode > 0)
                     {
@@ -86,7 +86,7 @@ public class cscr_GUIManager : MonoBehaviour
                     call.Callback();
 
                     GUI.color = Color.white;
-                    GUI.matrix = gmtx;
+                    GUI.matrix = savedMatrix;
                 }
             }
             catch (System.InvalidOperationException) { }
