@@ -72,15 +72,15 @@ public class cscr_MapGUI : MonoBehaviour {
 		cscr_LoadingBar.LoadScene(str_mainMenuScene);
 	}
 	
-	public void ButtonLevel(string obj) {		
+	public void ButtonLevel(string levelNumber) {		
 		// If in transition: Return!
 		if(bool_buttonClicked || bool_isEnteringMission) {
 			return;
 		}
 		
-		// obj must be a one-based level number; "0" or a value above the button count indexes out
+		// levelNumber is one-based; "0" or a value above the button count indexes out
 		// of range.
-		int level = System.Convert.ToInt32(obj);
+		int level = System.Convert.ToInt32(levelNumber);
 		for(int i = 0; i < xbutton_buttons.Length; i++) {
 			xbutton_buttons[i].style.normal.background = t2d_normalImage[i];
 		}
