@@ -41,23 +41,23 @@ public class cscr_BriefingGUI : MonoBehaviour{
 	[ContextMenu("Update Objectives")]
 	void UpdateObjectives()
 	{
-		Transform m_trans = xbox_guiContainer.transform;
+		Transform container = xbox_guiContainer.transform;
 
-		foreach(Transform trans in m_trans)
+		foreach(Transform child in container)
 		{
 			// Destroy is deferred to the end of the frame, so removing children here does not
 			// disturb the loop.
-			if(trans.name.StartsWith("Objective", StringComparison.Ordinal))
-				Destroy(trans.gameObject);
+			if(child.name.StartsWith("Objective", StringComparison.Ordinal))
+				Destroy(child.gameObject);
 		}
 
-		string[] arr = cscr_Mission.CurrentMission.strarr_objectives;
-		for(int i = 0; i < arr.Length; i++)
+		string[] objectives = cscr_Mission.CurrentMission.strarr_objectives;
+		for(int i = 0; i < objectives.Length; i++)
 		{
 			XLabel xlabel = Instantiate(xlbl_missionInfoPrefab) as XLabel;
 			xlabel.name = "Objective " + i;
-			xlabel.Text = arr[i];
-			xlabel._transform.parent = m_trans;
+			xlabel.Text = objectives[i];
+			xlabel._transform.parent = container;
 			// With a prefab height of 30, label 2 sits at y = 400 + 60 = 460.
 			xlabel._transform.localPosition = vct3_objectivePos + new Vector3(0, xlbl_missionInfoPrefab.height * i, 0);
 			xlabel.UpdateRescale();
@@ -142,8 +142,8 @@ public class cscr_BriefingGUI : MonoBehaviour{
 		if (cscr_OptionsStatic.ac_button_menu == null) yield break;
 		bool_buttonClicked = true;
 		cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_menu, Camera.main.transform, false, 0.3f, false, 1f, 450f, 0f, true);
-		float startTime_a = Time.realtimeSinceStartup;
-		while ((Time.realtimeSinceStartup - startTime_a) < cscr_OptionsStatic.ac_button_menu.length) yield return null;
+		float startTime = Time.realtimeSinceStartup;
+		while ((Time.realtimeSinceStartup - startTime) < cscr_OptionsStatic.ac_button_menu.length) yield return null;
 			bool_buttonClicked = false;
 	}
 	
