@@ -55,33 +55,33 @@ public class cscr_ArmoryGUI : MonoBehaviour {
             return;
         }
 
-        int int_currentLevelString = PlayerPrefs.GetInt("ASDFGHJKL");
+        int int_savedLevel = PlayerPrefs.GetInt("ASDFGHJKL");
 
         if (!PlayerPrefs.HasKey("QWERTYUIOP")) {
             OnEndAwake();
             return;
         }
 
-        if (int_currentLevelString != armory.CurrentLevel) {
+        if (int_savedLevel != armory.CurrentLevel) {
             OnEndAwake();
             return;
         }
 
-        string str_array = PlayerPrefs.GetString("QWERTYUIOP");
+        string str_savedCounts = PlayerPrefs.GetString("QWERTYUIOP");
 
-        string[] arr_array = str_array.Split(new char[] { ',' },
+        string[] arr_savedCounts = str_savedCounts.Split(new char[] { ',' },
             StringSplitOptions.RemoveEmptyEntries);
 
         // A saved list is ignored unless it has one entry per unit type. Empty entries are dropped
         // by the split, so "2,,1" counts as two entries.
-        if (arr_array.Length != int_chosenPlayerUnits.Length) {
+        if (arr_savedCounts.Length != int_chosenPlayerUnits.Length) {
             OnEndAwake();
             return;
         }
 
-        for (int i = 0; i < arr_array.Length; i++) {
+        for (int i = 0; i < arr_savedCounts.Length; i++) {
             try {
-                int_chosenPlayerUnits[i] = Convert.ToInt32(arr_array[i]);
+                int_chosenPlayerUnits[i] = Convert.ToInt32(arr_savedCounts[i]);
             } catch {
                 OnEndAwake();
                 return;
