@@ -127,20 +127,17 @@ public class cscr_ArmoryGUI : MonoBehaviour {
     }
 	
     public void PlusButton(string index) {
-        int i = Convert.ToInt32(index);
-        Buy(i);
+        Buy(Convert.ToInt32(index));
     }
 
     public void MinusButton(string index) {
-        int i = Convert.ToInt32(index);
-        Return(i);
+        Return(Convert.ToInt32(index));
     }
 
     public void UpdateCounters() {
         // This shows points spent over the total; a total of 20 with 8 left shows "12 / 20".
-        string str_score = "" + (armory.int_turretPoints - int_turretPoints) +
+        xlabel_counter.Text = "" + (armory.int_turretPoints - int_turretPoints) +
             " / " + armory.int_turretPoints;
-        xlabel_counter.Text = str_score;
         for (int i = 0; i < int_chosenPlayerUnits.Length; i++) {
             xlabel_unitcounters[i].Text = int_chosenPlayerUnits[i].ToString(CultureInfo.InvariantCulture);
         }
