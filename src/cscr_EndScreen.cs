@@ -45,12 +45,12 @@ public sealed class cscr_EndScreen : MonoBehaviour
     /// Ignored while a button sound is pending, so a screen cannot be opened between a click and
     /// its scene change.
     /// </summary>
-    public void EnableWindow(ScreenState state_condition)
+    public void EnableWindow(ScreenState state)
     {
         if(bool_buttonClicked) { return; }
         cscr_Util.CameraBlur(true);
 
-        switch(state_condition)
+        switch(state)
         {
             case ScreenState.Won:
                 xbox_winningscreen.gameObject.SetActive(true);
