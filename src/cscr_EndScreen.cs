@@ -174,9 +174,7 @@ public sealed class cscr_EndScreen : MonoBehaviour
 
         // Scene names are one-based while the level index is zero-based, so level 0 loads
         // "Level_1".
-        string scene = "Level_" + (armory.CurrentLevel + 1);
-
-        cscr_LoadingBar.LoadScene(scene);
+        cscr_LoadingBar.LoadScene("Level_" + (armory.CurrentLevel + 1));
     }
 
     private void ButtonClickMainMenu()
