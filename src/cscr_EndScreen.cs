@@ -202,7 +202,7 @@ public sealed class cscr_EndScreen : MonoBehaviour
 
         int level = cscr_Armory.Instance.CurrentLevel;
         // Level index 19 is the last mission and leads to the ending briefing instead of the map.
-        if(level == 19)
+        if(level == cscr_SaveManager.int_maxLevel)
         {
             Application.LoadLevel("EndBriefing");
         }
