@@ -237,7 +237,7 @@ public class cscr_ArmoryGUI : MonoBehaviour {
         bool_buttonClicked = true;
 
         cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_menu, Camera.main.transform,
-            false, 0.3f, false, 1f, 450f, 0f, true);
+            false, cscr_OptionsStatic.flt_buttonClickVolume, false, 1f, 450f, 0f, true);
 
         // Real time is measured so the wait does not depend on game time, which is paused while
         // this screen is up.

@@ -141,7 +141,7 @@ public class cscr_BriefingGUI : MonoBehaviour{
 		// caller goes on at once.
 		if (cscr_OptionsStatic.ac_button_menu == null) yield break;
 		bool_buttonClicked = true;
-		cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_menu, Camera.main.transform, false, 0.3f, false, 1f, 450f, 0f, true);
+		cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_menu, Camera.main.transform, false, cscr_OptionsStatic.flt_buttonClickVolume, false, 1f, 450f, 0f, true);
 		float startTime = Time.realtimeSinceStartup;
 		while ((Time.realtimeSinceStartup - startTime) < cscr_OptionsStatic.ac_button_menu.length) yield return null;
 			bool_buttonClicked = false;

@@ -276,7 +276,7 @@ public sealed class cscr_EndScreen : MonoBehaviour
         bool_buttonClicked = true;
         bool_playedSound = true;
 
-        cscr_AudioManager.Instance.Play(clip, Camera.main.transform, false, 0.3f, false, 1f, 450, 0, true);
+        cscr_AudioManager.Instance.Play(clip, Camera.main.transform, false, cscr_OptionsStatic.flt_buttonClickVolume, false, 1f, 450, 0, true);
         // Real time is used so the wait still ends while the game is paused.
         float startTime = Time.realtimeSinceStartup;
         

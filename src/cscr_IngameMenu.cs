@@ -215,7 +215,7 @@ public sealed class cscr_IngameMenu : MonoBehaviour {
 		// Checking for null since sound variables are set in the start method and the 
 		// ingame menu is instantiated in the same start method
 		if(ac_button_ingame != null) {
-			cscr_AudioManager.Instance.Play(ac_button_ingame, Camera.main.transform, false, 0.3f);
+			cscr_AudioManager.Instance.Play(ac_button_ingame, Camera.main.transform, false, cscr_OptionsStatic.flt_buttonClickVolume);
 		}
 	}
 }

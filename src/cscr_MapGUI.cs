@@ -125,7 +125,7 @@ public class cscr_MapGUI : MonoBehaviour {
 		if(cscr_OptionsStatic.ac_button_menu == null || !cscr_AudioManager.Instance) yield break;
 
 		bool_buttonClicked = true;
-		cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_menu, Camera.main.transform, false, 0.3f);
+		cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_menu, Camera.main.transform, false, cscr_OptionsStatic.flt_buttonClickVolume);
 		float startTime = Time.realtimeSinceStartup;
 		while(Time.realtimeSinceStartup - startTime < cscr_OptionsStatic.ac_button_menu.length) {
 			yield return null;

@@ -193,11 +193,11 @@ public class cscr_OptionsScreen : MonoBehaviour {
 		// game the in-game click plays at 0.6.
 		if(cscr_IngameInterface.Instance == null) {
 			if(cscr_OptionsStatic.ac_button_menu != null) {
-				cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_menu, Camera.main.transform, false, 0.3f);
+				cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_menu, Camera.main.transform, false, cscr_OptionsStatic.flt_buttonClickVolume);
 			}
 		} else {
 			if(cscr_OptionsStatic.ac_button_ingameEnabled != null) {
-				cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_ingameEnabled, Camera.main.transform, false, 0.6f);
+				cscr_AudioManager.Instance.Play(cscr_OptionsStatic.ac_button_ingameEnabled, Camera.main.transform, false, cscr_OptionsStatic.flt_buttonInGameClickVolume);
 			}
 		}
 	}
