@@ -35,7 +35,7 @@ public class cscr_OptionsScreen : MonoBehaviour {
 	
 	private void Update() {
 		if(Input.GetMouseButtonUp(0)) {
-			// After a drag the quality slider snaps to sevenths: 0.4 -> round(2.4)/6 = 0.333,
+			// After a drag the quality slider snaps to sixths: 0.4 -> round(2.4)/6 = 0.333,
 			// level 2.
 			xsl_quality.flt_Slider = Mathf.Round(xsl_quality.flt_Slider * 6)/6;
 		}
