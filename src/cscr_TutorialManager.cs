@@ -72,14 +72,14 @@ public sealed class cscr_TutorialManager : MonoBehaviour
 				if (cscr_IngameInterface.Instance != null)
 				{
 					FreezeCam();
-					Vector2 vector2 = Camera.main.WorldToScreenPoint(GameObject.FindWithTag("Target").transform.position);
+					Vector2 popupPosition = Camera.main.WorldToScreenPoint(GameObject.FindWithTag("Target").transform.position);
 					// Places the first popup to the left of the target, with the offset relative
 					// to the top-centre anchor set at the end of Update.
-					vector2.x = vector2.x - Screen.width / 2.0f - t2d_texture[0].width;
+					popupPosition.x = popupPosition.x - Screen.width / 2.0f - t2d_texture[0].width;
 					// Popups are placed below the top-centre anchor, so y values are negative.
-					vector2.y = -vector2.y;
+					popupPosition.y = -popupPosition.y;
 
-					CreatePopup(vector2, t2d_texture[0], 5.0f, true);
+					CreatePopup(popupPosition, t2d_texture[0], 5.0f, true);
 					// Each step fires once and then moves to the next state, so popups are not
 					// created again on later frames.
 					tutorial_state++;
@@ -106,21 +106,21 @@ public sealed class cscr_TutorialManager : MonoBehaviour
 				break;
 
 			case TutorialState.ThirdTutorial:
-				bool hasAmmo = false;
+				bool hasEquipment = false;
 				//Iterate all selected units
 				foreach (cscr_PlayerUnit unit in selman_selectionManager.arr_selection)
 				{
 					//Iterate all equipment slots
 					foreach (cscr_EquipmentSlot slot in unit.es_equipmentslots)
 					{
-						//Has ammo in one of its equipment slots
+						//Has equipment in one of its slots
 						if (slot.Equipment != null && int_clicked == 3)
 						{
-							hasAmmo = true;
+							hasEquipment = true;
 						}
 					}
 				}
-				if (hasAmmo)
+				if (hasEquipment)
 				{
 					CreatePopup(new Vector2(-392.0f, -247.0f), t2d_texture[3], 10.0f, true);
 					tutorial_state++;
@@ -303,13 +303,13 @@ public sealed class cscr_TutorialManager : MonoBehaviour
 		_transform.position = new Vector3(Screen.width / 2.0f, Screen.height, 0.0f);
 	}
 
-	private void CreatePopup(Vector2 position, Texture2D t2d_texture, float duration, bool clickaway)
+	private void CreatePopup(Vector2 position, Texture2D t2d_image, float duration, bool clickaway)
 	{
 		GameObject created = Instantiate(prefab_popup) as GameObject;
 		// Parenting to this object lets SendMessageUpwards from the popup reach ClickEventWindow.
 		created.transform.parent = transform;
 
-		created.GetComponent<cscr_TutorialPopup>().Popup(position, t2d_texture, duration, clickaway);
+		created.GetComponent<cscr_TutorialPopup>().Popup(position, t2d_image, duration, clickaway);
 	}
 
 	private void FreezeCam()
