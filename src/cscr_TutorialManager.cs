@@ -314,14 +314,12 @@ public sealed class cscr_TutorialManager : MonoBehaviour
 
 	private void FreezeCam()
 	{
-		cscr_CameraContainer cscr_cameracontainer = (cscr_CameraContainer)FindObjectOfType(typeof(cscr_CameraContainer));
-		cscr_cameracontainer.AllowAllInput = false;
+		((cscr_CameraContainer)FindObjectOfType(typeof(cscr_CameraContainer))).AllowAllInput = false;
 	}
 
 	private void UnFreezeCam()
 	{
-		cscr_CameraContainer cscr_cameracontainer = (cscr_CameraContainer)FindObjectOfType(typeof(cscr_CameraContainer));
-		cscr_cameracontainer.AllowAllInput = true;
+		((cscr_CameraContainer)FindObjectOfType(typeof(cscr_CameraContainer))).AllowAllInput = true;
 	}
 
 	/// <summary>
