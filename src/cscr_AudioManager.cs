@@ -208,16 +208,16 @@ public class cscr_AudioManager : MonoBehaviour
 	{
 		// One target per source; a newer fade on the same source makes older fades stop at their
 		// next step. Destroyed sources are dropped first.
-		foreach (AudioSource @as in targetVolume.Keys.Where(s => s == null).ToList())
+		foreach (AudioSource stale in targetVolume.Keys.Where(s => s == null).ToList())
 		{
-			targetVolume.Remove(@as);
+			targetVolume.Remove(stale);
 		}
 		targetVolume[source] = volume;
 		yield return StartCoroutine(fade(source,fadeTime,volume));
 	}
 
 	// Fade audio volume over time between current and target volume, custom easing function.
-	private IEnumerator fade(AudioSource source, float fadeTime, float tv)
+	private IEnumerator fade(AudioSource source, float fadeTime, float target)
 	{
 		float currentProgress = 0;
 		while (true)
@@ -230,22 +230,22 @@ public class cscr_AudioManager : MonoBehaviour
 			// below.
 			if (fadeTime == 0)
 			{
-				source.volume = tv;
+				source.volume = target;
 			}
 
-			if (source.volume == tv || targetVolume[source] != tv)
+			if (source.volume == target || targetVolume[source] != target)
 			{
 				break;
 			}
 			currentProgress += Time.deltaTime;
 			// Lerp from the current volume with growing progress gives an ease-out curve that
 			// reaches the target once progress hits fadeTime.
-			source.volume = Mathf.Lerp(source.volume, tv, currentProgress/fadeTime);
+			source.volume = Mathf.Lerp(source.volume, target, currentProgress/fadeTime);
 			yield return null;
 		}
 
 		// Only a fade to silence that was not superseded stops the source and unregisters it.
-		if (source.volume == 0.0f && tv == targetVolume[source])
+		if (source.volume == 0.0f && target == targetVolume[source])
 		{
 			source.Stop();
 			lst_AudioSources.Remove(source);
@@ -267,16 +267,16 @@ public class cscr_AudioManager : MonoBehaviour
 
 	public void AddBackgroundSource(AudioSource source)
 	{
-		Dictionary<AudioSource, float>.KeyCollection lst_AudioSourcesKeys = lst_BackAudioSources.Keys;
-		List<AudioSource> inactiveSources = new List<AudioSource>(lst_AudioSourcesKeys.Count);
+		Dictionary<AudioSource, float>.KeyCollection lst_BackAudioSourcesKeys = lst_BackAudioSources.Keys;
+		List<AudioSource> inactiveSources = new List<AudioSource>(lst_BackAudioSourcesKeys.Count);
 
 		// Destroyed sources compare equal to null in Unity, so stale keys are removed before
 		// adding.
-		inactiveSources.AddRange(from @as in lst_AudioSourcesKeys where @as == null select @as);
+		inactiveSources.AddRange(from key in lst_BackAudioSourcesKeys where key == null select key);
 
-		foreach (AudioSource @as in inactiveSources)
+		foreach (AudioSource stale in inactiveSources)
 		{
-			lst_BackAudioSources.Remove(@as);
+			lst_BackAudioSources.Remove(stale);
 		}
 
 		if (!lst_BackAudioSources.ContainsKey(source))
@@ -301,11 +301,11 @@ public class cscr_AudioManager : MonoBehaviour
 		Dictionary<AudioSource, float>.KeyCollection lst_AudioSourcesKeys = lst_AudioSources.Keys;
 		List<AudioSource> inactiveSources = new List<AudioSource>(lst_AudioSourcesKeys.Count);
 
-		inactiveSources.AddRange(from @as in lst_AudioSourcesKeys where @as == null select @as);
+		inactiveSources.AddRange(from key in lst_AudioSourcesKeys where key == null select key);
 
-		foreach (AudioSource @as in inactiveSources)
+		foreach (AudioSource stale in inactiveSources)
 		{
-			lst_AudioSources.Remove(@as);
+			lst_AudioSources.Remove(stale);
 		}
 
 		lst_AudioSources.Add(source, source.volume);
@@ -316,18 +316,18 @@ public class cscr_AudioManager : MonoBehaviour
 		// Only sources playing now are recorded, so resuming does not start sounds that were
 		// already stopped.
 		List<AudioSource> paused = new List<AudioSource>(lst_AudioSources.Count + lst_BackAudioSources.Count);
-		foreach (KeyValuePair<AudioSource, float> audioSource in lst_BackAudioSources)
+		foreach (KeyValuePair<AudioSource, float> kvp in lst_BackAudioSources)
 		{
-			if (audioSource.Key && audioSource.Key.isPlaying)
+			if (kvp.Key && kvp.Key.isPlaying)
 			{
-				paused.Add(audioSource.Key);
+				paused.Add(kvp.Key);
 			}
 		}
-		foreach (KeyValuePair<AudioSource, float> audioSource in lst_AudioSources)
+		foreach (KeyValuePair<AudioSource, float> kvp in lst_AudioSources)
 		{
-			if (audioSource.Key && audioSource.Key.isPlaying)
+			if (kvp.Key && kvp.Key.isPlaying)
 			{
-				paused.Add(audioSource.Key);
+				paused.Add(kvp.Key);
 			}
 		}
 
@@ -479,8 +479,8 @@ public class cscr_AudioManager : MonoBehaviour
 		{
 			yield break;
 		}
-		AudioClip clp = src.clip;
-		float vol = src.volume;
+		AudioClip clip = src.clip;
+		float startVolume = src.volume;
 		while (src && src.volume > 0.0f)
 		{
 			if (!src)
@@ -488,7 +488,7 @@ public class cscr_AudioManager : MonoBehaviour
 				break;
 			}
 			// Stops fading if the theme switched clip meanwhile, so the new track is not silenced.
-			if (src.clip != clp)
+			if (src.clip != clip)
 			{
 				break;
 			}
@@ -503,7 +503,7 @@ public class cscr_AudioManager : MonoBehaviour
 			yield return null;
 		}
 		// Volume is restored after stopping so the next theme plays at its old level.
-		src.volume = vol;
+		src.volume = startVolume;
 	}
 
 	private void Update()
