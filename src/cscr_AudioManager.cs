@@ -374,9 +374,7 @@ public class cscr_AudioManager : MonoBehaviour
 			DontDestroyOnLoad(themesound);
 		}
 
-		AudioSource themesource = themesound.GetComponent<AudioSource>();
-
-		AddBackgroundSource(themesource);
+		AddBackgroundSource(themesound.GetComponent<AudioSource>());
 
 		SetAudioSources();
 		SetBackgroundSources();
