@@ -100,13 +100,13 @@ public class cscr_AnimatedGUIElement
 /// </summary>
 public sealed class cscr_AnimatedPingPongGUIElement : cscr_AnimatedGUIElement
 {
-    private bool isGoingBack;
+    private bool isGoingForward;
 
     public cscr_AnimatedPingPongGUIElement(bool realtime, bool loop, params cscr_GUIAnimationFrame[] frames)
         : base(realtime, loop, frames)
     {
-        // True here means the index is rising.
-        isGoingBack = true;
+        // The index starts out rising.
+        isGoingForward = true;
     }
 
     public override cscr_GUIAnimationFrame CurrentFrame
@@ -115,7 +115,7 @@ public sealed class cscr_AnimatedPingPongGUIElement : cscr_AnimatedGUIElement
         {
             if (animationTimer.IsComplete)
             {
-                if (isGoingBack)
+                if (isGoingForward)
                 {
                     if (currentFrame < frames.Length - 1)
                     {
@@ -123,7 +123,7 @@ public sealed class cscr_AnimatedPingPongGUIElement : cscr_AnimatedGUIElement
                     }
                     else if (loop)
                     {
-                        isGoingBack = false;
+                        isGoingForward = false;
                         currentFrame = Mathf.Max(currentFrame - 1, 0);
                     }
                 }
@@ -135,7 +135,7 @@ public sealed class cscr_AnimatedPingPongGUIElement : cscr_AnimatedGUIElement
                     }
                     else if (loop)
                     {
-                        isGoingBack = true;
+                        isGoingForward = true;
                         currentFrame = Mathf.Min(currentFrame + 1, frames.Length - 1);
                     }
                 }

@@ -5,7 +5,7 @@ using UnityEngine;
 [AddComponentMenu("Animations/cscr_TextureAnimator")]
 public sealed class cscr_PingPongTextureAnimator : cscr_TextureAnimator
 {
-    private bool isGoingBack;
+    private bool isGoingForward;
 
     /// <summary>
     /// Bounces between the first and last frame forever, one frame per expiry. Loop is not
@@ -19,9 +19,9 @@ public sealed class cscr_PingPongTextureAnimator : cscr_TextureAnimator
             {
                 if (animationTimer.IsComplete)
                 {
-                    // isGoingBack starts false, so at frame 0 the first expiry flips it and moves
+                    // isGoingForward starts false, so at frame 0 the first expiry flips it and moves
                     // on to frame 1.
-                    if (isGoingBack)
+                    if (isGoingForward)
                     {
                         if (currentFrame < AnimationFrames.Length - 1)
                         {
@@ -29,7 +29,7 @@ public sealed class cscr_PingPongTextureAnimator : cscr_TextureAnimator
                         }
                         else
                         {
-                            isGoingBack = false;
+                            isGoingForward = false;
                             currentFrame = Mathf.Max(currentFrame - 1, 0);
                         }
                     }
@@ -41,7 +41,7 @@ public sealed class cscr_PingPongTextureAnimator : cscr_TextureAnimator
                         }
                         else
                         {
-                            isGoingBack = true;
+                            isGoingForward = true;
                             currentFrame = Mathf.Min(currentFrame + 1, AnimationFrames.Length - 1);
                         }
                     }
