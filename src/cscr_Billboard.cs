@@ -20,8 +20,8 @@ public sealed class cscr_Billboard : MonoBehaviour {
     float zoomFactor = Mathf.Clamp01(1 - cscr_CameraContainer.MainCameraContainer.ZoomLevel);
     float t = Time.timeSinceLevelLoad * 2;
     // Pulse swings between 0.9 and 1.1, one cycle every pi seconds.
-    float sin = 1 + (0.1f * Mathf.Sin(t));
-    Vector3 pulse = new Vector3(sin, sin, sin);
+    float pulseScale = 1 + (0.1f * Mathf.Sin(t));
+    Vector3 pulse = new Vector3(pulseScale, pulseScale, pulseScale);
 
     // With the zoom term at 0.5 to 1.5, busy markers scale 1.35 to 4.95, others 4.5 to 16.5.
     if (GetComponent<cscr_BusyTimer>()) {
