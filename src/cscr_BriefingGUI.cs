@@ -54,7 +54,7 @@ public class cscr_BriefingGUI : MonoBehaviour{
 		string[] objectives = cscr_Mission.CurrentMission.strarr_objectives;
 		for(int i = 0; i < objectives.Length; i++)
 		{
-			XLabel xlabel = Instantiate(xlbl_missionInfoPrefab) as XLabel;
+			XLabel xlabel = Instantiate(xlbl_missionInfoPrefab);
 			xlabel.name = "Objective " + i;
 			xlabel.Text = objectives[i];
 			xlabel._transform.parent = container;

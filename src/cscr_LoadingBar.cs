@@ -54,7 +54,7 @@ public class cscr_LoadingBar : MonoBehaviour
     /// </summary>
     public static void LoadScene(string scene)
     {
-        GameObject go = (GameObject)Instantiate(cscr_OptionsStatic.gobj_loadingbar);
+        GameObject go = Instantiate(cscr_OptionsStatic.gobj_loadingbar);
         cscr_LoadingBar lb = go.GetComponentInChildren<cscr_LoadingBar>();
         lb.LoadLevel(scene);
     }

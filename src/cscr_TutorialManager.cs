@@ -305,7 +305,7 @@ public sealed class cscr_TutorialManager : MonoBehaviour
 
 	private void CreatePopup(Vector2 position, Texture2D t2d_image, float duration, bool clickaway)
 	{
-		GameObject created = Instantiate(prefab_popup) as GameObject;
+		GameObject created = Instantiate(prefab_popup);
 		// Parenting to this object lets SendMessageUpwards from the popup reach ClickEventWindow.
 		created.transform.parent = transform;
 
