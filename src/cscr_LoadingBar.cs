@@ -55,7 +55,6 @@ public class cscr_LoadingBar : MonoBehaviour
     public static void LoadScene(string scene)
     {
         GameObject go = Instantiate(cscr_OptionsStatic.gobj_loadingbar);
-        cscr_LoadingBar lb = go.GetComponentInChildren<cscr_LoadingBar>();
-        lb.LoadLevel(scene);
+        go.GetComponentInChildren<cscr_LoadingBar>().LoadLevel(scene);
     }
 }
