@@ -106,22 +106,22 @@ public abstract class cscr_Equipment : MonoBehaviour
         var container = trf_modelContainer;
 
         //do the upgrade
-        var upGread = Instantiate(eqt_upgradesTo, _transform.position, _transform.rotation) as cscr_Equipment;
+        var upgraded = Instantiate(eqt_upgradesTo, _transform.position, _transform.rotation) as cscr_Equipment;
 
         //copy the data over
-        ApplyData(upGread);
-        DoUpgrade(upGread);
+        ApplyData(upgraded);
+        DoUpgrade(upgraded);
 
         //reassign the model containgers
-        trf_modelContainer = upGread.trf_modelContainer;
+        trf_modelContainer = upgraded.trf_modelContainer;
 
         //destroy the container and the model
-        var trans = trf_modelContainer;
-        while (trans.parent != null)
+        var root = trf_modelContainer;
+        while (root.parent != null)
         {
-            trans = trans.parent;
+            root = root.parent;
         }
-        Destroy(trans.gameObject);
+        Destroy(root.gameObject);
         Destroy(container.gameObject);
 
         trf_modelContainer.parent = parent;
