@@ -19,8 +19,8 @@ public class cscr_EquipmentSlot : MonoBehaviour
     {
         // Using the slot height as the phase offset keeps slots at different heights from pulsing
         // in step.
-        var readPos = transform.position.y;
-        float time = (Time.timeSinceLevelLoad * 2) + readPos;
+        var slotHeight = transform.position.y;
+        float time = (Time.timeSinceLevelLoad * 2) + slotHeight;
 
         // The hologram scale swings between 0.9 and 1.1, and it spins 40° per second.
         float scale = 1.0f + 0.1f * Mathf.Sin(time);
@@ -102,29 +102,29 @@ public class cscr_EquipmentSlot : MonoBehaviour
         {
             // Drawn with Graphics.DrawMesh, so the hologram only lasts this frame and has to be
             // requested again every frame.
-            var preview = transform.localToWorldMatrix;
+            var slotMatrix = transform.localToWorldMatrix;
             //draw hologram
-            var renderers = equipment.trf_modelContainer.GetComponentsInChildren<MeshFilter>(true);
+            var meshFilters = equipment.trf_modelContainer.GetComponentsInChildren<MeshFilter>(true);
             if (preview_equipment != equipment)
             {
                 foreach (var old in previewMaterials) Destroy(old);
-                previewMaterials = new Material[renderers.Length];
+                previewMaterials = new Material[meshFilters.Length];
             }
-            for (int q = 0; q < renderers.Length; ++q)
+            for (int q = 0; q < meshFilters.Length; ++q)
             {
-                if (!renderers[q]) continue;
-                if (!renderers[q].sharedMesh) continue;
+                if (!meshFilters[q]) continue;
+                if (!meshFilters[q].sharedMesh) continue;
                 // Each mesh's material is made on the preview's first call and reused after.
                 var material = previewMaterials[q];
                 if (!material)
                 {
                     material = previewMaterials[q] = new Material(TransparentShader);
                     material.SetFloat("_Opacity", 0.8f);
-                    material.color = renderers[q].GetComponent<Renderer>().sharedMaterial.color;
-                    material.mainTexture = renderers[q].GetComponent<Renderer>().sharedMaterial.mainTexture;
+                    material.color = meshFilters[q].GetComponent<Renderer>().sharedMaterial.color;
+                    material.mainTexture = meshFilters[q].GetComponent<Renderer>().sharedMaterial.mainTexture;
                 }
 
-                Graphics.DrawMesh(renderers[q].sharedMesh, preview * renderers[q].transform.localToWorldMatrix, material, equipment.gameObject.layer);
+                Graphics.DrawMesh(meshFilters[q].sharedMesh, slotMatrix * meshFilters[q].transform.localToWorldMatrix, material, equipment.gameObject.layer);
             }
             bool createTargeter = false;
             // The targeter is only looked up and created when the previewed equipment changes.
@@ -138,7 +138,7 @@ public class cscr_EquipmentSlot : MonoBehaviour
             }
             // The vertical offset cancels the slot's height, so the range lines are drawn at
             // height zero.
-            cscr_RangeIndicator.Lines(preview * Matrix4x4.TRS(new Vector3(0, - transform.position.y,0), Quaternion.identity, Vector3.one), equipment, equipment.targeter ? equipment.targeter.angleOfSight : 0, 1, createTargeter);
+            cscr_RangeIndicator.Lines(slotMatrix * Matrix4x4.TRS(new Vector3(0, - transform.position.y,0), Quaternion.identity, Vector3.one), equipment, equipment.targeter ? equipment.targeter.angleOfSight : 0, 1, createTargeter);
             preview_equipment = equipment;
             previewing = true;
             return true;
