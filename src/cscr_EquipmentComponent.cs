@@ -60,8 +60,7 @@ public abstract class cscr_EquipmentComponent : MonoBehaviour
 		Animation ani = animations[index];
         if (parent != null)
         {
-            Transform t = ani.transform;
-            t.position = parent.position;
+            ani.transform.position = parent.position;
         }
 		
 		// The position is still moved to parent before this check, but an animation already
@@ -128,8 +127,7 @@ public abstract class cscr_EquipmentComponent : MonoBehaviour
 
         if (parent != null)
         {
-            Transform t = ani.transform;
-            t.position = parent.position;
+            ani.transform.position = parent.position;
         }
 
 		if (isPlaying(index))
