@@ -363,7 +363,7 @@ public class cscr_Turret_Fire : cscr_Turret, IProjectilePool
 
 		int iterationCycles = 0;
 		float timeToTarget = 0;
-		const float screwYou = 0.01f;
+		const float fineStep = 0.01f;
 		// All three refinement passes share one budget of 30 iterations.
 		while(++iterationCycles <= 30)
 		{
@@ -407,7 +407,7 @@ public class cscr_Turret_Fire : cscr_Turret, IProjectilePool
 								break;
 							}
 							else
-								timeToTarget += screwYou;
+								timeToTarget += fineStep;
 						}
 					break;
 					}
