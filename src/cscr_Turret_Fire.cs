@@ -356,8 +356,7 @@ public class cscr_Turret_Fire : cscr_Turret, IProjectilePool
 		// projectile is aimed at directly.
 		if(projectile.flt_movementSpeed * projectile.flt_movementSpeed < targetVelocity.x*targetVelocity.x + targetVelocity.z*targetVelocity.z)
 		{
-			var text = string.Format("target to fast/missile to slow, for this system to work, the target can't outrun the bullet ;)\nProjectileSpeed:{0} ShipSpeed:({1},{2})", projectile.flt_movementSpeed, targetVelocity.x, targetVelocity.z);
-			Debug.LogWarning(text);
+			Debug.LogWarning(string.Format("target to fast/missile to slow, for this system to work, the target can't outrun the bullet ;)\nProjectileSpeed:{0} ShipSpeed:({1},{2})", projectile.flt_movementSpeed, targetVelocity.x, targetVelocity.z));
 			return predictedPosition;
 		}
 
