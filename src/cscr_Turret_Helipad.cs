@@ -69,19 +69,19 @@ public class cscr_Turret_Helipad : cscr_Turret
 			//Send chopper back
 			if(assault)
 			{
-				var comp = assault.ascom_assault.CurrentTarget;
-				if(comp != null)
+				var target = assault.ascom_assault.CurrentTarget;
+				if(target != null)
 				{
 					// Clears the assault links only if this helicopter is the one recorded on the
 					// target.
-					if(comp && comp.Heli_AssaultedBy == heli_heli)
+					if(target && target.Heli_AssaultedBy == heli_heli)
 					{
-						comp.Heli_AssaultedBy = null;
-						comp.AssaultTargeting = false;
-						comp.RubberboatTargeting = false;
+						target.Heli_AssaultedBy = null;
+						target.AssaultTargeting = false;
+						target.RubberboatTargeting = false;
 					}
 					// The target is sent on its way even when another helicopter holds it.
-					comp.StartEngine(0);
+					target.StartEngine(0);
 				}
 			}
 
