@@ -123,12 +123,12 @@ public class cscr_Projectile : MonoBehaviour
 
 		_transform.position = hit.point;
 
-		var cara = hit.collider.GetComponent<cscr_AIUnit>();
-		StatusEffect.ApplyStatusEffect(cara, _transform.position);
-		Explode(cara != null);
+		var hitUnit = hit.collider.GetComponent<cscr_AIUnit>();
+		StatusEffect.ApplyStatusEffect(hitUnit, _transform.position);
+		Explode(hitUnit != null);
 
-		if (ps_childOnHit && cara != null && ps_hitExplosionInstance != null)
-			ps_hitExplosionInstance.transform.parent = cara.transform;
+		if (ps_childOnHit && hitUnit != null && ps_hitExplosionInstance != null)
+			ps_hitExplosionInstance.transform.parent = hitUnit.transform;
 	}
 
 	private void OnDrawGizmos()
