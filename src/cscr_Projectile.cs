@@ -163,10 +163,10 @@ public class cscr_Projectile : MonoBehaviour
 			cscr_AudioManager.Instance.Play(ac_hitSoundEffect, _transform, true, 1f, true, 1f, 120f, 0f, true);
 		}
 
-		var pss = GetComponentsInChildren<ParticleSystem>();
-		for (int i = 0; i < pss.Length; ++i)
+		var particleSystems = GetComponentsInChildren<ParticleSystem>();
+		for (int i = 0; i < particleSystems.Length; ++i)
 		{
-			var childPS = pss[i];
+			var childPS = particleSystems[i];
 			childPS.Stop(false);
 		}
 
