@@ -166,8 +166,7 @@ public class cscr_Projectile : MonoBehaviour
 		var particleSystems = GetComponentsInChildren<ParticleSystem>();
 		for (int i = 0; i < particleSystems.Length; ++i)
 		{
-			var childPS = particleSystems[i];
-			childPS.Stop(false);
+			particleSystems[i].Stop(false);
 		}
 
 		if (showExplosion)
