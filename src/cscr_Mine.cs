@@ -32,9 +32,9 @@ public class cscr_Mine : cscr_Addon
         if (!enabled) { return; }
 
         // Only colliders on physics layer 14 can set the mine off.
-        int layer = (1 << 14);
+        int mask = (1 << 14);
         //checks for colliders on that layer within the mine's range
-        Collider[] hitColliders = Physics.OverlapSphere(_transform.position, flt_maxRange, layer);
+        Collider[] hitColliders = Physics.OverlapSphere(_transform.position, flt_maxRange, mask);
 
         if (hitColliders.Length > 0)
         {
@@ -50,8 +50,8 @@ public class cscr_Mine : cscr_Addon
 			cscr_AudioManager.Instance.Play(ac_detonateSound, _transform, true, true);
         }
 
-        var det = Instantiate(dtn_detonatorPrefab) as Detonator;
-        det.transform.position = _transform.position;
+        var detonator = Instantiate(dtn_detonatorPrefab) as Detonator;
+        detonator.transform.position = _transform.position;
         // The status effect is applied at the mine's position before the mine is destroyed.
         statusEffect.ApplyStatusEffect(null, _transform.position);
 
