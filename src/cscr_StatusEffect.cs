@@ -57,31 +57,31 @@ public class cscr_StatusEffect {
 			}
 		}
 
-		foreach (cscr_AIUnit unit2 in unitsToEffect) {
+		foreach (cscr_AIUnit affectedUnit in unitsToEffect) {
 			// Inactive units are skipped; they still count toward the return value.
-			if (!unit2.gameObject.activeSelf) {
-				Debug.Log("unit was not spawned yet?!?", unit2);
+			if (!affectedUnit.gameObject.activeSelf) {
+				Debug.Log("unit was not spawned yet?!?", affectedUnit);
 				continue;
 			}
 			
 			if (flt_damage > 0f) {
-				unit2.CurrentHealth -= flt_damage;
+				affectedUnit.CurrentHealth -= flt_damage;
 			}
 			if (flt_speedModifier > 0f) {
-				unit2.IncreaseSpeedModifier(-flt_speedModifier);
+				affectedUnit.IncreaseSpeedModifier(-flt_speedModifier);
 				// Each hit schedules its own restore, so stacked slows wear off one by one.
-				unit2.StartCoroutine(StopSlow(unit2));
+				affectedUnit.StartCoroutine(StopSlow(affectedUnit));
 			}
 			if (flt_fearDuration > 0f) {
-				int fear = unit2.fearAmount; 
+				int fear = affectedUnit.fearAmount; 
 				// fearAmount is zeroed so SetPathTo accepts the flight path, then raised by one so
 				// further orders are ignored.
-				unit2.fearAmount = 0;
+				affectedUnit.fearAmount = 0;
 				// Flees to a random point up to 100 units away on x and z.
-				unit2.SetPathTo(unit2._transform.position + new Vector3(Random.Range(-100, 100), 0 ,Random.Range(-100, 100)));
-				unit2.fearAmount = fear + 1;
+				affectedUnit.SetPathTo(affectedUnit._transform.position + new Vector3(Random.Range(-100, 100), 0 ,Random.Range(-100, 100)));
+				affectedUnit.fearAmount = fear + 1;
 				// Runs on the unit, so the restore stops if the unit is destroyed or disabled.
-				unit2.StartCoroutine(StopFear(unit2));
+				affectedUnit.StartCoroutine(StopFear(affectedUnit));
 			}
 		}
 		
