@@ -63,12 +63,12 @@ public class cscr_RadarObject : MonoBehaviour {
         // Resources.
         if(useGridObject)
         {
-            Texture2D danger1 = Resources.Load("Danger") as Texture2D;
+            Texture2D dangerTexture = Resources.Load("Danger") as Texture2D;
             Texture2D dangerMask = Resources.Load("Mask") as Texture2D;
-            if(danger1 != null)
+            if(dangerTexture != null)
             {
                 radarmodel.GetComponent<Renderer>().material.shader = Shader.Find("Unlit/Transparent-UntiledAlpha");
-                radarmodel.GetComponent<Renderer>().material.mainTexture = danger1;
+                radarmodel.GetComponent<Renderer>().material.mainTexture = dangerTexture;
                 radarmodel.GetComponent<Renderer>().material.SetTexture("_AlphaTex",dangerMask);
                 // Tiling scales with footprint, e.g. a 4 by 2 grid gives scale 2 by 1 and tiling
                 // 0.66 by 0.33.
