@@ -268,7 +268,7 @@ public class cscr_RangeIndicator : MonoBehaviour {
 		int count = counter? -1 : 1;
 		
 		int i0 = leftIndex;
-		int _2n = leftIndex-2, n_1 = leftIndex-1;
+		int i2 = leftIndex-2, i1 = leftIndex-1;
 		int j0 = rightIndex;
 		int j1 = rightIndex+1, j2 = rightIndex+2;
 		
@@ -279,11 +279,11 @@ public class cscr_RangeIndicator : MonoBehaviour {
 		range -= c_1.y * multi;
 		AddSub(count * CircleRads(c_1.x, range), ref rightP, ref leftP);
 		// The middle bevel point is lifted slightly to keep it above the neighbouring line.
-		SetLinePoint(n_1, CalculateCirclePoint(leftP, range, 0.03f));
+		SetLinePoint(i1, CalculateCirclePoint(leftP, range, 0.03f));
 		SetLinePoint(j1, CalculateCirclePoint(rightP, range, 0.03f));
 		range -= c_2.y * multi;
 		AddSub(count * CircleRads(c_2.x, range), ref rightP, ref leftP);
-		SetLinePoint(_2n, CalculateCirclePoint(leftP, range));
+		SetLinePoint(i2, CalculateCirclePoint(leftP, range));
 		SetLinePoint(j2, CalculateCirclePoint(rightP, range));
 	}
 	
@@ -492,7 +492,7 @@ public class cscr_RangeIndicator : MonoBehaviour {
 		int count = counter? -1 : 1;
 		
 		int i0 = leftIndex;
-		int _2n = leftIndex-2, n_1 = leftIndex-1;
+		int i2 = leftIndex-2, i1 = leftIndex-1;
 		int j0 = rightIndex;
 		int j1 = rightIndex+1, j2 = rightIndex+2;
 		
@@ -501,11 +501,11 @@ public class cscr_RangeIndicator : MonoBehaviour {
 		SetLinePoint(ref linePoints, j0, CalculateCirclePoint(rightP, range));
 		range -= c_1.y * multi;
 		AddSub(count * CircleRads(c_1.x, range), ref rightP, ref leftP);
-		SetLinePoint(ref linePoints, n_1, CalculateCirclePoint(leftP, range, 0.03f));
+		SetLinePoint(ref linePoints, i1, CalculateCirclePoint(leftP, range, 0.03f));
 		SetLinePoint(ref linePoints, j1, CalculateCirclePoint(rightP, range, 0.03f));
 		range -= c_2.y * multi;
 		AddSub(count * CircleRads(c_2.x, range), ref rightP, ref leftP);
-		SetLinePoint(ref linePoints, _2n, CalculateCirclePoint(leftP, range));
+		SetLinePoint(ref linePoints, i2, CalculateCirclePoint(leftP, range));
 		SetLinePoint(ref linePoints, j2, CalculateCirclePoint(rightP, range));
 	}
 	
