@@ -247,16 +247,16 @@ public class cscr_Armory : MonoBehaviour
         Destroy(unit.gameObject);
     }
 
-    public cscr_Equipment PurchaseEquipment(cscr_Equipment arr_equipment)
+    public cscr_Equipment PurchaseEquipment(cscr_Equipment equipment)
     {
         // Equipment is paid from merit; the same prefab reference is returned, so the caller
         // creates the instance.
-        int remMerits = Merit - arr_equipment.int_price;
+        int remMerits = Merit - equipment.int_price;
         if (remMerits >= 0)
         {
             Merit = remMerits;
 
-            return arr_equipment;
+            return equipment;
         }
         else
             return null;
@@ -275,12 +275,12 @@ public class cscr_Armory : MonoBehaviour
     /// <summary>
     /// Same affordability check as buying, but merit is not spent.
     /// </summary>
-    public cscr_Equipment PreviewEquipment(cscr_Equipment arr_equipment)
+    public cscr_Equipment PreviewEquipment(cscr_Equipment equipment)
     {
-        int remMerits = Merit - arr_equipment.int_price;
+        int remMerits = Merit - equipment.int_price;
         if (remMerits >= 0)
         {
-            return arr_equipment;
+            return equipment;
         }
         else
             return null;
