@@ -114,11 +114,11 @@ public class cscr_Armory : MonoBehaviour
         buoy = (Resources.Load("Marine/Obstacles/Buoy") as GameObject).GetComponent<cscr_Buoy>();
         mine = (Resources.Load("Marine/Obstacles/Seamine") as GameObject).GetComponent<cscr_Mine>();
 
-        GameObject fieldSize = GameObject.Find("Buoy NW");
+        GameObject buoyNW = GameObject.Find("Buoy NW");
         // The NW buoy's z and x are used as half-sizes of the map, assuming the map is centred on
         // the origin.
-        mapsize.x = Mathf.Abs(fieldSize.transform.position.z);
-        mapsize.y = Mathf.Abs(fieldSize.transform.position.x);
+        mapsize.x = Mathf.Abs(buoyNW.transform.position.z);
+        mapsize.y = Mathf.Abs(buoyNW.transform.position.x);
         // The object is switched off at the end of Awake, so OnEnable runs only when EnableGUI
         // later reactivates it, not during scene load.
         gameObject.SetActive(false);
@@ -171,28 +171,28 @@ public class cscr_Armory : MonoBehaviour
             return;
 
         /*update the player team properly*/
-        int int_tempindex = 0;
-        cscr_PlayerUnit[] arr_tempvehicles = new cscr_PlayerUnit[arr_preChosenUnits.Length];
+        int int_equipmentIndex = 0;
+        cscr_PlayerUnit[] arr_spawnedUnits = new cscr_PlayerUnit[arr_preChosenUnits.Length];
 
-        for (int idpls = 0; idpls < arr_preChosenUnits.Length; idpls++)
+        for (int unitIndex = 0; unitIndex < arr_preChosenUnits.Length; unitIndex++)
         {
-            Transform trf_tempspawnpoint = trf_spawnPoints.GetChild(idpls);
+            Transform trf_spawnPoint = trf_spawnPoints.GetChild(unitIndex);
 
             //spawns the playervehicles at ready points
-            arr_tempvehicles[idpls] = (cscr_PlayerUnit)Instantiate(
-                arr_preChosenUnits[idpls], // Player Unit 1, 2 or 3, to be deployed
-                trf_tempspawnpoint.position,
-                trf_tempspawnpoint.rotation);
+            arr_spawnedUnits[unitIndex] = (cscr_PlayerUnit)Instantiate(
+                arr_preChosenUnits[unitIndex], // Player Unit 1, 2 or 3, to be deployed
+                trf_spawnPoint.position,
+                trf_spawnPoint.rotation);
 
-            foreach (cscr_EquipmentSlot slot in arr_tempvehicles[idpls].es_equipmentslots)
+            foreach (cscr_EquipmentSlot slot in arr_spawnedUnits[unitIndex].es_equipmentslots)
             {
                 // Preset equipment is handed out in order across all vessels' slots; once the list
                 // runs out the remaining slots stay empty.
-                if (arr_preChosenEquipment.Length > int_tempindex)
+                if (arr_preChosenEquipment.Length > int_equipmentIndex)
                 {
-                    slot.SetEquipment(arr_preChosenEquipment[int_tempindex], arr_tempvehicles[idpls], false);
+                    slot.SetEquipment(arr_preChosenEquipment[int_equipmentIndex], arr_spawnedUnits[unitIndex], false);
                     slot.DeSelect();
-                    int_tempindex++;
+                    int_equipmentIndex++;
                 }
                 else
                 {
@@ -201,7 +201,7 @@ public class cscr_Armory : MonoBehaviour
             }
         }
 
-        Deploy(arr_tempvehicles);
+        Deploy(arr_spawnedUnits);
         gui_armoryGUI.Disable();
 
         cscr_IngameInterface.Instance.Enable();
@@ -221,21 +221,21 @@ public class cscr_Armory : MonoBehaviour
 
     public cscr_PlayerUnit PurchaseUnit(int index, int spawnPointIndex)
     {
-        cscr_PlayerUnit p = arr_playerUnits[index];
+        cscr_PlayerUnit unitPrefab = arr_playerUnits[index];
         // Vessels cost turret points, not merit; the purchase is refused with null when the points
         // would go below zero.
-        int remTurretPoints = int_turretPoints - p.int_turretPointsCost;
+        int remTurretPoints = int_turretPoints - unitPrefab.int_turretPointsCost;
 
         if (remTurretPoints >= 0)
         {
             int_turretPoints = remTurretPoints;
-            Transform trf_pre = trf_spawnPoints.GetChild(spawnPointIndex);
+            Transform trf_spawnPoint = trf_spawnPoints.GetChild(spawnPointIndex);
 
-            cscr_PlayerUnit t_tempu = (cscr_PlayerUnit)Instantiate(p, trf_pre.position, trf_pre.rotation);
-            t_tempu.name = p.name;
+            cscr_PlayerUnit unit = (cscr_PlayerUnit)Instantiate(unitPrefab, trf_spawnPoint.position, trf_spawnPoint.rotation);
+            unit.name = unitPrefab.name;
             // The bought vessel stays inactive until Deploy switches it on.
-            t_tempu.gameObject.SetActive(false);
-            return t_tempu;
+            unit.gameObject.SetActive(false);
+            return unit;
         }
         else
             return null;
@@ -321,10 +321,10 @@ public class cscr_Armory : MonoBehaviour
         // stays full of nulls but the mission still starts.
         if (trf_spawnPoints.childCount >= units.Length)
         {
-            for (int idpls = 0; idpls < units.Length; idpls++)
+            for (int i = 0; i < units.Length; i++)
             {
-                arr_chosenunits[idpls] = units[idpls];
-                cscr_PlayerUnit pu = units[idpls];
+                arr_chosenunits[i] = units[i];
+                cscr_PlayerUnit pu = units[i];
                 pu.gameObject.SetActive(true);
                 pu.gobj_selectionIndicator.SetActive(false);
             }
