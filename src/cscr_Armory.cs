@@ -304,7 +304,7 @@ public class cscr_Armory : MonoBehaviour
             return;
 
         //if the castee is an equipment, increase Merit
-        Merit += (int)(equipment.TotalPrice * 0.6f);
+        Merit += (int)(equipment.TotalPrice * cscr_OptionsStatic.flt_refund);
         Destroy(equipment.gameObject);
     }
 
