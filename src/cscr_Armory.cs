@@ -299,11 +299,11 @@ public class cscr_Armory : MonoBehaviour
 
     public void ReturnEquipment(cscr_Equipment equipment)
     {
-        //exit this method if the castee is null
+        //exit this method if there is no equipment
         if (!equipment)
             return;
 
-        //if the castee is an equipment, increase Merit
+        //refund part of what the equipment cost as Merit
         Merit += (int)(equipment.TotalPrice * cscr_OptionsStatic.flt_refund);
         Destroy(equipment.gameObject);
     }
