@@ -134,7 +134,7 @@ public class cscr_Armory : MonoBehaviour
                 RenderSettings.fogColor = new Color32(8, 8, 8, 255);
                 RenderSettings.fogDensity = 0.001f;
                 RenderSettings.fogMode = FogMode.Linear;
-                RenderSettings.fogStartDistance = 00f;
+                RenderSettings.fogStartDistance = 0f;
                 RenderSettings.fogEndDistance = 800f;
                 // At night every directional light is turned off and only the listed lights plus
                 // the camera's own light remain.
