@@ -52,19 +52,19 @@ public sealed class cscr_Mission : MonoBehaviour {
         get
         {
             float f_captureValue = 0f;
-            int i_caputureObjects = 0;
+            int i_captureObjects = 0;
             foreach (var objective in arr_objectives)
             {
                 if (objective.bool_canBeAttacked)
                 {
                     f_captureValue += objective.CaptureValue;
-                    i_caputureObjects++;
+                    i_captureObjects++;
                 }
             }
             // Only objectives that can be attacked are averaged. If none can, the result is 0.
-            if (i_caputureObjects > 0)
+            if (i_captureObjects > 0)
             {
-                return (f_captureValue / i_caputureObjects);
+                return (f_captureValue / i_captureObjects);
             }
 
             return 0.0f;
@@ -515,7 +515,7 @@ public sealed class cscr_Mission : MonoBehaviour {
         bool DEBUG_enemyRetreated = bool_enemyRetreated;
         bool DEBUG_motherShipRetreated = bool_motherShipRetreated;
 
-        bool test = false;
+        bool defeated = false;
 
         foreach (var civUnit in arr_objectives)
         {
@@ -532,7 +532,7 @@ public sealed class cscr_Mission : MonoBehaviour {
                 case LoseCondition.Captured:
                     if (civUnit.CaptureValue >= civUnit.flt_maxCaptureValue)
                     {
-                        test = true;
+                        defeated = true;
 
                         Reason = civUnit.flt_maxCaptureValue >= 1.0f ?
                             "The target was fully captured by pirates." :
@@ -542,49 +542,49 @@ public sealed class cscr_Mission : MonoBehaviour {
 
                 case LoseCondition.Boarded:
                     if (civUnit.CaptureValue > 0.0f || civUnit.RemainingPirates > 0) {
-                        test = true;
+                        defeated = true;
                         Reason = "The sailing boats were captured by pirates.";
                     }
                     break;
 
                 case LoseCondition.InRange:
                     if (civUnit.CaptureValue > 0.0f || civUnit.RemainingPirates > 0) {
-                        test = true;
+                        defeated = true;
                         Reason = "The pirates came too close to the cruise ship.";
                     }
                     break;
 
                 case LoseCondition.EnemyRetreated:
                     if (DEBUG_enemyRetreated) {
-                        test = true;
+                        defeated = true;
                         Reason = "The pirates escaped.";
                     }
                     break;
 
                 case LoseCondition.MotherShipRetreated:
                     if (DEBUG_motherShipRetreated) {
-                        test = true;
+                        defeated = true;
                         Reason = "The pirates escaped.";
                     }
                     break;
 
                 case LoseCondition.TargetRetreated:
                     if (civUnit.HasFinishedRoute) {
-                        test = true;
+                        defeated = true;
                         Reason = "The pirates escaped.";
                     }
                     break;
 
                 case LoseCondition.RetreatedOrCaptured:
                     if (civUnit.HasFinishedRoute) {
-                        test = true;
+                        defeated = true;
                         Reason = "The pirates escaped.";
                     }
 
                     // Runs after the route check, so when both hold, the capture reason replaces
                     // the escape reason.
                     if (civUnit.CaptureValue >= civUnit.flt_maxCaptureValue) {
-                        test = true;
+                        defeated = true;
 
                         Reason = civUnit.flt_maxCaptureValue >= 1.0f ?
                             "The target was fully captured by pirates." :
@@ -593,9 +593,9 @@ public sealed class cscr_Mission : MonoBehaviour {
                     break;
             }
 
-            // test is never reset inside the loop, so the first failing objective ends the check
-            // and its Reason is shown.
-            if (test) {
+            // defeated is never reset inside the loop, so the first failing objective ends the
+            // check and its Reason is shown.
+            if (defeated) {
                 missionState = MissionState.DEFEATED;
                 StartCoroutine(ShowEndScreen(reason: Reason));
                 break;
