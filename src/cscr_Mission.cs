@@ -366,7 +366,7 @@ public sealed class cscr_Mission : MonoBehaviour {
         }
 
         // Setup and the countdown coroutine run only once. Later calls can only move the state
-        // forward from UNDEFINED or TUTORIAL.
+        // forward from BRIEFING_OR_ARMORY or TUTORIAL.
         if (missionStarted) return;
         missionStarted = true;
 
