@@ -321,7 +321,7 @@ public sealed class cscr_Mission : MonoBehaviour {
                 flt_civUnitExplosionTime += Time.deltaTime;
                 // Starts the end-screen coroutine once, 5 seconds in. It does nothing unless the
                 // state is VICTORIOUS or DEFEATED.
-                if (flt_civUnitExplosionTime >= 5f)
+                if (flt_civUnitExplosionTime >= cscr_OptionsStatic.flt_civUnitExplosionTime)
                 {
                     StartCoroutine(ShowEndScreen(reason: "You destroyed the target."));
                     bool_civExplosion = false;
@@ -463,7 +463,7 @@ public sealed class cscr_Mission : MonoBehaviour {
                 civUnit.FirstWaveStarted = true;
             }
         } else if (targetTime >= wave_waves[int_currentWave].startTimeInSec) {
-            cscr_Armory.Instance.Merit += Mathf.RoundToInt(bonusMerit * 0.15f);
+            cscr_Armory.Instance.Merit += Mathf.RoundToInt(bonusMerit * cscr_OptionsStatic.flt_meritPerSecEarly);
         }
 
         // Cleared on every spawn so the bonus never carries over into the next wave.
