@@ -30,7 +30,7 @@ public sealed class cscr_StartLevel : MonoBehaviour
 		// the screen.
 		flt_showingTime = -9.0f;
 
-		if(flt_showingTime >= -1.0f)
+		if(flt_showingTime >= cscr_OptionsStatic.flt_showingTimeStartLevelCinematics)
 		{
 			Deactivate(false);
 		}
@@ -41,7 +41,7 @@ public sealed class cscr_StartLevel : MonoBehaviour
 		if (forceStopShowing)
 		{
 			// Setting the timer to -1 stops Activate from showing the screen again.
-			flt_showingTime = -1.0f;
+			flt_showingTime = cscr_OptionsStatic.flt_showingTimeStartLevelCinematics;
 		}
 		transform.GetChild(0).gameObject.SetActive(false);
 		// Reads the child's own active flag back, so activated is false after this call.
@@ -64,7 +64,7 @@ public sealed class cscr_StartLevel : MonoBehaviour
 	public void Activate()
 	{
 		// Only shows the screen while the timer is below -1.
-		if(flt_showingTime < -1.0f)
+		if(flt_showingTime < cscr_OptionsStatic.flt_showingTimeStartLevelCinematics)
 		{
 			this.transform.GetChild(0).gameObject.SetActive(true);
 		}
