@@ -264,7 +264,7 @@ public class cscr_MovingGridObject : MonoBehaviour {
         // is still turning.
         if (stopWhenBlocked) {
             Vector3 vel = Velocity.normalized;
-            Vector3 detectBow = _transform.position + vel * GridObject.flt_gridY / 2f * 5;
+            Vector3 detectBow = _transform.position + vel * GridObject.flt_gridY / 2f * cscr_PathManager.flt_cellSize;
             Vector3 detectNavigator = _transform.position + vel * 7.5f;
 
             TwoDimensionalIndex temp = cscr_PathManager.Instance.WorldToGrid(detectBow);

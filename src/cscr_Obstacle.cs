@@ -65,8 +65,8 @@ public class cscr_Obstacle : MonoBehaviour {
                 maxY = diffY;
         }
 
-        maxX = maxX/5f + 2f;
-        maxY = maxY/5f + 2f;
+        maxX = maxX/cscr_PathManager.flt_cellSize + 2f;
+        maxY = maxY/cscr_PathManager.flt_cellSize + 2f;
 
         GridObject.flt_gridX = (maxX);
         GridObject.flt_gridY = (maxY);
