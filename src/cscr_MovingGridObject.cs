@@ -91,12 +91,12 @@ public class cscr_MovingGridObject : MonoBehaviour {
     /// Runs before the field is written so the comparison still sees the old value; smoke toggles
     /// only on a real change.
     /// </summary>
-    private void ChangedCanMove(bool canmove) {
-        if (canMove == canmove)
+    private void ChangedCanMove(bool newValue) {
+        if (canMove == newValue)
             return;
 
         foreach (var ps in ps_engineSmoke)
-            ps.enableEmission = canmove;
+            ps.enableEmission = newValue;
     }
 
     private	TwoDimensionalIndex	previousGridIndex	= new TwoDimensionalIndex(-1, -1);
@@ -267,12 +267,12 @@ public class cscr_MovingGridObject : MonoBehaviour {
             Vector3 detectBow = _transform.position + vel * GridObject.flt_gridY / 2f * cscr_PathManager.flt_cellSize;
             Vector3 detectNavigator = _transform.position + vel * 7.5f;
 
-            TwoDimensionalIndex temp = cscr_PathManager.Instance.WorldToGrid(detectBow);
-            TwoDimensionalIndex temp2 = cscr_PathManager.Instance.WorldToGrid(detectNavigator);
+            TwoDimensionalIndex bowCell = cscr_PathManager.Instance.WorldToGrid(detectBow);
+            TwoDimensionalIndex navigatorCell = cscr_PathManager.Instance.WorldToGrid(detectNavigator);
 
             // Probe cells off the grid throw an index exception, which is treated as blocked.
             try {
-                if (grid[temp[0], temp[1]] == 255 || grid[temp2[0], temp2[1]] == 255)
+                if (grid[bowCell[0], bowCell[1]] == 255 || grid[navigatorCell[0], navigatorCell[1]] == 255)
                     if (!Mathf.Approximately(currentRotation.y, lookRotationEulerAngles.y))
                         Velocity = Vector3.zero;
             } catch (Exception) {
@@ -371,19 +371,19 @@ public class cscr_MovingGridObject : MonoBehaviour {
             }
 
             Vector3 oldPos = GridObject.WorldPosition;
-            TwoDimensionalIndex t = cscr_PathManager.Instance.WorldToGrid(oldPos);
+            TwoDimensionalIndex currentCell = cscr_PathManager.Instance.WorldToGrid(oldPos);
 
-            if (t != previousGridIndex) {
+            if (currentCell != previousGridIndex) {
                 hasMoved = true;
 
-                previousGridIndex = t;
+                previousGridIndex = currentCell;
             }
 
             // Leading destinations that share the unit's cell are dropped; the last one is never
             // dropped, so at least one remains.
             int toDelete = 0;
             for (int j = destinations.Length - 1, k = 0; k < j; k++) {
-                if (t == cscr_PathManager.Instance.WorldToGrid(destinations[k]))
+                if (currentCell == cscr_PathManager.Instance.WorldToGrid(destinations[k]))
                     toDelete++;
                 else break;
             }
@@ -395,26 +395,26 @@ public class cscr_MovingGridObject : MonoBehaviour {
 
             path.Clear();
             foreach (Vector3 dest in destinations) {
-                // Despite its name this is the clamped start cell of each leg, taken from the unit
-                // or from the previous destination.
-                TwoDimensionalIndex destinationGridPosition = cscr_PathManager.Instance.GetClosestGridPosition(
+                // The clamped start cell of each leg, taken from the unit or from the previous
+                // destination.
+                TwoDimensionalIndex startGridPosition = cscr_PathManager.Instance.GetClosestGridPosition(
                     cscr_PathManager.Instance.WorldToGrid(oldPos));
 
-                TwoDimensionalIndex gridPosition = cscr_PathManager.Instance.GetClosestGridPosition(
+                TwoDimensionalIndex endGridPosition = cscr_PathManager.Instance.GetClosestGridPosition(
                     cscr_PathManager.Instance.WorldToGrid(dest));
 
-                List<PathFinderNode> tempPath = PathFinder.FindPath(destinationGridPosition, gridPosition);
+                List<PathFinderNode> legPath = PathFinder.FindPath(startGridPosition, endGridPosition);
                 // If any leg has no route, the path stays partly built and the index is not reset.
-                if (tempPath == null)
+                if (legPath == null)
                     return;
 
                 // The finder's nodes are walked in reverse to get start-to-goal order, skipping
                 // the start cell so legs don't repeat it.
-                for (int i = tempPath.Count - 1; i >= 0; i--) {
-                    PathFinderNode node = tempPath[i];
+                for (int i = legPath.Count - 1; i >= 0; i--) {
+                    PathFinderNode node = legPath[i];
                     
-                    if (node.X == destinationGridPosition[0] &&
-                        node.Y == destinationGridPosition[1])
+                    if (node.X == startGridPosition[0] &&
+                        node.Y == startGridPosition[1])
                         continue;
 
                     path.Add(node);
