@@ -171,20 +171,20 @@ public sealed class cscr_PathManager : MonoBehaviour {
             if (!IsInsideGrid(pos))
                 continue;
 
-            byte val = grid_pirates[pos[0], pos[1]];
-            grid_pirates[pos[0], pos[1]] = (byte)Mathf.Min(255, val + 5);
+            byte centreWeight = grid_pirates[pos[0], pos[1]];
+            grid_pirates[pos[0], pos[1]] = (byte)Mathf.Min(255, centreWeight + 5);
 
-            byte val2 = (byte) Mathf.Min(255, val + 4);
+            byte neighbourWeight = (byte) Mathf.Min(255, centreWeight + 4);
             // Neighbours off the grid are skipped, and a higher neighbour (a blocked 255) keeps its
             // value.
-            RaiseWeight(pos[0] - 1, pos[1] - 1, val2);
-            RaiseWeight(pos[0] - 1, pos[1] + 0, val2);
-            RaiseWeight(pos[0] - 1, pos[1] + 1, val2);
-            RaiseWeight(pos[0] + 0, pos[1] - 1, val2);
-            RaiseWeight(pos[0] + 0, pos[1] + 1, val2);
-            RaiseWeight(pos[0] + 1, pos[1] - 1, val2);
-            RaiseWeight(pos[0] + 1, pos[1] + 0, val2);
-            RaiseWeight(pos[0] + 1, pos[1] + 1, val2);
+            RaiseWeight(pos[0] - 1, pos[1] - 1, neighbourWeight);
+            RaiseWeight(pos[0] - 1, pos[1] + 0, neighbourWeight);
+            RaiseWeight(pos[0] - 1, pos[1] + 1, neighbourWeight);
+            RaiseWeight(pos[0] + 0, pos[1] - 1, neighbourWeight);
+            RaiseWeight(pos[0] + 0, pos[1] + 1, neighbourWeight);
+            RaiseWeight(pos[0] + 1, pos[1] - 1, neighbourWeight);
+            RaiseWeight(pos[0] + 1, pos[1] + 0, neighbourWeight);
+            RaiseWeight(pos[0] + 1, pos[1] + 1, neighbourWeight);
         }
 
         // Replanning runs after all grids are filled, so routes see this pass's occupancy.
@@ -213,9 +213,9 @@ public sealed class cscr_PathManager : MonoBehaviour {
         }
     }
     
-    void RaiseWeight(int x, int y, byte val) {
+    void RaiseWeight(int x, int y, byte weight) {
         if (IsInsideGrid(new TwoDimensionalIndex(x, y)))
-            grid_pirates[x, y] = (byte)Mathf.Max(grid_pirates[x, y], val);
+            grid_pirates[x, y] = (byte)Mathf.Max(grid_pirates[x, y], weight);
     }
 
     void PlaceOnGrid(cscr_GridObject agent) {
@@ -228,16 +228,16 @@ public sealed class cscr_PathManager : MonoBehaviour {
         int inverse = (maximum & 1) == 1 ? -1 : 0;
         for (int x = inverse; x < maximum + 1; x++) {
             for (int y = inverse; y < maximum + 1; y++) {
-                TwoDimensionalIndex fourDirectionalPosition = gridPosition;
+                TwoDimensionalIndex cellPosition = gridPosition;
 
-                fourDirectionalPosition[0] += -Mathf.FloorToInt(maximum/2f) + x;
-                fourDirectionalPosition[1] += -Mathf.FloorToInt(maximum/2f) + y;
+                cellPosition[0] += -Mathf.FloorToInt(maximum/2f) + x;
+                cellPosition[1] += -Mathf.FloorToInt(maximum/2f) + y;
 
-                if (!IsInsideGrid(fourDirectionalPosition))
+                if (!IsInsideGrid(cellPosition))
                     continue;
 
                 // BOX!
-                if (agent.IsInsideMe(GridToWorld(fourDirectionalPosition))) {
+                if (agent.IsInsideMe(GridToWorld(cellPosition))) {
                     // Each unit type blocks the grid other units plan on; obstacles block every
                     // grid except the helicopter one.
                     switch (agent.Type) {
@@ -245,11 +245,11 @@ public sealed class cscr_PathManager : MonoBehaviour {
                             break;
 
                         case cscr_GridObject.GridType.Marine:
-                            grid_pirates[fourDirectionalPosition[0], fourDirectionalPosition[1]] = 255;
+                            grid_pirates[cellPosition[0], cellPosition[1]] = 255;
                             break;
 
                         case cscr_GridObject.GridType.Civilian:
-                            grid_marines[fourDirectionalPosition[0], fourDirectionalPosition[1]] = 255;
+                            grid_marines[cellPosition[0], cellPosition[1]] = 255;
                             break;
 
                         case cscr_GridObject.GridType.Helicopter:
@@ -262,10 +262,10 @@ public sealed class cscr_PathManager : MonoBehaviour {
                             break;
 
                         case cscr_GridObject.GridType.Obstacle:
-                            grid_pirates[fourDirectionalPosition[0], fourDirectionalPosition[1]] = 255;
-                            grid_marines[fourDirectionalPosition[0], fourDirectionalPosition[1]] = 255;
-                            grid_civilians[fourDirectionalPosition[0], fourDirectionalPosition[1]] = 255;
-                            grid_zodiacs[fourDirectionalPosition[0], fourDirectionalPosition[1]] = 255;
+                            grid_pirates[cellPosition[0], cellPosition[1]] = 255;
+                            grid_marines[cellPosition[0], cellPosition[1]] = 255;
+                            grid_civilians[cellPosition[0], cellPosition[1]] = 255;
+                            grid_zodiacs[cellPosition[0], cellPosition[1]] = 255;
                             break;
 
                         default:
@@ -341,13 +341,13 @@ public sealed class cscr_PathManager : MonoBehaviour {
             for (int y = 0; y < grid_pirates.GetLength(1); y++) {
                 // Free cells hold 1 rather than 0; only the marine and pirate grids are reset
                 // here.
-                byte val = 1;
+                byte weight = 1;
                 for (int i = 0; i < corners.Length; i++)
                     if (corners[i][0] == x || corners[i][1] == y)
-                        val = 255;
+                        weight = 255;
 
-                grid_marines[x, y] = val;
-                grid_pirates[x, y] = val;
+                grid_marines[x, y] = weight;
+                grid_pirates[x, y] = weight;
             }
         }
     }
