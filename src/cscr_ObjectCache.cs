@@ -130,131 +130,131 @@ public sealed class cscr_ObjectCache : MonoBehaviour
     #endregion
 
     #region Registration Methods
-    public void RegisterCivilianUnit(cscr_CivilianUnit obj)
+    public void RegisterCivilianUnit(cscr_CivilianUnit civUnit)
     {
         // A null or destroyed object is not added, but CivChanged is raised either way; duplicates
         // are not checked.
-        if (obj)
-            this.lst_civUnits.Add(obj);
+        if (civUnit)
+            this.lst_civUnits.Add(civUnit);
         if (this.CivChanged != null)
             this.CivChanged();
     }
-    public void UnregisterCivilianUnit(cscr_CivilianUnit obj)
+    public void UnregisterCivilianUnit(cscr_CivilianUnit civUnit)
     {
         // Removing an object not in the list does nothing, yet the event is still raised.
-        this.lst_civUnits.Remove(obj);
+        this.lst_civUnits.Remove(civUnit);
         if (this.CivChanged != null)
             this.CivChanged();
     }
 
-    public void RegisterAIUnit(cscr_AIUnit obj)
+    public void RegisterAIUnit(cscr_AIUnit aiUnit)
     {
-        if (obj)
-            this.lst_aiUnits.Add(obj);
+        if (aiUnit)
+            this.lst_aiUnits.Add(aiUnit);
         if (this.AIChanged != null)
             this.AIChanged();
     }
-    public void UnregisterAIUnit(cscr_AIUnit obj)
+    public void UnregisterAIUnit(cscr_AIUnit aiUnit)
     {
-        this.lst_aiUnits.Remove(obj);
+        this.lst_aiUnits.Remove(aiUnit);
         if (this.AIChanged != null)
             this.AIChanged();
     }
 
-    public void RegisterWreck(cscr_Wreck obj)
+    public void RegisterWreck(cscr_Wreck wreck)
     {
-        if (obj)
-            this.lst_wrecks.Add(obj);
+        if (wreck)
+            this.lst_wrecks.Add(wreck);
         if (this.WreckChanged != null)
             this.WreckChanged();
     }
-    public void UnregisterWreck(cscr_Wreck obj)
+    public void UnregisterWreck(cscr_Wreck wreck)
     {
-        this.lst_wrecks.Remove(obj);
+        this.lst_wrecks.Remove(wreck);
         if (this.WreckChanged != null)
             this.WreckChanged();
     }
 
-    public void RegisterBuoy(cscr_Buoy obj)
+    public void RegisterBuoy(cscr_Buoy buoy)
     {
-        if (obj)
-            this.lst_buoys.Add(obj);
+        if (buoy)
+            this.lst_buoys.Add(buoy);
         if (this.BuoyChanged != null)
             this.BuoyChanged();
     }
-    public void UnregisterBuoy(cscr_Buoy obj)
+    public void UnregisterBuoy(cscr_Buoy buoy)
     {
-        this.lst_buoys.Remove(obj);
+        this.lst_buoys.Remove(buoy);
         if (this.BuoyChanged != null)
             this.BuoyChanged();
     }
 
-    public void RegisterMine(cscr_Mine obj)
+    public void RegisterMine(cscr_Mine mine)
     {
-        if (obj)
-            this.lst_mines.Add(obj);
+        if (mine)
+            this.lst_mines.Add(mine);
         if (this.MineChanged != null)
             MineChanged();
     }
-    public void UnregisterMine(cscr_Mine obj)
+    public void UnregisterMine(cscr_Mine mine)
     {
-        this.lst_mines.Remove(obj);
+        this.lst_mines.Remove(mine);
         if (this.MineChanged != null)
             MineChanged();
     }
 
-    public void RegisterHeli(cscr_Helicopter obj)
+    public void RegisterHeli(cscr_Helicopter heli)
     {
-        if (obj)
-            this.lst_helis.Add(obj);
+        if (heli)
+            this.lst_helis.Add(heli);
         if (this.HeliChanged != null)
             HeliChanged();
     }
-    public void UnregisterHeli(cscr_Helicopter obj)
+    public void UnregisterHeli(cscr_Helicopter heli)
     {
-        this.lst_helis.Remove(obj);
+        this.lst_helis.Remove(heli);
         if (this.HeliChanged != null)
             HeliChanged();
     }
 
-    public void RegisterRubberboat(cscr_Rubberboat obj)
+    public void RegisterRubberboat(cscr_Rubberboat rubberboat)
     {
-        if (obj)
-            this.lst_rubberboats.Add(obj);
+        if (rubberboat)
+            this.lst_rubberboats.Add(rubberboat);
         if (this.RubberboatChanged != null)
             this.RubberboatChanged();
     }
-    public void UnregisterRubberboat(cscr_Rubberboat obj)
+    public void UnregisterRubberboat(cscr_Rubberboat rubberboat)
     {
-        this.lst_rubberboats.Remove(obj);
+        this.lst_rubberboats.Remove(rubberboat);
         if (this.RubberboatChanged != null)
             this.RubberboatChanged();
     }
 
-    public void RegisterRadar(cscr_Addon_Radar obj)
+    public void RegisterRadar(cscr_Addon_Radar radar)
     {
-        if (obj)
-            this.lst_radars.Add(obj);
+        if (radar)
+            this.lst_radars.Add(radar);
         if (this.RadarChanged != null)
             this.RadarChanged();
     }
-    public void UnregisterRadar(cscr_Addon_Radar obj)
+    public void UnregisterRadar(cscr_Addon_Radar radar)
     {
-        this.lst_radars.Remove(obj);
+        this.lst_radars.Remove(radar);
         if (this.RadarChanged != null)
             this.RadarChanged();
     }
 
-    public void RegisterObstacle(cscr_Obstacle obj)
+    public void RegisterObstacle(cscr_Obstacle obstacle)
     {
-        if (obj)
-            this.lst_obstacles.Add(obj);
+        if (obstacle)
+            this.lst_obstacles.Add(obstacle);
         if (this.ObstacleChanged != null)
             this.ObstacleChanged();
     }
-    public void UnregisterObstacle(cscr_Obstacle obj)
+    public void UnregisterObstacle(cscr_Obstacle obstacle)
     {
-        this.lst_obstacles.Remove(obj);
+        this.lst_obstacles.Remove(obstacle);
         if (this.ObstacleChanged != null)
             this.ObstacleChanged();
     }
