@@ -46,8 +46,8 @@ public class cscr_InputManager : MonoBehaviour
             // GUI rectangles use a top-left origin, so the mouse y is flipped before testing
             // against the help dialog rect.
             Vector3 vec_mouse = new Vector3(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-            bool b = !cscr_HelpDialog.rect.Contains(vec_mouse);
-            if (cscr_StartLevel.instance.gameObject.activeInHierarchy && b) {
+            bool outsideHelpDialog = !cscr_HelpDialog.rect.Contains(vec_mouse);
+            if (cscr_StartLevel.instance.gameObject.activeInHierarchy && outsideHelpDialog) {
                 cscr_StartLevel.instance.Deactivate(true);
             }
         }
@@ -107,8 +107,8 @@ public class cscr_InputManager : MonoBehaviour
         }
         // Middle mouse or Left Alt alone rotates the camera; Left Alt with Left Control is kept
         // for zooming below, hence the Control check.
-        var flag = Input.GetMouseButton(2) || (Input.GetKey(KeyCode.LeftAlt) && !Input.GetKey(KeyCode.LeftControl));
-        if (flag)
+        var rotating = Input.GetMouseButton(2) || (Input.GetKey(KeyCode.LeftAlt) && !Input.GetKey(KeyCode.LeftControl));
+        if (rotating)
         {
             this.cameraContainer.EditRotation((Input.GetAxis("Mouse X") / 10f) * Time.deltaTime);
         }
@@ -124,24 +124,24 @@ public class cscr_InputManager : MonoBehaviour
         }
         // Edge scrolling margin is 1/75 of the screen, e.g. 25 pixels on a 1920 wide screen;
         // integer division rounds it down.
-        var left = (Screen.width / 75);
-        var bottom = (Screen.height / 75);
+        var marginX = (Screen.width / 75);
+        var marginY = (Screen.height / 75);
         // Right / Left //
-        if (Input.GetKey(KeyCode.LeftArrow) || (Input.mousePosition.x <= left && !flag))
+        if (Input.GetKey(KeyCode.LeftArrow) || (Input.mousePosition.x <= marginX && !rotating))
         {
             this.cameraContainer.EditPosition((-this.cameraContainer.transform.right) * Time.deltaTime);
         }
-        if (Input.GetKey(KeyCode.RightArrow) || (Input.mousePosition.x >= Screen.width - left && !flag))
+        if (Input.GetKey(KeyCode.RightArrow) || (Input.mousePosition.x >= Screen.width - marginX && !rotating))
         {
             this.cameraContainer.EditPosition((this.cameraContainer.transform.right) * Time.deltaTime);
         }
 
         // Forward / Backward //
-        if (Input.GetKey(KeyCode.UpArrow) || (Input.mousePosition.y >= Screen.height - bottom && !flag))
+        if (Input.GetKey(KeyCode.UpArrow) || (Input.mousePosition.y >= Screen.height - marginY && !rotating))
         {
             this.cameraContainer.EditPosition((this.cameraContainer.transform.forward) * Time.deltaTime);
         }
-        if (Input.GetKey(KeyCode.DownArrow) || (Input.mousePosition.y <= bottom && !flag))
+        if (Input.GetKey(KeyCode.DownArrow) || (Input.mousePosition.y <= marginY && !rotating))
         {
             this.cameraContainer.EditPosition((-this.cameraContainer.transform.forward) * Time.deltaTime);
         }
@@ -292,9 +292,9 @@ public class cscr_InputManager : MonoBehaviour
 		// either.
 		if (xbox_bottomgui._transform == null)
 			return false;
-		Vector3 tmpPos = Input.mousePosition;
-		tmpPos.y = Screen.height - tmpPos.y;
-	    bool b = cscr_HelpDialog.rect.Contains(tmpPos);
-        return (xbox_bottomgui.GetPosition().Contains(tmpPos) || b);
+		Vector3 mousePos = Input.mousePosition;
+		mousePos.y = Screen.height - mousePos.y;
+	    bool overHelpDialog = cscr_HelpDialog.rect.Contains(mousePos);
+        return (xbox_bottomgui.GetPosition().Contains(mousePos) || overHelpDialog);
 	}
 }
