@@ -30,12 +30,12 @@ public class cscr_CameraContainer : MonoBehaviour
 	
 	[SerializeField] [HideInInspector] private float zoomLevel = 1;
     private float zoomLevelOffset = 0;
-    private Transform targetPosition = null;
+    private Transform target = null;
     private bool autoFollow = false, autozoom = false;
 
     public void SetTarget(Transform value, bool StartFocusNow)
     {
-        targetPosition      = value;
+        target              = value;
         FocusCurrentTarget(StartFocusNow);
     }
 
@@ -78,7 +78,7 @@ public class cscr_CameraContainer : MonoBehaviour
     {
         get
         {
-            return new Vector3(targetPosition.position.x, 0, targetPosition.position.z);
+            return new Vector3(target.position.x, 0, target.position.z);
         }
     }
 	
@@ -163,7 +163,7 @@ public class cscr_CameraContainer : MonoBehaviour
 	private void Update()
 	{
         // Skipped while game time is frozen.
-        if (autoFollow && (targetPosition != null) && (Time.deltaTime > 0))
+        if (autoFollow && (target != null) && (Time.deltaTime > 0))
         {
             // Step speed is 1.5 times the distance, per second, held between 15 and 150. At 40
             // units away it moves 60 units per second. At 5 away it moves 15.
@@ -179,9 +179,9 @@ public class cscr_CameraContainer : MonoBehaviour
         }    
 
         float targetLevel = 0;
-        if (autozoom && (targetPosition != null))
+        if (autozoom && (target != null))
         {
-            Vector3 newPos = transform.TransformPoint(targetPosition.position);
+            Vector3 newPos = transform.TransformPoint(target.position);
             newPos.y *= 2;
             // Higher targets give lower zoom. With top 5 and bottom 1, a doubled y of 3 gives 1 -
             // 0.5 = 0.5 plus the offset.
@@ -222,7 +222,7 @@ public class cscr_CameraContainer : MonoBehaviour
 	{
 		if (canZoom)
 		{
-            if (autozoom && (targetPosition != null))
+            if (autozoom && (target != null))
             {
                 // While following, the offset stays in [-1, 0] and lowers the automatic level.
                 // Otherwise it is the absolute zoom in [0, 1].

@@ -19,16 +19,16 @@ public class cscr_Flags : MonoBehaviour
 
     void Start()
     {
-        GameObject temp = Instantiate(Resources.Load("Interface/IngameMenu")) as GameObject;
+        GameObject menuObject = Instantiate(Resources.Load("Interface/IngameMenu")) as GameObject;
 
-        cscr_IngameMenu menu = temp.GetComponent<cscr_IngameMenu>();
+        cscr_IngameMenu menu = menuObject.GetComponent<cscr_IngameMenu>();
 
         // Relies on Awake having created the options menu before Start runs.
         menu.ing_optionscreen = options.GetComponent<cscr_OptionsScreen>();
 
-        temp = Instantiate(Resources.Load("Interface/selectionManager")) as GameObject;
+        GameObject selectionObject = Instantiate(Resources.Load("Interface/selectionManager")) as GameObject;
 
-        cscr_SelectionManager selectionMan = temp.GetComponent<cscr_SelectionManager>();
+        cscr_SelectionManager selectionMan = selectionObject.GetComponent<cscr_SelectionManager>();
 
         // Expects the main camera to have a parent carrying the input manager.
         cscr_InputManager input = Camera.main.transform.parent.GetComponent<cscr_InputManager>();

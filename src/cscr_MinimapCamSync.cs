@@ -38,8 +38,8 @@ public class cscr_MinimapCamSync : MonoBehaviour
     {
         var radars = cscr_ObjectCache.Instance.roc_radars;
 
-        bool isRadar = !radars.IsNullOrEmpty();
-        gameObject.SetActive(isRadar);
+        bool hasRadar = !radars.IsNullOrEmpty();
+        gameObject.SetActive(hasRadar);
         if (gameObject.activeInHierarchy)
         {
             var minimapcam = GetComponent<Camera>();

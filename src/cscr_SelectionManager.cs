@@ -263,10 +263,10 @@ public sealed class cscr_SelectionManager : MonoBehaviour
 	public void HotkeyForShip(int index)
 	{
 		// The fleet in the armory's order, so key 1 always selects the first ship.
-		cscr_PlayerUnit[] pus = cscr_Armory.Instance.ChosenUnits;
-		if (index >= 0 && index < pus.Length)
+		cscr_PlayerUnit[] chosenUnits = cscr_Armory.Instance.ChosenUnits;
+		if (index >= 0 && index < chosenUnits.Length)
 		{
-			this.SelectPlayer(pus[index]);
+			this.SelectPlayer(chosenUnits[index]);
 		}
 	}
 
@@ -345,10 +345,10 @@ public sealed class cscr_SelectionManager : MonoBehaviour
 	{
 		while (transform)
 		{
-			T aiUnit = transform.GetComponent<T>();
-			if (aiUnit)
+			T component = transform.GetComponent<T>();
+			if (component)
 			{
-				return aiUnit;
+				return component;
 			}
 			transform = transform.parent;
 		}
