@@ -41,12 +41,12 @@ public class cscr_Clouds : MonoBehaviour {
 	/// Returns a point in the box spanning minus v to plus v on each axis.
 	/// </summary>
 	Vector3 RandomOffset(Vector3 v) {
-		Vector3 vec3 = new Vector3(
+		Vector3 factors = new Vector3(
 			Random.Range(-1f,1f),
 			Random.Range(-1f,1f),
 			Random.Range(-1f,1f)
 		);
-		return Vector3.Scale(v,vec3);
+		return Vector3.Scale(v,factors);
 	}
 	
 	Vector3 Ellipsoid(Vector3 v) {

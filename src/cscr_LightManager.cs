@@ -19,13 +19,13 @@ public class cscr_LightManager : MonoBehaviour
     {
         arr_directionalLights = new List<Light>();
         arr_normalLights = new List<Light>();
-        GameObject[] arr_lights = GameObject.FindGameObjectsWithTag("Light");
-        List<Light> arr_tmp = new List<Light>();
-        foreach(GameObject g in arr_lights)
+        GameObject[] arr_lightObjects = GameObject.FindGameObjectsWithTag("Light");
+        List<Light> arr_lights = new List<Light>();
+        foreach(GameObject g in arr_lightObjects)
         {
-            arr_tmp.AddRange(g.GetComponents<Light>());
+            arr_lights.AddRange(g.GetComponents<Light>());
         }
-        foreach (Light l in arr_tmp)
+        foreach (Light l in arr_lights)
         {
             switch (l.type)
             {
@@ -54,28 +54,28 @@ public class cscr_LightManager : MonoBehaviour
         StartCoroutine(FadeLight(arr_normalLights, 0f, 5));
     }
     /// <summary>
-    /// Fades every light in l linearly to intens over about time seconds in 100 steps and then sets
-    /// the exact target. Example: from 1 to 0.5 over 5 s each step lowers 0.005 every 0.05 s.
+    /// Fades every light in lights linearly to intensity over about time seconds in 100 steps and then
+    /// sets the exact target. Example: from 1 to 0.5 over 5 s each step lowers 0.005 every 0.05 s.
     /// </summary>
-    IEnumerator FadeLight(List<Light> l, float intens, float time)
+    IEnumerator FadeLight(List<Light> lights, float intensity, float time)
     {
-        float flt_intens = intens;
-        List<float> intensit = new List<float>();
-        foreach (Light licht in l)
+        float flt_intens = intensity;
+        List<float> steps = new List<float>();
+        foreach (Light light in lights)
         {
-            intensit.Add((licht.intensity - intens) / 100);
+            steps.Add((light.intensity - intensity) / 100);
         }
         // Only 99 steps are taken; the loop after it sets the last step exactly and removes
         // rounding error.
         for(int i = 0; i < 99; i++)
         {
-            for (int j = 0; j < l.Count; j++)
+            for (int j = 0; j < lights.Count; j++)
             {
-                l[j].intensity -= intensit[j];
+                lights[j].intensity -= steps[j];
             }
             yield return new WaitForSeconds(time/100);
         }
-        foreach( Light li in l)
+        foreach( Light li in lights)
         {
             li.intensity = flt_intens;
         }

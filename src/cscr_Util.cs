@@ -37,14 +37,14 @@ public static class cscr_Util
     {
         // Checks the component itself first, then walks up one parent per call; returns null when
         // the root is reached without a match.
-        T ret = comp.GetComponent<T>();
-        if (ret != null) return ret;
+        T found = comp.GetComponent<T>();
+        if (found != null) return found;
 
-        Transform par = comp.transform.parent;
-        if (par == null) return null;
+        Transform parent = comp.transform.parent;
+        if (parent == null) return null;
 
         //recursive call
-        return GetComponentInParents<T>(par);
+        return GetComponentInParents<T>(parent);
     }
 
     public static void Pause()
