@@ -65,9 +65,8 @@ public static class cs_LocalSave
 
         if (SteamManager.Initialized)
         {
-            cs_SaveGameData cloudSave = null;
             // forceLocal is passed through to the cloud sync; a null result aborts the whole load.
-            cloudSave = cs_SteamCloudSave.Synchronize(localSave, forceLocal);
+            cs_SaveGameData cloudSave = cs_SteamCloudSave.Synchronize(localSave, forceLocal);
             if (cloudSave == null)
             {
                 return null;

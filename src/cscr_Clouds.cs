@@ -57,8 +57,7 @@ public class cscr_Clouds : MonoBehaviour {
 		y = v.y * Mathf.Sin(a) * Mathf.Sin(b);
 		z = v.z * Mathf.Cos(a);
 		// Scaling by 0.5 to 1 keeps points in a shell between half and full radius.
-		Vector3 interpolatedv = new Vector3(x,y,z) * Random.Range(0.5f,1f);
-		return interpolatedv;
+		return new Vector3(x,y,z) * Random.Range(0.5f,1f);
 		
 	}
 }

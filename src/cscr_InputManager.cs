@@ -71,9 +71,7 @@ public class cscr_InputManager : MonoBehaviour
                     // only be aimed at those objects.
                     if (Physics.Raycast(ray, out hit, float.PositiveInfinity, cscr_OptionsStatic.lym_ZoomAble))
                     {
-                        Transform rc = hit.transform;
-                        
-                        if (rc.GetComponent<cscr_GridObject>() != null)
+                        if (hit.transform.GetComponent<cscr_GridObject>() != null)
                         {
                             this.cameraContainer.SetTarget(hit.transform, true);
                         }

@@ -59,7 +59,6 @@ public class cscr_LightManager : MonoBehaviour
     /// </summary>
     IEnumerator FadeLight(List<Light> lights, float intensity, float time)
     {
-        float flt_intens = intensity;
         List<float> steps = new List<float>();
         foreach (Light light in lights)
         {
@@ -77,7 +76,7 @@ public class cscr_LightManager : MonoBehaviour
         }
         foreach( Light li in lights)
         {
-            li.intensity = flt_intens;
+            li.intensity = intensity;
         }
     }
 }
