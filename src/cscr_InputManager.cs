@@ -61,7 +61,7 @@ public class cscr_InputManager : MonoBehaviour
         {
             // A second click counts as a double click only between 0.05 and 0.2 seconds after the
             // first; a faster repeat is treated as a new first click.
-            if (Time.time - this.doubleClickStart < 0.2f && Time.time - this.doubleClickStart > 0.05f)
+            if (Time.time - this.doubleClickStart < 0.2f && Time.time - this.doubleClickStart > cscr_OptionsStatic.flt_timeBetweenClicks)
             {
                 if (this.MouseOver() == false)
                 {

@@ -47,8 +47,7 @@ public static class cscr_OptionsStatic
     public const int int_moneyForKill = 1;
     public const float flt_civUnitExplosionTime = 5.0f;
     /// <summary>
-    /// Same value as the lower double-click bound in cscr_InputManager, which uses a literal rather
-    /// than this constant.
+    /// The shortest gap between the two clicks of a double click.
     /// </summary>
     public const float flt_timeBetweenClicks = 0.05f;
     public const float flt_distanceToTarget = 15f;
