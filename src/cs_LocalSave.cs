@@ -56,7 +56,7 @@ public static class cs_LocalSave
             // With no file yet, a default save is created and written straight away, so later
             // loads find a file.
             localSave = new cs_SaveGameData();
-            // Save the a local save file
+            // Save a local save file
             if (!SaveData(localSave, FILE_NAME))
             {
                 return null;

@@ -221,7 +221,7 @@ public class cscr_InputManager : MonoBehaviour
         }
         else
         {
-            // Alle Mausverarbeitung des ShipControl's wird durchgefьhrt //
+            // Alle Mausverarbeitung des ShipControl's wird durchgeführt //
             if (evt.type != EventType.Repaint && evt.isMouse == false)
                 return;
             if (SelectionManScript != null && !cscr_Flags.Paused)
