@@ -166,8 +166,8 @@ public class cscr_MovingGridObject : MonoBehaviour {
 
         RotationDelta = 0;
 
-        // Flags are set by UpdatePath from the path thread and raised here so events fire on the
-        // main thread.
+        // Flags are set by UpdatePath from the path passes and raised here so events fire in
+        // Update.
         if (hasMoved) {
             if (Moved != null)
                 Moved();
@@ -350,7 +350,7 @@ public class cscr_MovingGridObject : MonoBehaviour {
     }
 
     /// <summary>
-    /// Called from the path manager's background thread; pathLock keeps it from rebuilding the path
+    /// Called from the path manager's passes; pathLock keeps it from rebuilding the path
     /// while Update reads it.
     /// </summary>
     public void UpdatePath() {

@@ -5,7 +5,7 @@ using System.Threading;
 using UnityEngine;
 
 /// <summary>
-/// Owns the square occupancy grids and a background thread that redraws them and replans every
+/// Owns the square occupancy grids and a coroutine that redraws them and replans every
 /// mover's route.
 /// </summary>
 public sealed class cscr_PathManager : MonoBehaviour {
