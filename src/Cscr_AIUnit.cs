@@ -858,8 +858,7 @@ public sealed class cscr_AIUnit : cscr_Unit
 		foreach (Renderer childRenderer in _transform.GetComponentsInChildren<Renderer>())
 		{
 			Color newColor = new Color(0.1f, 0.1f, 0.1f, 1f);
-			Color newSpecColor = new Color(0.6f, 0.6f,
-				0.6f, 1f);
+			Color newSpecColor = new Color(0.6f, 0.6f, 0.6f, 1f);
 			childRenderer.material.SetColor("_MainColor", newColor);
 			childRenderer.material.SetColor("_SpecColor", newSpecColor);
 		}
